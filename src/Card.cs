@@ -1,0 +1,12 @@
+[System.Serializable]
+public class Card
+{
+	public CardTypes type;
+	public int stage;
+
+	public CarGroups carGroup;
+
+	public int count = 1;
+	
+	public Card() { }
+}

@@ -1,0 +1,121 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public partial class IntersectionTest {
+
+    private static List<Vector2> collisionPoints = new List<Vector2>();
+
+    public static bool GetCollisionPoint(CollisionData data1, CollisionData data2, out Vector2 averageCollisionPoint, out CollisionType collisionType) {
+        averageCollisionPoint = Vector2.zero;
+        collisionType = CollisionType.NONE;
+        if (Vector2.Distance(data1.position, data2.position) > 10f) {
+            return false;
+        }
+        collisionPoints.Clear();
+        for (int i = 0; i < 4; i++) {
+            for (int j = 0; j < 4; j++) {
+                Vector2 intersectionPoint;
+                float intersectionFactor = 0f;
+                if (IsLineIntersecting(
+                    data1.coordinates[i],
+                    data1.coordinates[(i + 1) % 4],
+                    data2.coordinates[j],
+                    data2.coordinates[(j + 1) % 4],
+                    out intersectionPoint,
+                    out intersectionFactor)) {
+                    collisionPoints.Add(intersectionPoint);
+                }
+            }
+        }
+
+        if (collisionPoints.Count > 0) {
+            for (int i = 0; i < collisionPoints.Count; i++) {
+                averageCollisionPoint += collisionPoints[i];
+            }
+
+            averageCollisionPoint /= collisionPoints.Count;
+
+            collisionType = CalculateAngle(data1, averageCollisionPoint);
+            return true;
+        }
+        return false;
+    }
+
+    public static float DistanceToLine(Vector2 linePnt, Vector2 lineDir, Vector2 pnt) {
+        lineDir.Normalize();//this needs to be a unit vector
+		Vector2 v = pnt - linePnt;
+        float d = Vector3.Dot(v, lineDir);
+        return Vector2.Distance(linePnt + lineDir * d, pnt);
+    }
+
+    static CollisionType CalculateAngle(CollisionData data, Vector2 position) {
+        float angle = DistanceToLine(
+            data.coordinates[2],
+            data.coordinates[3] - data.coordinates[2],
+            position);
+
+        float angle2 = DistanceToLine(
+            data.coordinates[3],
+            data.coordinates[0] - data.coordinates[3],
+            position);
+
+        float angle3 = data.halfWidth * 2 - angle;
+        float angle4 = data.halfLength * 2 - angle2;
+
+        if (angle2 < angle4) {
+            if (angle < angle2 && angle < angle3) {
+                return CollisionType.LEFT;
+            } else if (angle3 < angle2) {
+                return CollisionType.RIGHT;
+            } else {
+                return CollisionType.FRONT;
+            }
+        }
+
+        if (angle < angle4 && angle < angle3) {
+            return CollisionType.LEFT;
+        } else if (angle3 < angle4) {
+            return CollisionType.RIGHT;
+        } else {
+            return CollisionType.BACK;
+        }
+    }
+}
+
+public class CollisionData {
+    public Vector3 position;
+    public Vector2[] coordinates = new Vector2[4];
+    public float halfLength;
+    public float halfWidth;
+    public float rotation;
+
+    public CollisionData(Vector3 position, float halfWidth, float halfLength, float rotation) {
+        this.position = position;
+        this.halfWidth = halfWidth;
+        this.halfLength = halfLength;
+        this.rotation = rotation;
+
+        float cos = Mathf.Cos(-rotation);
+        float sin = Mathf.Sin(-rotation);
+
+        coordinates[0] = new Vector2(halfWidth * cos - halfLength * sin + position.x, halfWidth * sin + halfLength * cos + position.z);
+        coordinates[1] = new Vector2(halfWidth * cos + halfLength * sin + position.x, halfWidth * sin - halfLength * cos + position.z);
+        coordinates[2] = new Vector2(-halfWidth * cos + halfLength * sin + position.x, -halfWidth * sin - halfLength * cos + position.z);
+        coordinates[3] = new Vector2(-halfWidth * cos - halfLength * sin + position.x, -halfWidth * sin + halfLength * cos + position.z);
+    }
+
+    public void SetData(Vector3 position, float halfWidth, float halfLength, float rotation) {
+        this.position = position;
+        this.halfWidth = halfWidth;
+        this.halfLength = halfLength;
+        this.rotation = rotation;
+
+        float cos = Mathf.Cos(-rotation);
+        float sin = Mathf.Sin(-rotation);
+
+        coordinates[0] = new Vector2(halfWidth * cos - halfLength * sin + position.x, halfWidth * sin + halfLength * cos + position.z);
+        coordinates[1] = new Vector2(halfWidth * cos + halfLength * sin + position.x, halfWidth * sin - halfLength * cos + position.z);
+        coordinates[2] = new Vector2(-halfWidth * cos + halfLength * sin + position.x, -halfWidth * sin - halfLength * cos + position.z);
+        coordinates[3] = new Vector2(-halfWidth * cos - halfLength * sin + position.x, -halfWidth * sin + halfLength * cos + position.z);
+    }
+}

@@ -1,0 +1,7 @@
+[System.Serializable]
+public class MyCarId
+{
+    public string uniqueId;
+    public string model;
+    public string name;
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+public class StoredTransaction
+{
+    public CoinTransactionType transactionType;
+    public DateTime date;
+    public int coins;
+}
