@@ -521,7 +521,7 @@ public class AIController : MonoBehaviour
                 {
                     targetSpeed = speed * 0.8f;
                     speedingUpLane = currentLaneIndex;
-                    SoundController.instance.playFromPool(hornType);
+                    MenuSoundController.instance.playFromPool(hornType);
                 }
                 else
                 {
@@ -1197,7 +1197,7 @@ public class AIController : MonoBehaviour
                     {
                         GameController.playerMadeNearPass(-1);
                     }
-                    SoundController.instance.playFromPool(AudioType.NEAR_PASS);
+                    MenuSoundController.instance.playFromPool(AudioType.NEAR_PASS);
                 }
             }
         }

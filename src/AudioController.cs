@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-public class SoundController : MonoBehaviour
+public class MenuSoundController : MonoBehaviour
 {
     private float sfxVolume;
     private float musicVolume;
@@ -14,15 +14,15 @@ public class SoundController : MonoBehaviour
 
     Dictionary<AudioType, AudioPool> audioList;
 
-    private static SoundController _instance;
+    private static MenuSoundController _instance;
 
-    public static SoundController instance
+    public static MenuSoundController instance
     {
         get
         {
             if (_instance == null)
             {
-                _instance = FindObjectOfType<SoundController>();
+                _instance = FindObjectOfType<MenuSoundController>();
             }
             return _instance;
         }
@@ -177,6 +177,16 @@ public class SoundController : MonoBehaviour
     public void stopMusic()
     {
         audioMusic.Pause();
+    }
+
+    public static void stopMenuMusic()
+    {
+        instance.stopMusic();
+    }
+
+    public static void stopMainMenuMusic()
+    {
+        stopMenuMusic();
     }
 
     public void resumeMusic()

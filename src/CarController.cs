@@ -109,7 +109,7 @@ public class CarController : MonoBehaviour
     private float currentBlinkDuration;
     private float totalBlinkDuration;
 
-    private SoundController soundController;
+    private MenuSoundController soundController;
     private EngineSoundController engineSoundController;
     private RiderController riderController;
     private TrafficController trafficController;
@@ -617,7 +617,7 @@ public class CarController : MonoBehaviour
 
 
         trafficController = TrafficController.instance;
-        soundController = SoundController.instance;
+        soundController = MenuSoundController.instance;
         GameObject esc = Instantiate(Resources.Load("General/EngineSoundController") as GameObject) as GameObject;
         engineSoundController = esc.GetComponent<EngineSoundController>();
         engineSoundController.transform.SetParent(carTransform);
@@ -1511,7 +1511,7 @@ public class CarController : MonoBehaviour
                         {
                             GameController.playerMadeNearPass(-1f);
                         }
-                        SoundController.instance.playFromPool(AudioType.NEAR_PASS);
+                        MenuSoundController.instance.playFromPool(AudioType.NEAR_PASS);
                     }
                     canGiveScore = false;
                 }

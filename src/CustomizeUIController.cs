@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using TMPro;
 using I2.Loc;
 using UnityEngine.SceneManagement;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Liluo.CloudData.Wrapper;
 using UnityEngine.UI;
 using System;
 

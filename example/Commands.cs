@@ -1,0 +1,134 @@
+// The typed lines of the host: taps on handlers, toggles, sliders and fields, waiting, and looking at values.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class Commands
+{
+	public const float FrameLength = 1f / 30f;
+	readonly TextWriter output;
+
+	public Commands(TextWriter output) { this.output = output; }
+
+	// Steps frames for the given time, letting network requests finish first as real time would.
+	public static void Wait(float seconds)
+	{
+		for (float t = 0; t < seconds - 0.0001f; t += FrameLength)
+		{
+			for (int i = 0; WWW.pending > 0 && i < 3000; i++) Thread.Sleep(10);
+			EngineLoop.Step(FrameLength);
+		}
+	}
+
+	public void Run(string line)
+	{
+		string[] words = Split(line);
+		if (words.Length == 0 || words[0].StartsWith("#")) return;
+		try
+		{
+			switch (words[0])
+			{
+				case "wait": Wait(float.Parse(words[1], CultureInfo.InvariantCulture)); break;
+				case "tap": Tap(words[1], words.Skip(2).ToArray()); break;
+				case "click": Find<Button>(words[1]).onClick.Invoke(); break;
+				case "toggle": Find<Toggle>(words[1]).isOn = words[2] == "on"; break;
+				case "slider": Find<Slider>(words[1]).value = float.Parse(words[2], CultureInfo.InvariantCulture); break;
+				case "input": Find<InputField>(words[1]).text = string.Join(" ", words.Skip(2)); break;
+				case "text": output.WriteLine(Find<Text>(words[1]).text); break;
+				case "pref": output.WriteLine(PlayerPrefs.HasKey(words[1]) ? PlayerPrefs.GetString(words[1]) : "(none)"); break;
+				case "show": output.WriteLine(Show(words[1])); break;
+				case "active": output.WriteLine(GameObject.Find(words[1]) != null ? "active" : "inactive"); break;
+				case "key": Input.Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1]), words.Length < 3 || words[2] != "up"); break;
+				case "axis": Input.SetAxis(words[1], float.Parse(words[2], CultureInfo.InvariantCulture)); break;
+				case "tilt": Input.acceleration = new Vector3(float.Parse(words[1], CultureInfo.InvariantCulture), 0, 0); break;
+				case "push": Tap("ApplicationController.pushNotificationReceived", new[] { string.Join(" ", words.Skip(1)) }); break;
+				case "scene": output.WriteLine(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name); break;
+				default: output.WriteLine("unknown command: " + words[0]); break;
+			}
+		}
+		catch (Exception e) when (!(e is OutOfMemoryException))
+		{
+			output.WriteLine((e is TargetInvocationException ? e.InnerException : e).Message);
+		}
+	}
+
+	static string[] Split(string line)
+	{
+		var words = new List<string>();
+		var quoted = line.Trim().Split('"');
+		for (int i = 0; i < quoted.Length; i++)
+			if (i % 2 == 1) words.Add(quoted[i]);
+			else words.AddRange(quoted[i].Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries));
+		return words.ToArray();
+	}
+
+	// A live object by its path of names in the scene; its component T.
+	static T Find<T>(string path) where T : Component
+	{
+		GameObject go = GameObject.Find(path) ?? throw new ArgumentException("no active object at " + path);
+		return go.GetComponent<T>() ?? throw new ArgumentException(path + " has no " + typeof(T).Name);
+	}
+
+	// The live component of the named type (or a static class of that name).
+	static object Target(string typeName, out Type type)
+	{
+		type = Resources.FindType(typeName);
+		if (!typeof(Component).IsAssignableFrom(type)) return null;
+		return UnityEngine.Object.FindObjectOfType(type) ?? throw new ArgumentException("no live " + typeName + " in the scene");
+	}
+
+	// Calls a handler: Type.method with its arguments converted from text.
+	void Tap(string handler, string[] args)
+	{
+		int dot = handler.LastIndexOf('.');
+		if (dot < 0) throw new ArgumentException("write a handler as Type.method");
+		object target = Target(handler.Substring(0, dot), out Type type);
+		string name = handler.Substring(dot + 1);
+		MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+			.FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args.Length)
+			?? throw new ArgumentException("no handler " + handler + " taking " + args.Length + " argument(s)");
+		object[] values = method.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
+		object result = method.Invoke(method.IsStatic ? null : target, values);
+		if (result is System.Collections.IEnumerator routine && target is MonoBehaviour mb) mb.StartCoroutine(routine);
+	}
+
+	static object Convert(string text, Type type)
+	{
+		if (type == typeof(string)) return text;
+		if (type.IsEnum) return Enum.Parse(type, text);
+		if (typeof(UnityEngine.Object).IsAssignableFrom(type))
+		{
+			GameObject go = GameObject.Find(text) ?? throw new ArgumentException("no active object at " + text);
+			return type == typeof(GameObject) ? (object)go : go.GetComponent(type);
+		}
+		return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+	}
+
+	// A value: Type.member[.member...], from the live component or the static member.
+	static string Show(string path)
+	{
+		string[] parts = path.Split('.');
+		object value = Target(parts[0], out Type type);
+		foreach (string name in parts.Skip(1))
+		{
+			Type t = value?.GetType() ?? type;
+			MemberInfo member = t.GetMember(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy).FirstOrDefault()
+				?? throw new ArgumentException("no member " + name + " on " + t.Name);
+			value = member is FieldInfo f ? f.GetValue(value) : member is PropertyInfo p ? p.GetValue(value) : throw new ArgumentException(name + " is not a value");
+		}
+		return Format(value);
+	}
+
+	static string Format(object value)
+	{
+		if (value is string s) return s;
+		if (value is System.Collections.IEnumerable list) return "[" + string.Join(", ", list.Cast<object>().Select(Format)) + "]";
+		return value is IFormattable f ? f.ToString(null, CultureInfo.InvariantCulture) : value?.ToString() ?? "null";
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for UnityEngine.EventSystems' pointer events: the event data and the handler interfaces scripts implement (a host calls them directly).
+namespace UnityEngine.EventSystems
+{
+	public interface IEventSystemHandler { }
+	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+
+	public class BaseEventData { }
+
+	public class PointerEventData : BaseEventData
+	{
+		public Vector2 delta { get; set; }
+	}
+}

@@ -1,0 +1,57 @@
+// Stand-in for UnityEngine.UI's controls (Selectable, Button, Toggle, Slider, InputField): values kept, events raised on change as the engine does.
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	public class Selectable : UIBehaviour
+	{
+		public bool interactable { get; set; } = true;
+		public Graphic targetGraphic { get; set; }
+	}
+
+	public class Button : Selectable
+	{
+		[Serializable] public class ButtonClickedEvent : UnityEvent { }
+		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+	}
+
+	public class Toggle : Selectable
+	{
+		[Serializable] public class ToggleEvent : UnityEvent<bool> { }
+		public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+		bool on;
+		public bool isOn
+		{
+			get { return on; }
+			set { if (on == value) return; on = value; onValueChanged.Invoke(value); }
+		}
+	}
+
+	public class Slider : Selectable
+	{
+		[Serializable] public class SliderEvent : UnityEvent<float> { }
+		public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+		float current, min, max = 1f;
+		public float value
+		{
+			get { return current; }
+			set { float v = Mathf.Clamp(value, min, max); if (current == v) return; current = v; onValueChanged.Invoke(v); }
+		}
+		public float minValue { get { return min; } set { if (min != value) { min = value; this.value = current; } } }
+		public float maxValue { get { return max; } set { if (max != value) { max = value; this.value = current; } } }
+	}
+
+	public class InputField : Selectable
+	{
+		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
+		public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+		string textValue = "";
+		public string text
+		{
+			get { return textValue; }
+			set { if (textValue == value) return; textValue = value ?? ""; onValueChanged.Invoke(textValue); }
+		}
+	}
+}

@@ -1,0 +1,23 @@
+// Stand-in for UnityEngine's Debug: log lines go to the standard output (and to Debug.logged, for the host and tests).
+using System;
+
+namespace UnityEngine
+{
+	public static class Debug
+	{
+		public static event Action<string> logged;
+
+		static void Write(string line)
+		{
+			Console.WriteLine(line);
+			logged?.Invoke(line);
+		}
+
+		public static void Log(object message) { Write(message?.ToString() ?? "Null"); }
+		public static void LogWarning(object message) { Write("Warning: " + message); }
+		public static void LogError(object message) { Write("Error: " + message); }
+		public static void LogException(Exception exception) { Write("Exception: " + exception); }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color)) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color)) { }
+	}
+}
