@@ -1,37 +1,70 @@
 // How the host builds each scene: which objects, with which of the game's components, their fields filled
-// from src/Resources and engine-typed references filled with blank objects.
+// from src/Resources and engine-typed references filled with blank objects. Each area of the game adds its
+// part in a file of its own (Scenes.*.cs).
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
-public static class Scenes
+public static partial class Scenes
 {
 	public const string First = "loader";
 
 	public static void RegisterAll()
 	{
-		SceneManager.Register(First, () => Object("Loader").AddComponent<LoaderController>());
+		SceneManager.Register(First, Loader);
 		SceneManager.Register("mainmenu", MainMenu);
+	}
+
+	// The first scene: LoaderController, and the app's objects that DontDestroyOnLoad keeps for every scene after it.
+	static void Loader()
+	{
+		Object("Loader").AddComponent<LoaderController>();
+		App();
 	}
 
 	static void MainMenu()
 	{
 		Object("Main Camera").tag = "MainCamera";
+		Transform canvas = Object("Canvas", null, true).transform;
+		canvas.gameObject.AddComponent<Canvas>();
+		AppMenu(canvas);
 	}
 
-	// A new object in the scene, under the given parent.
-	public static GameObject Object(string name, Transform parent = null, bool ui = false)
+	// A new object in the scene, under the given parent; UI objects have a RectTransform.
+	public static GameObject Object(string name, Transform parent = null, bool ui = false, bool active = true)
 	{
 		var go = ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
 		go.transform.SetParent(parent, false);
+		go.SetActive(active);
 		return go;
 	}
 
-	// A component of type T added to a new object, with its fields filled by fill.
-	public static T Add<T>(string name, Transform parent = null, Action<T> fill = null) where T : Component
+	// A component of type T on a new object, with its fields filled by fill.
+	public static T Add<T>(string name, Transform parent = null, Action<T> fill = null, bool active = true) where T : Component
 	{
-		T component = Object(name, parent, typeof(UnityEngine.EventSystems.UIBehaviour).IsAssignableFrom(typeof(T))).AddComponent<T>();
+		T component = Object(name, parent, parent != null && parent.GetComponentInParent<Canvas>() != null, active).AddComponent<T>();
 		fill?.Invoke(component);
 		return component;
+	}
+
+	// A UI element of type T under the parent (a Text, Image, Button...).
+	public static T UI<T>(string name, Transform parent, bool active = true) where T : Component { return Add<T>(name, parent, null, active); }
+
+	// A Button whose tap calls the handler, as the editor wires a button's OnClick.
+	public static Button Button(string name, Transform parent, UnityEngine.Events.UnityAction onClick = null)
+	{
+		Button button = UI<Button>(name, parent);
+		button.gameObject.AddComponent<Image>();
+		if (onClick != null) button.onClick.AddListener(onClick);
+		return button;
+	}
+
+	// A blank audio clip for every value of the enum, as the sound pools' inspector lists hold.
+	public static AudioPool[] Pools()
+	{
+		return Enum.GetValues(typeof(AudioType)).Cast<AudioType>()
+			.Select(t => new AudioPool { name = t.ToString(), type = t, clips = new[] { new AudioClip { name = t.ToString() } } }).ToArray();
 	}
 }

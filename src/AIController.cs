@@ -684,7 +684,7 @@ public class AIController : MonoBehaviour
                     }
                 }
 
-                if (ApplicationController.currentLaneType == LaneType.Multiway)
+                if (ApplicationController.currentLaneType == LaneType.Oneway)
                 {
                     if (trafficController.getAICarInArea(1, this, out temp1, out temp2))
                     {
@@ -738,7 +738,7 @@ public class AIController : MonoBehaviour
                         }
                     }
 
-                    if (ApplicationController.currentLaneType == LaneType.Multiway)
+                    if (ApplicationController.currentLaneType == LaneType.Oneway)
                     {
                         if (trafficController.getAICarInArea(1, this, out temp1, out temp2))
                         {
@@ -892,7 +892,7 @@ public class AIController : MonoBehaviour
             {
                 if (actionMode)
                 {
-                    if (GameController.gameStatus != GameStatus.STARTING)
+                    if (GameController.gameStatus != GameStatus.STARTING && !isCrashed)
                     {
                         CheckFrontCar();
 
@@ -973,6 +973,14 @@ public class AIController : MonoBehaviour
                             blinkerLeft.enabled = false;
                             blinkerRight.enabled = false;
                         }
+                    }
+                }
+                else
+                {
+                    CrashSimulation();
+                    if (!isActive)
+                    {
+                        return;
                     }
                 }
             }

@@ -1,5 +1,5 @@
 using UnityEngine;
-public enum GameType {Missions=0,Racing=1,Police=2,Multiplayer=3}
+public enum GameType {Missions=0,Racing=1,Police=2,Multiplayer=3,Customizable=4}
 public enum RaceMode {Normal=0,NoTraffic=1,Nitro=2,NoCrash=3,Elimination=4,Timed=5,Boss=6,Tutorial=7}
 public enum GameRevenueType {NearMiss=0,NitroTime=1,WrongLane=2,Elimination=3}
 public enum GameStatus {MENU=0,PAUSED=1,INGAME=2,STARTING=3,GAMEOVER=4,SCENARIO=5}

@@ -174,7 +174,7 @@ public class CameraController : MonoBehaviour
         if (resetPos)
         {
             this.cam.fieldOfView = (this.camFieldofView = this.currentCameraSettings.fov);
-            if (this.currentCameraSettings.mode == CameraMode.CLOSE || this.currentCameraSettings.mode == CameraMode.BACK)
+            if (this.currentCameraSettings.mode == CameraMode.TOP || this.currentCameraSettings.mode == CameraMode.BACK)
             {
                 Vector3 startPosition = this.carTransform.position + Vector3.forward * -this.cameraDistance;
                 this.camTransform.position = new Vector3(startPosition.x + this.carController.steeringAngle * 0.01f, this.carTransform.position.y + this.cameraHeight, startPosition.z);
@@ -229,7 +229,7 @@ public class CameraController : MonoBehaviour
         {
             shakeFactor = 5E-06f;
         }
-        if (this.carController.scratchingType != WallScratchingType.NONE)
+        if (this.carController.scratchingType != ScratchingType.NONE)
         {
             shakeFactor += Mathf.Clamp(this.carController.scratchingRate * 0.01f, 0f, 0.0001f);
         }
@@ -347,7 +347,7 @@ public class CameraController : MonoBehaviour
 
     public void MoveToStart(float distance)
     {
-        if (this.currentCameraSettings.mode == CameraMode.CLOSE || this.currentCameraSettings.mode == CameraMode.BACK)
+        if (this.currentCameraSettings.mode == CameraMode.TOP || this.currentCameraSettings.mode == CameraMode.BACK)
         {
             this.camTransform.position = new Vector3(this.camTransform.position.x, this.camTransform.position.y, this.camTransform.position.z - distance);
         }

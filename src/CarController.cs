@@ -332,7 +332,7 @@ public class CarController : MonoBehaviour
                 {
                     if (carData.currentBodyDecal.index == 0)
                     {
-                        if (color.colorType == ColorType.Gloss || color.colorType == ColorType.Mate)
+                        if (color.colorType == ColorType.Glossy || color.colorType == ColorType.Mate)
                         {
                             material.shader = bodyGlossShader;
                         }
@@ -777,7 +777,7 @@ public class CarController : MonoBehaviour
         frontAxle.rotation = Quaternion.identity;
         rearAxle.position = new Vector3(trafficController.getPosXForLane(startLaneIndex, newXrear), 0, newXrear);
         rearAxle.rotation = Quaternion.identity;
-        carTransform.position = new Vector3(newZ, 0, resetZ ? 0 : carTransform.position.z);
+        carTransform.position = new Vector3(newX, 0, resetZ ? 0 : carTransform.position.z);
     }
 
     public IEnumerator RealignCarCoroutine()
@@ -1131,7 +1131,7 @@ public class CarController : MonoBehaviour
             GameController.finalHighspeedDuration += Time.deltaTime;
         }
 
-        if (ApplicationController.currentGameType == GameType.Arcade && ApplicationController.currentLaneType == LaneType.Twoway)
+        if (ApplicationController.currentGameType == GameType.Customizable && ApplicationController.currentLaneType == LaneType.Twoway)
         {
             bool isOpposite = false;
 

@@ -187,8 +187,8 @@ public class CarData
 		get
 		{
 			float ratio = (currentStage - baseStage) + 1;
-			float engineValue = getCardsForCurrentStage(CardTypes.ENGINE) / engineSlotCount * .5f;
-			float ecuValue = getCardsForCurrentStage(CardTypes.ECU) / ecuSlotCount * .5f;
+			float engineValue = (float)getCardsForCurrentStage(CardTypes.ENGINE) / engineSlotCount * .5f;
+			float ecuValue = (float)getCardsForCurrentStage(CardTypes.ECU) / ecuSlotCount * .5f;
 			float calculated = engineValue * ratio + ecuValue * ratio;
 			return baseTopSpeed + (maxTopSpeed - baseTopSpeed) * calculated;
 		}
@@ -199,8 +199,8 @@ public class CarData
 		get
 		{
 			float ratio = (currentStage - baseStage) + 1;
-			float gearboxValue = getCardsForCurrentStage(CardTypes.GEARBOX) / gearboxSlotCount * .7f;
-			float tireValue = getCardsForCurrentStage(CardTypes.TIRE) / tireSlotCount * .3f;
+			float gearboxValue = (float)getCardsForCurrentStage(CardTypes.GEARBOX) / gearboxSlotCount * .7f;
+			float tireValue = (float)getCardsForCurrentStage(CardTypes.TIRE) / tireSlotCount * .3f;
 			float calculated = gearboxValue * ratio + tireValue * ratio;
 			return baseAcceleration + (maxAcceleration - baseAcceleration) * calculated;
 		}
@@ -211,8 +211,8 @@ public class CarData
 		get
 		{
 			float ratio = (currentStage - baseStage) + 1;
-			float nitroValue = getCardsForCurrentStage(CardTypes.NITRO) / nitroSlotCount * .6f;
-			float turboValue = getCardsForCurrentStage(CardTypes.TURBO) / turboSlotCount * .4f;
+			float nitroValue = (float)getCardsForCurrentStage(CardTypes.NITRO) / nitroSlotCount * .6f;
+			float turboValue = (float)getCardsForCurrentStage(CardTypes.TURBO) / turboSlotCount * .4f;
 			float calculated = nitroValue * ratio + turboValue * ratio;
 			return baseNitro + (maxNitro - baseNitro) * calculated;
 		}

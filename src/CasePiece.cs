@@ -54,7 +54,7 @@ public class CasePiece : MonoBehaviour
 		} else {
 			this.bottomGlow.enabled = false;
 		}
-		if (this.data.type == CardTypes.BLUEPRINT) {
+		if (this.data.type == CardTypes.DRAW) {
 			this.carTexture.texture = CaseController.instance.carUnknownSprite.texture;
 			this.cardLabel.text = string.Empty;
 			this.bg.sprite = CaseController.instance.cardBlueprintSprite;
@@ -122,7 +122,7 @@ public class CasePiece : MonoBehaviour
 		yield return new WaitForSeconds(2f);
 		Go.to(this.transform, 0.3f, new GoTweenConfig().localRotation(new Vector3(0f, 90f, 0f), false).setEaseType(GoEaseType.CircIn));
 		yield return new WaitForSeconds(1f);
-		if (this.data.type == CardTypes.BLUEPRINT) {
+		if (this.data.type == CardTypes.DRAW) {
 			this.cardLabel.text = this.data.cardData.carModel;
 		} else {
 			this.cardIcon.enabled = true;

@@ -136,7 +136,7 @@ public class CustomizeUIController : MonoBehaviour
       }
       weatherSnow.interactable = false;
       weatherRain.interactable = false;
-    } else if (ApplicationController.currentLevelType == LevelType.Forest || ApplicationController.currentLevelType == LevelType.City) {
+    } else if (ApplicationController.currentLevelType == LevelType.Village || ApplicationController.currentLevelType == LevelType.City) {
       if (weatherSnow.isOn) {
         weatherOpen.isOn = true;
       }

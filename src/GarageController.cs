@@ -112,9 +112,6 @@ public class GarageController : MonoBehaviour
 
     public GameObject StageUpButton;
 
-    public delegate void carChangedHandler(string carModel);
-    public static event carChangedHandler carChanged;
-
     //Customizations
     public GameObject BodyColorPrefab;
     public GameObject DecalPrefab;
@@ -1254,6 +1251,7 @@ public class GarageController : MonoBehaviour
 
     void ColorClicked(CarColor color)
     {
+        color.itemType = currentCustomizeType;
         AddToShopCart(color);
     }
 
@@ -1317,6 +1315,7 @@ public class GarageController : MonoBehaviour
             {
                 ProductPaint.SetActive(true);
                 GetChild.Text(ProductPaint, "price").text = product.price.ToString("N0");
+                GetChild.Button(ProductPaint, "removeButton").onClick.RemoveAllListeners();
                 GetChild.Button(ProductPaint, "removeButton").onClick.AddListener(() =>
                 {
                     RemoveAtShopCart(product);
@@ -1333,6 +1332,7 @@ public class GarageController : MonoBehaviour
                 case CustomizeType.DECAL:
                     ProductDecal.SetActive(true);
                     GetChild.Text(ProductDecal, "price").text = product.price.ToString("N0");
+                    GetChild.Button(ProductDecal, "removeButton").onClick.RemoveAllListeners();
                     GetChild.Button(ProductDecal, "removeButton").onClick.AddListener(() =>
                     {
                         RemoveAtShopCart(product);
@@ -1342,6 +1342,7 @@ public class GarageController : MonoBehaviour
                 case CustomizeType.TIRE:
                     ProductTire.SetActive(true);
                     GetChild.Text(ProductTire, "price").text = product.price.ToString("N0");
+                    GetChild.Button(ProductTire, "removeButton").onClick.RemoveAllListeners();
                     GetChild.Button(ProductTire, "removeButton").onClick.AddListener(() =>
                     {
                         RemoveAtShopCart(product);
@@ -1351,6 +1352,7 @@ public class GarageController : MonoBehaviour
                 case CustomizeType.WINDOW:
                     ProductWindowColor.SetActive(true);
                     GetChild.Text(ProductWindowColor, "price").text = product.price.ToString("N0");
+                    GetChild.Button(ProductWindowColor, "removeButton").onClick.RemoveAllListeners();
                     GetChild.Button(ProductWindowColor, "removeButton").onClick.AddListener(() =>
                     {
                         RemoveAtShopCart(product);
@@ -1359,6 +1361,7 @@ public class GarageController : MonoBehaviour
                 case CustomizeType.NEON:
                     ProductNeonColor.SetActive(true);
                     GetChild.Text(ProductNeonColor, "price").text = product.price.ToString("N0");
+                    GetChild.Button(ProductNeonColor, "removeButton").onClick.RemoveAllListeners();
                     GetChild.Button(ProductNeonColor, "removeButton").onClick.AddListener(() =>
                     {
                         RemoveAtShopCart(product);
@@ -1367,6 +1370,7 @@ public class GarageController : MonoBehaviour
                 case CustomizeType.CALIPER:
                     ProductCaliperColor.SetActive(true);
                     GetChild.Text(ProductCaliperColor, "price").text = product.price.ToString("N0");
+                    GetChild.Button(ProductCaliperColor, "removeButton").onClick.RemoveAllListeners();
                     GetChild.Button(ProductCaliperColor, "removeButton").onClick.AddListener(() =>
                     {
                         RemoveAtShopCart(product);
@@ -1422,10 +1426,13 @@ public class GarageController : MonoBehaviour
                         currentCar.carData.currentTire = (CarTire)item;
                         break;
                     case CustomizeType.WINDOW:
+                        currentCar.carData.currentWindowColor = (CarColor)item;
                         break;
                     case CustomizeType.NEON:
+                        currentCar.carData.currentNeonColor = (CarColor)item;
                         break;
                     case CustomizeType.CALIPER:
+                        currentCar.carData.currentCaliperColor = (CarColor)item;
                         break;
                 }
             }

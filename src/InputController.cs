@@ -365,7 +365,7 @@ public class InputController : MonoBehaviour {
                 isGasPressed = true;
             }
 
-        } else if (controlMode == ControlMode.GYRO || controlMode == ControlMode.GYRO_MANUEL) {
+        } else if (controlMode == ControlMode.GYRO_AUTO || controlMode == ControlMode.GYRO_MANUEL) {
 
             float velocAccel = 0f;
             float xInput = Mathf.Clamp(Input.acceleration.x * 3f, -1f, 1f);

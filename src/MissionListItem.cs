@@ -17,9 +17,9 @@ public class MissionListItem : MonoBehaviour
 	public Text prizeValue;
 	public Button buttonCollect;
 
-	private MissionItem _mission;
+	private DailyMission _mission;
 
-	public void SetMission(MissionItem mission)
+	public void SetMission(DailyMission mission)
 	{
 		_mission = mission;
 		title.text = mission.title;
@@ -48,7 +48,7 @@ public class MissionListItem : MonoBehaviour
 
 	}
 
-	public MissionItem GetMission()
+	public DailyMission GetMission()
 	{
 		return _mission;
 	}
@@ -68,6 +68,7 @@ public class MissionListItem : MonoBehaviour
 	public void SetPrizeType(PrizeType PrizeType)
 	{
 		_mission.prizeType = PrizeType;
+		SetMission(_mission);
 	}
 
 	public void SetPrizeValue(int Prize)

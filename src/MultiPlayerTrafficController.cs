@@ -39,6 +39,7 @@ public class MultiPlayerTrafficController : TrafficController
 		ai.multiplayerIndex = index;
 		ai.Setup ();
 		ai.isActive = true;
+		activeAI.Add(ai);
 
 		ai.multiplayerSinOffset = Random.Range(0f, 40f);
 		ai.multiplayerPositionMin = laneLengths[laneIndex] + ai.halfLength;

@@ -39,7 +39,7 @@ public class PauseController : MonoBehaviour {
 		this.gameObject.SetActive(true);
 		soundSlider.value = DataController.instance.sfxVolume;
 		musicSlider.value = DataController.instance.musicVolume;
-		energyCounter.text = RacingController.instance.currentGang.energyPerRace.ToString();
+		energyCounter.text = GameController.instance.RestartCost().ToString();
 		ApplicationController.displayBanner();
 	}
 

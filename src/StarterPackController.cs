@@ -53,7 +53,7 @@ public class StarterPackController : MonoBehaviour
             return;
         coinLabel.text = string.Format(LocalizationManager.GetTranslation("bonus_coin"), ApplicationController.instance.syncedData.starterPack.coins.ToString("N0"));
         ticketLabel.text = string.Format(LocalizationManager.GetTranslation("bonus_ticket"), ApplicationController.instance.syncedData.starterPack.tickets);
-        ribbonLabel.text = LocalizationManager.GetTranslation("discount").Replace("{ 0}", "50");
+        ribbonLabel.text = LocalizationManager.GetTranslation("discount").Replace("{0}", "50");
 
         if (DataController.instance.getPriceOf("rfm.starter_pack") != null)
         {
@@ -77,6 +77,7 @@ public class StarterPackController : MonoBehaviour
     public IEnumerator displayDelayed()
     {
         yield return new WaitForEndOfFrame();
+        container.SetActive(true);
         updateValues();
         popupAnimation.Play("popupOpen");
     }

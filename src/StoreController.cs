@@ -167,6 +167,8 @@ public class StoreController : MonoBehaviour
                 case FreeOfferType.RATE:
                 case FreeOfferType.APP:
                 case FreeOfferType.TWITTER:
+                    if (!item.offerCompleted)
+                        offers.Add(FreeOffer.create(freeOfferPrefab, item));
                     break;
             }
 
@@ -442,7 +444,7 @@ public class StoreController : MonoBehaviour
             if ((timePaused > 0) && (Time.realtimeSinceStartup - timePaused > 5))
             {
 
-                foreach (FreeOffer offer in offers)
+                foreach (FreeOffer offer in offers ?? new List<FreeOffer>())
                 {
                     if (offer.offerData.offerStarted)
                     {

@@ -21,6 +21,7 @@ namespace UnityEngine
 		public T[] GetComponents<T>() { return gameObjectValue.GetComponents<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObjectValue.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObjectValue.GetComponentsInChildren<T>(includeInactive); }
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return gameObjectValue.GetComponentsInChildren(type, includeInactive); }
 		public T GetComponentInParent<T>() { return gameObjectValue.GetComponentInParent<T>(); }
 		public bool CompareTag(string value) { return gameObjectValue.tag == value; }
 		public void SendMessage(string methodName, object value = null) { gameObjectValue.SendMessage(methodName, value); }

@@ -91,6 +91,10 @@ namespace UnityEngine
 		{
 			return transform.SelfAndDescendants().Where(t => includeInactive || t.gameObject.activeInHierarchy).SelectMany(t => t.gameObject.GetComponents<T>()).ToArray();
 		}
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+		{
+			return transform.SelfAndDescendants().Where(t => includeInactive || t.gameObject.activeInHierarchy).SelectMany(t => t.gameObject.components.Where(c => !c.destroyed && type.IsInstanceOfType(c))).ToArray();
+		}
 		public T GetComponentInParent<T>()
 		{
 			for (Transform t = transform; t != null; t = t.parent) { T c = t.gameObject.GetComponent<T>(); if (c != null) return c; }

@@ -111,17 +111,24 @@ namespace UnityEngine
 		}
 
 		// As the engine's serializer does, a script's serialized strings, lists, arrays and serializable objects are never null.
-		internal static void InitSerialized(Component c)
+		internal static void InitSerialized(object obj, int depth = 0)
 		{
-			if (c.GetType().Assembly == typeof(Object).Assembly) return;
-			foreach (FieldInfo f in AllFields(c.GetType()))
+			if (obj.GetType().Assembly == typeof(Object).Assembly || depth > 7) return;
+			foreach (FieldInfo f in AllFields(obj.GetType()))
 			{
 				Type t = f.FieldType;
-				if (!IsSerialized(f) || f.GetValue(c) != null || typeof(Object).IsAssignableFrom(t) || t.IsAbstract || typeof(Delegate).IsAssignableFrom(t)) continue;
-				if (t == typeof(string)) f.SetValue(c, "");
-				else if (t.IsArray) f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
-				else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) || t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(Type.EmptyTypes) != null)
-					f.SetValue(c, Activator.CreateInstance(t));
+				if (!IsSerialized(f) || typeof(Object).IsAssignableFrom(t) || t.IsAbstract || typeof(Delegate).IsAssignableFrom(t)) continue;
+				object value = f.GetValue(obj);
+				if (value == null)
+				{
+					if (t == typeof(string)) value = "";
+					else if (t.IsArray) value = Array.CreateInstance(t.GetElementType(), 0);
+					else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) || t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(Type.EmptyTypes) != null)
+						value = Activator.CreateInstance(t);
+					else continue;
+					f.SetValue(obj, value);
+				}
+				if (!t.IsValueType && t.IsDefined(typeof(SerializableAttribute), false)) InitSerialized(value, depth + 1);
 			}
 		}
 

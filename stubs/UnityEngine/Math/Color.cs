@@ -1,9 +1,7 @@
 // Stand-in for UnityEngine's Color and Color32: rgba values, the engine's named colours, clamped Lerp, Color32 to Color.
-using System;
-
 namespace UnityEngine
 {
-	public struct Color : IEquatable<Color>
+	public struct Color
 	{
 		public float r, g, b, a;
 
@@ -21,11 +19,6 @@ namespace UnityEngine
 			t = Mathf.Clamp01(t);
 			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
 		}
-
-		public bool Equals(Color o) { return r == o.r && g == o.g && b == o.b && a == o.a; }
-		public override bool Equals(object o) { return o is Color c && Equals(c); }
-		public override int GetHashCode() { return HashCode.Combine(r, g, b, a); }
-		public override string ToString() { return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
 	}
 
 	public struct Color32

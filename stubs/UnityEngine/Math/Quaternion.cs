@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-	public struct Quaternion : IEquatable<Quaternion>
+	public struct Quaternion
 	{
 		public float x, y, z, w;
 
@@ -46,8 +46,9 @@ namespace UnityEngine
 
 		static float Deg360(double rad)
 		{
-			float d = (float)(rad * 180.0 / Math.PI) % 360f;
-			return d < 0f ? d + 360f : d;
+			float d = (float)(rad * 180.0 / Math.PI);
+			if (d < 0f) d += 360f;
+			return d >= 360f ? 0f : d + 0f;
 		}
 
 		public static Quaternion AngleAxis(float angle, Vector3 axis)
@@ -64,7 +65,7 @@ namespace UnityEngine
 			Vector3 f = forward.normalized;
 			if (f == Vector3.zero) return identity;
 			Vector3 r = Cross(upwards, f).normalized;
-			if (r == Vector3.zero) r = Cross(Math.Abs(f.x) < 0.9f ? Vector3.right : Vector3.up, f).normalized;
+			if (r == Vector3.zero) r = Cross(Math.Abs(f.y) > 0.5f ? new Vector3(0f, 0f, -Math.Sign(f.y)) : Vector3.up, f).normalized;
 			Vector3 u = Cross(f, r);
 			float m00 = r.x, m11 = u.y, m22 = f.z, trace = m00 + m11 + m22;
 			Quaternion q;
@@ -135,12 +136,5 @@ namespace UnityEngine
 			Vector3 t = 2f * Cross(u, v);
 			return v + q.w * t + Cross(u, t);
 		}
-
-		public static bool operator ==(Quaternion a, Quaternion b) { return Dot(a, b) > 0.999999f; }
-		public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
-
-		public bool Equals(Quaternion o) { return x == o.x && y == o.y && z == o.z && w == o.w; }
-		public override bool Equals(object o) { return o is Quaternion q && Equals(q); }
-		public override int GetHashCode() { return HashCode.Combine(x, y, z, w); }
 	}
 }
