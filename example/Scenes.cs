@@ -15,6 +15,7 @@ public static partial class Scenes
 	{
 		SceneManager.Register(First, Loader);
 		SceneManager.Register("mainmenu", MainMenu);
+		foreach (string scene in new[] { "game_beach", "game_beach_night", "game" }) SceneManager.Register(scene, () => Race(scene));
 	}
 
 	// The first scene: LoaderController, and the app's objects that DontDestroyOnLoad keeps for every scene after it.
@@ -24,13 +25,26 @@ public static partial class Scenes
 		App();
 	}
 
+	// The menu: each area adds its objects under the canvas; screens holds one child per MenuController screen
+	// that is not the garage's or the race menu's (HOME first). The garage's part comes last: MenuController
+	// needs the others in place.
 	static void MainMenu()
 	{
 		Object("Main Camera").tag = "MainCamera";
 		Transform canvas = Object("Canvas", null, true).transform;
 		canvas.gameObject.AddComponent<Canvas>();
+		Transform screens = Object("screens", canvas, true).transform;
+		Object("HOME", screens, true);
 		AppMenu(canvas);
+		Store(canvas, screens);
+		RaceMenu(canvas, screens);
+		Garage(canvas, screens);
 	}
+
+	static partial void Store(Transform canvas, Transform screens);
+	static partial void RaceMenu(Transform canvas, Transform screens);
+	static partial void Garage(Transform canvas, Transform screens);
+	static partial void Race(string scene);
 
 	// A new object in the scene, under the given parent; UI objects have a RectTransform.
 	public static GameObject Object(string name, Transform parent = null, bool ui = false, bool active = true)

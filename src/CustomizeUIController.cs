@@ -265,7 +265,7 @@ public class CustomizeUIController : MonoBehaviour
         multipler *= 1.2f;
 
       prizeCoin = (int)multipler;
-      prizeText.text = prizeCoin.ToString("N0C");
+      prizeText.text = prizeCoin.ToString("N0") + "C";
       prizeTitle.text = LocalizationManager.GetTranslation("bigprize");
     }
     else

@@ -23,8 +23,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObjectValue.GetComponentsInChildren<T>(includeInactive); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return gameObjectValue.GetComponentsInChildren(type, includeInactive); }
 		public T GetComponentInParent<T>() { return gameObjectValue.GetComponentInParent<T>(); }
-		public bool CompareTag(string value) { return gameObjectValue.tag == value; }
-		public void SendMessage(string methodName, object value = null) { gameObjectValue.SendMessage(methodName, value); }
 
 		internal virtual bool IsEnabled { get { return true; } }
 		// Called on a clone made by Instantiate once its fields are copied from the original.
@@ -48,7 +46,6 @@ namespace UnityEngine
 		internal readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal readonly List<EngineLoop.Invocation> invocations = new List<EngineLoop.Invocation>();
 
-		public bool useGUILayout { get; set; }
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
@@ -57,19 +54,12 @@ namespace UnityEngine
 			co.Step();
 			return co;
 		}
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine((IEnumerator)EngineLoop.Send(this, methodName, null)); }
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
 		public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in coroutines.ToArray()) if (c.routine == routine) c.Stop(); }
-		public void StopCoroutine(string methodName) { foreach (Coroutine c in coroutines.ToArray()) if (c.methodName == methodName) c.Stop(); }
 		public void StopAllCoroutines() { foreach (Coroutine c in coroutines.ToArray()) c.Stop(); }
 
-		public void Invoke(string methodName, float time) { invocations.Add(new EngineLoop.Invocation { method = methodName, due = Time.time + time, repeat = -1 }); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { invocations.Add(new EngineLoop.Invocation { method = methodName, due = Time.time + time, repeat = repeatRate }); }
+		public void Invoke(string methodName, float time) { invocations.Add(new EngineLoop.Invocation { method = methodName, due = Time.time + time }); }
 		public void CancelInvoke() { invocations.Clear(); }
-		public void CancelInvoke(string methodName) { invocations.RemoveAll(i => i.method == methodName); }
-		public bool IsInvoking(string methodName) { return invocations.Exists(i => i.method == methodName); }
-		public bool IsInvoking() { return invocations.Count > 0; }
 
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

@@ -34,7 +34,6 @@ namespace UnityEngine
 	{
 		readonly MonoBehaviour owner;
 		internal readonly IEnumerator routine;
-		internal string methodName;
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		object waitingFor;
 		float resumeAt;
@@ -54,11 +53,12 @@ namespace UnityEngine
 			owner.coroutines.Remove(this);
 		}
 
-		bool Waiting(bool fixedStep)
+		bool Waiting(bool fixedStep, bool endOfFrame)
 		{
 			switch (waitingFor)
 			{
 				case null: return false;
+				case WaitForEndOfFrame _: return !endOfFrame;
 				case WaitForSeconds _: return Time.time < resumeAt;
 				case WaitForFixedUpdate _: return !fixedStep;
 				case Coroutine c: return !c.done;
@@ -68,9 +68,9 @@ namespace UnityEngine
 		}
 
 		// Runs the routine until its next yield; resumed by the frame loop once what it waits for is done.
-		internal void Step(bool fixedStep = false)
+		internal void Step(bool fixedStep = false, bool endOfFrame = false)
 		{
-			if (done || Waiting(fixedStep)) return;
+			if (done || Waiting(fixedStep, endOfFrame) || fixedStep && !(waitingFor is WaitForFixedUpdate) || endOfFrame && !(waitingFor is WaitForEndOfFrame)) return;
 			waitingFor = null;
 			while (stack.Count > 0)
 			{

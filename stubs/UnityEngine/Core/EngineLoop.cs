@@ -9,7 +9,7 @@ namespace UnityEngine
 {
 	public static class EngineLoop
 	{
-		internal class Invocation { public string method; public float due, repeat; }
+		internal class Invocation { public string method; public float due; }
 
 		internal static readonly List<GameObject> liveObjects = new List<GameObject>();
 		static readonly List<Component> behaviours = new List<Component>();
@@ -145,7 +145,8 @@ namespace UnityEngine
 
 		static bool Runs(Component c) { return !c.destroyed && c.awoken && c.IsEnabled && c.gameObject.activeInHierarchy; }
 
-		// One frame of the given length in seconds: Start, FixedUpdate, Update, coroutines, Invoke, LateUpdate, Destroy, scene loads.
+		// One frame of the given length in seconds: Start, FixedUpdate, Update, coroutines, Invoke, LateUpdate, Destroy,
+		// the end of the frame, scene loads.
 		public static void Step(float seconds)
 		{
 			Time.Advance(seconds);
@@ -163,13 +164,14 @@ namespace UnityEngine
 				foreach (Invocation i in mb.invocations.ToArray())
 				{
 					if (!Runs(c) || Time.time < i.due || !mb.invocations.Contains(i)) continue;
-					if (i.repeat < 0) mb.invocations.Remove(i); else i.due += Math.Max(i.repeat, 0.0001f);
+					mb.invocations.Remove(i);
 					Send(c, i.method, null);
 				}
 			}
 			foreach (Component c in all) if (Runs(c) && c.started) Send(c, "LateUpdate", null);
 			foreach (var pair in destroyPending.ToArray())
 				if (pair.Value <= Time.time) { destroyPending.Remove(pair); DestroyNow(pair.Key); }
+			foreach (Component c in behaviours.ToArray()) if (c is MonoBehaviour mb && mb.gameObject.activeInHierarchy) foreach (Coroutine co in mb.coroutines.ToArray()) co.Step(false, true);
 			SceneManagement.SceneManager.LoadPending();
 		}
 

@@ -101,10 +101,7 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public bool CompareTag(string value) { return tag == value; }
 
-		public void SendMessage(string methodName, object value = null) { foreach (Component c in components.ToArray()) EngineLoop.Send(c, methodName, value); }
-		public void BroadcastMessage(string methodName, object value = null) { foreach (Transform t in transform.SelfAndDescendants()) t.gameObject.SendMessage(methodName, value); }
 
 		public static GameObject Find(string name)
 		{
@@ -119,7 +116,5 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) { return EngineLoop.liveObjects.FirstOrDefault(g => !g.destroyed && g.activeInHierarchy && g.tag == tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag) { return EngineLoop.liveObjects.Where(g => !g.destroyed && g.activeInHierarchy && g.tag == tag).ToArray(); }
 	}
 }

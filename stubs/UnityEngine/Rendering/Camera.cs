@@ -13,7 +13,7 @@ namespace UnityEngine
 		public int pixelHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
 
 		// The first live, enabled camera tagged "MainCamera".
-		public static Camera main { get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera")); } }
+		public static Camera main { get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.tag == "MainCamera"); } }
 
 		public void Render() { }
 
@@ -22,7 +22,7 @@ namespace UnityEngine
 
 		public Vector3 WorldToScreenPoint(Vector3 position)
 		{
-			Vector3 p = transform.InverseTransformDirection(position - transform.position);
+			Vector3 p = Quaternion.Inverse(transform.rotation) * (position - transform.position);
 			float h = p.z * HalfHeight, w = h * pixelWidth / pixelHeight;
 			return new Vector3((p.x / w + 1f) * 0.5f * pixelWidth, (p.y / h + 1f) * 0.5f * pixelHeight, p.z);
 		}
