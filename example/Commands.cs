@@ -36,6 +36,7 @@ public class Commands
 			{
 				case "wait": Wait(float.Parse(words[1], CultureInfo.InvariantCulture)); break;
 				case "tap": Tap(words[1], words.Skip(2).ToArray()); break;
+				case "tapat": Tap(words[2], words.Skip(3).ToArray(), GameObject.Find(words[1]) ?? throw new ArgumentException("no active object at " + words[1])); break;
 				case "click": Find<Button>(words[1]).onClick.Invoke(); break;
 				case "toggle": Find<Toggle>(words[1]).isOn = words[2] == "on"; break;
 				case "slider": Find<Slider>(words[1]).value = float.Parse(words[2], CultureInfo.InvariantCulture); break;
@@ -75,20 +76,20 @@ public class Commands
 		return go.GetComponent<T>() ?? throw new ArgumentException(path + " has no " + typeof(T).Name);
 	}
 
-	// The live component of the named type (or a static class of that name).
-	static object Target(string typeName, out Type type)
+	// The live component of the named type, on the given object if one is named (or a static class of that name).
+	static object Target(string typeName, out Type type, GameObject on = null)
 	{
 		type = Resources.FindType(typeName);
 		if (!typeof(Component).IsAssignableFrom(type)) return null;
-		return UnityEngine.Object.FindObjectOfType(type) ?? throw new ArgumentException("no live " + typeName + " in the scene");
+		return (on != null ? on.GetComponent(type) : UnityEngine.Object.FindObjectOfType(type)) ?? throw new ArgumentException("no live " + typeName + (on != null ? " on " + on.name : " in the scene"));
 	}
 
 	// Calls a handler: Type.method with its arguments converted from text.
-	void Tap(string handler, string[] args)
+	void Tap(string handler, string[] args, GameObject on = null)
 	{
 		int dot = handler.LastIndexOf('.');
 		if (dot < 0) throw new ArgumentException("write a handler as Type.method");
-		object target = Target(handler.Substring(0, dot), out Type type);
+		object target = Target(handler.Substring(0, dot), out Type type, on);
 		string name = handler.Substring(dot + 1);
 		MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
 			.FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args.Length)
@@ -101,6 +102,7 @@ public class Commands
 	static object Convert(string text, Type type)
 	{
 		if (type == typeof(string)) return text;
+		if (text == "null" && !type.IsValueType) return null;
 		if (type.IsEnum) return Enum.Parse(type, text);
 		if (typeof(UnityEngine.Object).IsAssignableFrom(type))
 		{

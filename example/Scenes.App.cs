@@ -1,5 +1,5 @@
-// The app's part of the menu scene: ApplicationController with the sound pool (kept across scenes), the popup,
-// the settings screen and the energy panel.
+// The app's part of the scenes: ApplicationController (kept across scenes), the sound pool of each scene, and in
+// the menu the popup, the settings screen and the energy panel.
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -16,12 +16,6 @@ public static partial class Scenes
 		{
 			app.storedata = Data<StoreData>("Data/Store");
 			app.countries = Data<CountryData[]>("Data/Countries");
-			Add<MenuSoundController>("MenuSoundController", app.transform, sound =>
-			{
-				sound.audioMusic = sound.gameObject.AddComponent<AudioSource>();
-				sound.musicSounds = new[] { new AudioClip { name = "menu" } };
-				sound.pool = Pools();
-			});
 			app.gameObject.AddComponent<AllCarsController>();
 			app.gameObject.AddComponent<InventoryController>();
 		});
@@ -83,6 +77,17 @@ public static partial class Scenes
 			energy.currentEnergy = UI<Text>("current", c);
 			energy.energyFull = UI<Text>("full", c);
 			energy.energyBarFg = UI<Image>("bar", c);
+		});
+	}
+
+	// The scene's sound pool; built last, so that the volumes the other objects set on waking are read at its Start.
+	public static MenuSoundController Sound()
+	{
+		return Add<MenuSoundController>("MenuSoundController", null, sound =>
+		{
+			sound.audioMusic = sound.gameObject.AddComponent<AudioSource>();
+			sound.musicSounds = new[] { new AudioClip { name = "menu" } };
+			sound.pool = Pools();
 		});
 	}
 

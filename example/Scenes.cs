@@ -16,6 +16,7 @@ public static partial class Scenes
 		SceneManager.Register(First, Loader);
 		SceneManager.Register("mainmenu", MainMenu);
 		foreach (string scene in new[] { "game_beach", "game_beach_night", "game" }) SceneManager.Register(scene, () => Race(scene));
+		SceneManager.Register("scenario", () => Scenario());
 	}
 
 	// The first scene: LoaderController, and the app's objects that DontDestroyOnLoad keeps for every scene after it.
@@ -39,12 +40,14 @@ public static partial class Scenes
 		Store(canvas, screens);
 		RaceMenu(canvas, screens);
 		Garage(canvas, screens);
+		Sound();
 	}
 
 	static partial void Store(Transform canvas, Transform screens);
 	static partial void RaceMenu(Transform canvas, Transform screens);
 	static partial void Garage(Transform canvas, Transform screens);
 	static partial void Race(string scene);
+	static partial void Scenario();
 
 	// A new object in the scene, under the given parent; UI objects have a RectTransform.
 	public static GameObject Object(string name, Transform parent = null, bool ui = false, bool active = true)

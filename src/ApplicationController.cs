@@ -218,7 +218,7 @@ public class ApplicationController : MonoBehaviour
 		{
 			int ticketCount = System.Convert.ToInt32(data["freeTicket"]);
 			DataController.instance.tickets += ticketCount;
-			PopupController.display(LocalizationManager.GetTranslation("congratulations"), LocalizationManager.GetTranslation("pushfreeticket").Replace(" % 1", ticketCount.ToString()));
+			PopupController.display(LocalizationManager.GetTranslation("congratulations"), LocalizationManager.GetTranslation("pushfreeticket").Replace("%1", ticketCount.ToString()));
 			PopupController.addButton(LocalizationManager.GetTranslation("ok"), null, true);
 		}
 		if (data.ContainsKey("freeCoin"))

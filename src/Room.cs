@@ -72,9 +72,9 @@ public class Room : MonoBehaviour
 	public void InfoClickableClicked() {
 		string desc;
 		if (GameType.TargetDistance > 0) {
-			desc = LocalizationManager.GetTranslation("firstwhoreachdistance").Replace(" % 1", GameType.TargetDistance.ToString());
+			desc = LocalizationManager.GetTranslation("firstwhoreachdistance").Replace("%1", GameType.TargetDistance.ToString());
 		} else {
-			desc = LocalizationManager.GetTranslation("firstwhoreachscore").Replace(" % 1", GameType.TargetPoint.ToString());
+			desc = LocalizationManager.GetTranslation("firstwhoreachscore").Replace("%1", GameType.TargetPoint.ToString());
 		}
 		PopupController.display (LocalizationManager.GetTranslation("multiplayergametype"),
 		                        desc);

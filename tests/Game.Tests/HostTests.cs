@@ -8,8 +8,8 @@ public class HostTests
 		using (var play = new Play())
 		{
 			Assert.Equal("loader", play.Run("scene"));
-			Assert.Equal("loader", play.Run("wait 0.4", "scene"));
-			Assert.Equal("mainmenu", play.Run("wait 0.2", "scene"));
+			Assert.EndsWith("loader", play.Run("wait 0.4", "scene"));
+			Assert.EndsWith("mainmenu", play.Run("wait 0.2", "scene"));
 		}
 	}
 

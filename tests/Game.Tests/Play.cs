@@ -1,6 +1,10 @@
 // Test helper: a fresh game for each test, run through the host's scenes and typed lines, with its own saved data.
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -9,14 +13,18 @@ using UnityEngine.SceneManagement;
 public class Play : IDisposable
 {
 	public readonly StringWriter output = new StringWriter();
+	public readonly string prefs;
 	readonly Commands commands;
 
-	public Play(string scene = Scenes.First)
+	// A new run of the game; given the prefs folder of an earlier run, it is that player's restart.
+	public Play(string prefs = null, string scene = Scenes.First)
 	{
 		EngineLoop.Reset();
-		PlayerPrefs.folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString());
+		RestoreStatics();
+		PlayerPrefs.folder = this.prefs = prefs ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString());
 		Scenes.RegisterAll();
 		commands = new Commands(output);
+		Debug.logged += output.WriteLine;
 		SceneManager.LoadNow(scene);
 	}
 
@@ -28,5 +36,20 @@ public class Play : IDisposable
 		return output.ToString().Trim();
 	}
 
-	public void Dispose() { EngineLoop.Reset(); }
+	// The game's static fields as a new process has them: taken once before any scene runs, put back for each run.
+	static List<KeyValuePair<FieldInfo, object>> statics;
+	static void RestoreStatics()
+	{
+		statics = statics ?? typeof(ApplicationController).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+			.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			.Where(f => !f.IsLiteral && !f.IsInitOnly).Select(f => new KeyValuePair<FieldInfo, object>(f, Copy(f.GetValue(null)))).ToList();
+		foreach (var pair in statics) pair.Key.SetValue(null, Copy(pair.Value));
+	}
+	static object Copy(object value) { return value is ICollection c && !(c is Array) ? Activator.CreateInstance(c.GetType(), c) : value; }
+
+	public void Dispose()
+	{
+		Debug.logged -= output.WriteLine;
+		EngineLoop.Reset();
+	}
 }

@@ -105,7 +105,7 @@ namespace UnityEngine
 
 		internal static bool IsSerialized(FieldInfo f)
 		{
-			if (f.IsStatic || f.IsInitOnly || f.IsNotSerialized) return false;
+			if (f.IsStatic || f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0) return false;
 			if (f.DeclaringType.Assembly == typeof(Object).Assembly) return true;
 			return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
 		}
@@ -169,7 +169,7 @@ namespace UnityEngine
 			if (type.IsValueType || type.IsDefined(typeof(SerializableAttribute), false))
 			{
 				object copy = type.IsValueType ? value : Activator.CreateInstance(type, true);
-				foreach (FieldInfo f in AllFields(type)) if (!f.IsStatic && !f.IsNotSerialized) f.SetValue(copy, CloneValue(f.GetValue(value), map));
+				foreach (FieldInfo f in AllFields(type)) if (!f.IsStatic && (f.Attributes & FieldAttributes.NotSerialized) == 0) f.SetValue(copy, CloneValue(f.GetValue(value), map));
 				return copy;
 			}
 			return value;
