@@ -48,7 +48,10 @@ public class Commands
 				case "key": Input.Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1]), words.Length < 3 || words[2] != "up"); break;
 				case "axis": Input.SetAxis(words[1], float.Parse(words[2], CultureInfo.InvariantCulture)); break;
 				case "tilt": Input.acceleration = new Vector3(float.Parse(words[1], CultureInfo.InvariantCulture), 0, 0); break;
-				case "push": Tap("ApplicationController.pushNotificationReceived", new[] { string.Join(" ", words.Skip(1)) }); break;
+				case "push": Tap("ApplicationController.pushNotificationReceived", new[] { line.Trim().Substring(4).Trim() }); break;
+				case "set": Set(words[1], words[2]); break;
+				case "load": UnityEngine.SceneManagement.SceneManager.LoadScene(words[1]); break;
+				case "view": UnityEngine.Object.Instantiate(Resources.Load<GameObject>(words[1]), GameObject.Find(words[2]).transform); break;
 				case "scene": output.WriteLine(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name); break;
 				default: output.WriteLine("unknown command: " + words[0]); break;
 			}
@@ -103,6 +106,7 @@ public class Commands
 	{
 		if (type == typeof(string)) return text;
 		if (text == "null" && !type.IsValueType) return null;
+		if (text.StartsWith("{") || text.StartsWith("[")) return Newtonsoft.Json.JsonConvert.DeserializeObject(text, type);
 		if (type.IsEnum) return Enum.Parse(type, text);
 		if (typeof(UnityEngine.Object).IsAssignableFrom(type))
 		{
@@ -112,19 +116,34 @@ public class Commands
 		return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 	}
 
-	// A value: Type.member[.member...], from the live component or the static member.
-	static string Show(string path)
+	// A member: Type.member[.member...], of the live component or static; owner is the object that holds the last one.
+	static MemberInfo Member(string path, out object owner)
 	{
 		string[] parts = path.Split('.');
-		object value = Target(parts[0], out Type type);
+		owner = Target(parts[0], out Type type);
+		MemberInfo member = null;
 		foreach (string name in parts.Skip(1))
 		{
-			Type t = value?.GetType() ?? type;
-			MemberInfo member = t.GetMember(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy).FirstOrDefault()
+			if (member != null) owner = Value(member, owner);
+			Type t = owner?.GetType() ?? type;
+			member = t.GetMember(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy).FirstOrDefault()
 				?? throw new ArgumentException("no member " + name + " on " + t.Name);
-			value = member is FieldInfo f ? f.GetValue(value) : member is PropertyInfo p ? p.GetValue(value) : throw new ArgumentException(name + " is not a value");
 		}
-		return Format(value);
+		return member ?? throw new ArgumentException("write a value as Type.member");
+	}
+
+	static object Value(MemberInfo member, object owner)
+	{
+		return member is FieldInfo f ? f.GetValue(owner) : member is PropertyInfo p ? p.GetValue(owner) : throw new ArgumentException(member.Name + " is not a value");
+	}
+
+	static string Show(string path) { return Format(Value(Member(path, out object owner), owner)); }
+
+	static void Set(string path, string text)
+	{
+		MemberInfo member = Member(path, out object owner);
+		if (member is FieldInfo f) f.SetValue(owner, Convert(text, f.FieldType));
+		else ((PropertyInfo)member).SetValue(owner, Convert(text, ((PropertyInfo)member).PropertyType));
 	}
 
 	static string Format(object value)

@@ -19,6 +19,7 @@ public static partial class Scenes
 			app.gameObject.AddComponent<AllCarsController>();
 			app.gameObject.AddComponent<InventoryController>();
 		});
+		Object("MultiplayerConnection").AddComponent<MultiplayerConnection>();
 	}
 
 	static void AppMenu(Transform canvas)

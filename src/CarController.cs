@@ -184,6 +184,7 @@ public class CarController : MonoBehaviour
     private CachedCarData _cachedCarData;
     private CarPositionData nextCarPositionData;
     private CarPositionData previousCarPositionData;
+    private IngameData nextIngameData;
     private Transform playerTransform;
 
     private int targetLaneIndex;
@@ -195,6 +196,8 @@ public class CarController : MonoBehaviour
         GameObject prefab = Instantiate(Resources.Load("Cars/" + model) as GameObject);
         CarController carController = prefab.GetComponent<CarController>();
         carController.carType = CarType.OPPONENT;
+        carController.carData = AllCarsController.GetCarWithModel(model);
+        carController.SetTires(AllCarsController.instance.tires[tireID]);
         carController.PrepareForGame();
         carController.SetOpponentShaders(
             AllCarsController.instance.allBodyColors[bodyColorID],
@@ -936,8 +939,48 @@ public class CarController : MonoBehaviour
         skidRightTrailTransform.position = new Vector3(tireRightTransform.position.x, LevelController.instance.getPosY(tireRightTransform.position.z) + 0.02f, tireRightTransform.position.z);
     }
 
+    // Replays the opponent's recorded run at the race clock: positions between two records, then its events.
     private void UpdateOpponent()
     {
+        MultiplayerData data = MultiplayerConnection.GameData.MultiplayerData;
+        while (data.HasPositionDataLeft && (nextCarPositionData == null || nextCarPositionData.Time < GameController.gameTime))
+        {
+            previousCarPositionData = nextCarPositionData;
+            nextCarPositionData = data.GetNextOppponentPosition();
+        }
+        if (nextCarPositionData != null)
+        {
+            CarPositionData from = previousCarPositionData ?? nextCarPositionData;
+            float t = nextCarPositionData.Time > from.Time ? Mathf.Clamp01((GameController.gameTime - from.Time) / (nextCarPositionData.Time - from.Time)) : 1;
+            float z = Mathf.Lerp(from.PosZ, nextCarPositionData.PosZ, t) - totalDistance;
+            steeringAngle = Mathf.Lerp(from.RotationX, nextCarPositionData.RotationX, t);
+            frontAxle.position = new Vector3(Mathf.Lerp(from.PosX, nextCarPositionData.PosX, t), LevelController.instance.getPosY(z), z);
+            rearAxle.LookAt(frontAxle);
+            rearAxle.position = rearAxle.rotation * (Vector3.forward * -axleDistance) + frontAxle.position;
+            carTransform.position = (frontAxle.position + rearAxle.position) / 2;
+            carTransform.rotation = Quaternion.LookRotation(frontAxle.position - carTransform.position);
+        }
+        while (nextIngameData != null || data.HasIngameDataLeft)
+        {
+            if (nextIngameData == null)
+            {
+                nextIngameData = data.GetNextIngameData();
+                continue;
+            }
+            if (nextIngameData.Time > GameController.gameTime)
+            {
+                break;
+            }
+            if (nextIngameData is IngameDataNitroChanged)
+            {
+                if (((IngameDataNitroChanged)nextIngameData).isOn) TurnExhaustOn(); else TurnExhaustOff();
+            }
+            else if (nextIngameData is IngameDataFinished)
+            {
+                GameController.instance.FinishRace(false);
+            }
+            nextIngameData = null;
+        }
     }
 
     private void UpdatePlayer()
@@ -1248,7 +1291,7 @@ public class CarController : MonoBehaviour
                     {
                         GameController.opponentController.totalDistance = totalDistance;
 
-                        if (MultiplayerConnection.SelectedRoomType.TargetDistance * 1000 - totalDistance < levelLength)
+                        if (MultiplayerConnection.SelectedRoomType.TargetDistance > 0 && MultiplayerConnection.SelectedRoomType.TargetDistance * 1000 - totalDistance < levelLength)
                         {
                             float finishPosZ = MultiplayerConnection.SelectedRoomType.TargetDistance * 1000 - totalDistance;
                             GameController.instance.showFinishLine(new Vector3(TrafficController.instance.getPosX(finishPosZ), TrafficController.instance.getPosY(finishPosZ), finishPosZ));

@@ -157,6 +157,7 @@ public class CustomizeUIController : MonoBehaviour
   {
     ApplicationController.currentGameType = GameType.Customizable;
     DataController.instance.selectedGameType = GameType.Customizable;
+    ApplicationController.currentLaneType = laneType;
 
     DataController.instance.customizableModeIsRacing = isRacing;
     DataController.instance.customizableModeWeatherMode = weatherMode;

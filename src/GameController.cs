@@ -1,13 +1,15 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using System.Collections.Generic;
+using System.Linq;
 
 /// <summary>
 /// The heart of a race scene. Awake builds the run: the player's car from the selected car, the
 /// racers of the current race and the weather. Start begins the countdown, after which Update runs
 /// the race clock and the rules of the race mode (finish by distance, time limit, elimination, no
-/// crash) or the free-mode score, and ends the run with its result. It answers the pause, resume,
-/// restart and home buttons. In free mode (race is null) a crash ends the run.
+/// crash), the multiplayer target against the opponent's recorded run, or the free-mode score, and
+/// ends the run with its result. It answers the pause, resume, restart and home buttons. In free mode
+/// (race is null) a crash ends the run.
 /// </summary>
 public class GameController : MonoBehaviour
 {
@@ -22,6 +24,8 @@ public class GameController : MonoBehaviour
 	public static CarController[] racerControllers = new CarController[0];
 	public static GameStatus gameStatus = GameStatus.MENU;
 	public static RaceData race;
+	// The card won in the race; the menu's prize screen shows it and adds it to the inventory.
+	public static Card prizeCard;
 	public static float gameTime;
 	public static float selfScore;
 	public static float finalHighspeedDuration;
@@ -70,6 +74,12 @@ public class GameController : MonoBehaviour
 			RacerData racerData = RacingController.instance.GetRacerDataFromName(racers[i]);
 			racerControllers[i] = CarController.InstantiateRacer(racerData, AllCarsController.GetCarWithModel(racerData.carModel), race.difficulty);
 			racerControllers[i].startLaneIndex = (carController.startLaneIndex + 1 + i % 3) % 4;
+		}
+
+		if (isRecording)
+		{
+			MultiPlayerCarData opponent = MultiplayerConnection.OpponentCarData;
+			opponentController = CarController.InstantiateOpponent(opponent.CarModel, opponent.BodyColorID, opponent.TireColorID, opponent.WindowColorID, opponent.BodyDecalID, opponent.TireDecalID, opponent.WindowDecalID, opponent.TireID);
 		}
 
 		carController.ResetCar();
@@ -141,6 +151,16 @@ public class GameController : MonoBehaviour
 		if (Time.time - lastNearPassTime > 3)
 		{
 			multiplier = 1;
+		}
+		// A multiplayer race is won by reaching the room's distance (km) or points before the opponent's run does.
+		if (ApplicationController.currentGameType == GameType.Multiplayer)
+		{
+			MultiPlayerGameType room = MultiplayerConnection.SelectedRoomType;
+			if (room.TargetDistance > 0 ? carController.getDistance() >= room.TargetDistance : selfScore >= room.TargetPoint)
+			{
+				FinishRace(true);
+			}
+			return;
 		}
 		if (race == null)
 		{
@@ -230,6 +250,20 @@ public class GameController : MonoBehaviour
 			return;
 		}
 		gameStatus = GameStatus.GAMEOVER;
+		if (ApplicationController.currentGameType == GameType.Multiplayer)
+		{
+			// The recorded run goes to the server, which serves it as a later player's opponent.
+			if (won)
+			{
+				multiplayerIngameData.Add(new IngameDataFinished(gameTime));
+			}
+			isRecording = false;
+			byte[] positions = new byte[multiplayerDataCar.Count * 4];
+			System.Buffer.BlockCopy(multiplayerDataCar.ToArray(), 0, positions, 0, positions.Length);
+			MultiplayerConnection.Instance.SaveGame(positions, multiplayerIngameData.SelectMany(d => d.Serialize()).ToArray(), won, won);
+			RacingUIController.instance.Display(won, won ? 1 : 2, 0, 0, null);
+			return;
+		}
 		if (race == null)
 		{
 			int score = (int)selfScore;
@@ -256,8 +290,7 @@ public class GameController : MonoBehaviour
 			DataController.instance.xp += xp;
 			if (firstWin && race.prizeCardCount > 0)
 			{
-				card = new Card { type = race.prizeCardType, carGroup = race.prizeCardGroup, stage = race.prizeCardStage, count = race.prizeCardCount };
-				InventoryController.AddCard(card);
+				prizeCard = card = new Card { type = race.prizeCardType, carGroup = race.prizeCardGroup, stage = race.prizeCardStage, count = race.prizeCardCount };
 			}
 			racing.SetRaceWon();
 		}
@@ -291,7 +324,7 @@ public class GameController : MonoBehaviour
 	public void playerMadeCrash()
 	{
 		multiplier = 1;
-		if (race == null || race.raceMode == RaceMode.NoCrash)
+		if (race == null ? ApplicationController.currentGameType != GameType.Multiplayer : race.raceMode == RaceMode.NoCrash)
 		{
 			FinishRace(false);
 		}

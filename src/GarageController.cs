@@ -390,6 +390,11 @@ public class GarageController : MonoBehaviour
         currentCarGO.transform.localEulerAngles = Vector3.zero;
 
         SetCarDefaultCustomizations();
+
+        if (TutorialController.ShouldDisplayTutorial(TutorialGroup.CARBUILD))
+        {
+            TutorialController.CompletedTutorial(TutorialGroup.CARBUILD);
+        }
     }
 
     private void UpdateCarListNotifications()

@@ -58,17 +58,20 @@ public class InventoryController : MonoBehaviour
 	}
 
 	private static List<Case> _cases;
+	private static string _casesSaved;
 
 	/// <summary>
-	/// The owned cases, loaded once; RemoveCase takes one of these same objects.
+	/// The owned cases, loaded again only when the saved list changed (a reset); RemoveCase takes one of these same objects.
 	/// </summary>
 	public static List<Case> cases
 	{
 		get
 		{
-			if (_cases == null)
+			string saved = ObscuredPrefs.GetString("cases", "[]");
+			if (_cases == null || saved != _casesSaved)
 			{
-				_cases = JsonConvert.DeserializeObject<List<Case>>(ObscuredPrefs.GetString("cases", "[]"));
+				_cases = JsonConvert.DeserializeObject<List<Case>>(saved);
+				_casesSaved = saved;
 			}
 			return _cases;
 		}
@@ -77,13 +80,13 @@ public class InventoryController : MonoBehaviour
 	public static void AddCase(Case newCase)
 	{
 		cases.Add(newCase);
-		ObscuredPrefs.SetString("cases", JsonConvert.SerializeObject(cases));
+		ObscuredPrefs.SetString("cases", _casesSaved = JsonConvert.SerializeObject(cases));
 	}
 
 	public static void RemoveCase(Case oldCase)
 	{
 		cases.Remove(oldCase);
-		ObscuredPrefs.SetString("cases", JsonConvert.SerializeObject(cases));
+		ObscuredPrefs.SetString("cases", _casesSaved = JsonConvert.SerializeObject(cases));
 	}
 
 	public static InventoryItemType GetCardTag(CardTypes type)

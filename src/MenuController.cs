@@ -38,7 +38,12 @@ public class MenuController : MonoBehaviour
 
 	private void Start()
 	{
-		DisplayScreen(MenuState.HOME, false, StoreTypes.Cases);
+		DisplayScreen(ApplicationController.shouldForwardToRaces ? MenuState.GANGS : MenuState.HOME, false, StoreTypes.Cases);
+		if (GameController.prizeCard != null)
+		{
+			FindObjectOfType<PrizeManager>().ShowPrizes(GameController.prizeCard);
+			GameController.prizeCard = null;
+		}
 	}
 
 	/// <summary>
@@ -56,6 +61,10 @@ public class MenuController : MonoBehaviour
 		if (state == MenuState.HOME)
 		{
 			history.Clear();
+			if (TutorialController.ShouldDisplayTutorial(TutorialGroup.HOME))
+			{
+				TutorialController.CompletedTutorial(TutorialGroup.HOME);
+			}
 		}
 		else if (addToHistory && state != menuState)
 		{

@@ -7,4 +7,14 @@ using UnityEngine;
 public class ScenarioController : MonoBehaviour
 {
 	public static CarController carController;
+
+	// The scene runs under GameStatus.SCENARIO with a new player's car (the catalogue's first), also the one that
+	// the controls and the traffic read from GameController.
+	void Awake()
+	{
+		GameController.gameStatus = GameStatus.SCENARIO;
+		GameController.carController = carController = CarController.InstantiatePlayer(AllCarsController.instance.cars[0]);
+		InputController.instance.carController = carController;
+		carController.ResetCar();
+	}
 }

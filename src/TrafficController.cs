@@ -182,12 +182,14 @@ public class TrafficController : MonoBehaviour
 		}
 	}
 
-	// After the player's crash the police start over.
+	// After the player's crash the police start the chase over from behind; the list stays as it is, as the
+	// player's collision check may be going through it.
 	public void resetAllPoliceAIs()
 	{
+		float z = GameController.carController.getPosition().z - 60;
 		foreach (AIController ai in activeAI.FindAll(a => a.type == AIType.POLICE))
 		{
-			makeReusable(ai);
+			ai.MoveToPosition(ai.aiTransform.position.z - z);
 		}
 	}
 

@@ -488,6 +488,7 @@ public class TutorialController : MonoBehaviour
         {
             StopCoroutine(arrowCoroutine);
         }
+        arrowCoroutine = StartCoroutine(animateArrow());
     }
 
     /// <summary>

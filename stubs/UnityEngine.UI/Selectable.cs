@@ -9,6 +9,9 @@ namespace UnityEngine.UI
 	{
 		public bool interactable { get; set; } = true;
 		public Graphic targetGraphic { get; set; }
+
+		// As the engine's control does on waking: without a target graphic it takes the Graphic on its object.
+		protected virtual void Awake() { if (targetGraphic == null) targetGraphic = GetComponent<Graphic>(); }
 	}
 
 	public class Button : Selectable

@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine's Resources and TextAsset: loads from the Resources folder beside the program.
 // A view (prefab) is NAME.prefab, JSON: {"name", "active", "components": [{"type", field: value...}], "children": [...]},
 // where a field given as {"ref": "child/path"} points into the view and {"res": "path"} at another resource.
-// Text is NAME.json, .txt or .csv; NAME.png stands for a blank texture or sprite. A missing path returns null.
+// Text is NAME.json, .txt or .csv; NAME.png stands for a blank texture or sprite; NAME.mat holds its
+// shader's name and a shader is found by its name. A missing path returns null.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -42,7 +43,8 @@ namespace UnityEngine
 				if (type.IsAssignableFrom(typeof(Texture2D))) result = new Texture2D(2, 2);
 				else if (type == typeof(Sprite)) result = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero);
 			}
-			else if (type.IsAssignableFrom(typeof(Material)) && FileFor(path, ".mat") != null) result = new Material((Shader)null);
+			else if (type == typeof(Shader)) result = Shader.Find(path);
+			else if (type.IsAssignableFrom(typeof(Material)) && (file = FileFor(path, ".mat")) != null) result = new Material(Shader.Find(File.ReadAllText(file).Trim()));
 			if (result != null) result.name = Path.GetFileName(path);
 			return loaded[key] = result;
 		}
