@@ -28,6 +28,34 @@ public class AppTests
 	}
 
 	[Fact]
+	public void SyncGetsAUserIdAndAppliesTheServersSettingsOrFailsQuietlyWithoutIt()
+	{
+		string prefs;
+		using (var play = new Play())
+		{
+			Assert.Equal("0", play.Run("wait 1", "show DataController.instance.user_id", "show ApplicationController.instance.syncedData.countryCode").Replace("\r", "").Replace("FIRST_LAUNCH\n", ""));
+			prefs = play.prefs;
+		}
+		using (new Server())
+		using (var play = new Play(prefs))
+		{
+			int offersChanged = 0;
+			SyncedData.offersChanged += () => offersChanged++;
+			play.Run("wait 1");
+			int id = DataController.instance.user_id;
+			Assert.True(id > 0 && DataController.instance.pass != "");
+			Assert.Equal("TR", ApplicationController.instance.syncedData.countryCode);
+			Assert.Equal(1, offersChanged);
+			play.Run("tap ApplicationController.referrerReceived friend", "wait 1");
+			using (var again = new Play(prefs))
+			{
+				again.Run("wait 1");
+				Assert.Equal(id, DataController.instance.user_id);
+			}
+		}
+	}
+
+	[Fact]
 	public void PushPayloadsGiveTicketsCoinsAndACarWithTheirPopups()
 	{
 		using (var play = new Play())
