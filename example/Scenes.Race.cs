@@ -9,7 +9,6 @@ public static partial class Scenes
 {
 	static partial void Race(string scene)
 	{
-		Add<RacingController>("RacingController");
 		// A straight, flat road of one tile kind that loops every 500 m.
 		Add<LevelController>("Level", null, level =>
 		{
