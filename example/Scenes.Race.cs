@@ -9,21 +9,7 @@ public static partial class Scenes
 {
 	static partial void Race(string scene)
 	{
-		// A straight, flat road of one tile kind that loops every 500 m.
-		Add<LevelController>("Level", null, level =>
-		{
-			level.roadCurveX = new AnimationCurve();
-			level.roadCurveY = new AnimationCurve();
-			level.shakingCurve = new AnimationCurve();
-			level.weatherDatas = Enum.GetValues(typeof(WeatherType)).Cast<WeatherType>()
-				.Select(w => new WeatherData { name = w.ToString(), weatherType = w, skyLight = Object("sky" + w, level.transform).transform }).ToArray();
-			Add<LevelTile>("road", level.transform, tile => { tile.size = 100; tile.repeat = 4; });
-		});
-		if (ApplicationController.currentGameType == GameType.Multiplayer) MultiplayerTraffic(); else Add<TrafficController>("Traffic", null, traffic =>
-		{
-			traffic.trafficPrefabs = new[] { "Sedan", "Van", "Truck" }.Select(n => Resources.Load<GameObject>("Traffic/" + n)).ToArray();
-			traffic.policePrefab = Resources.Load<GameObject>("Traffic/Police");
-		});
+		Road(ApplicationController.currentGameType == GameType.Multiplayer);
 		Add<GameController>("GameController", null, game =>
 		{
 			game.finishLine = Object("FinishLine", null, false, false);
@@ -42,39 +28,10 @@ public static partial class Scenes
 			}, false).gameObject;
 			game.snow = Add<SnowController>("Snow", null, snow => snow.gameObject.AddComponent<ParticleSystem>(), false).gameObject;
 		});
-		Add<CameraController>("Main Camera", null, camera =>
-		{
-			camera.tag = "MainCamera";
-			camera.cam = camera.gameObject.AddComponent<Camera>();
-			camera.gameObject.AddComponent<MobileColorGrading>();
-			camera.gameObject.AddComponent<TiltShiftHdr>();
-			camera.cameraSettings = new[] { CameraMode.TOP, CameraMode.BACK, CameraMode.HOOD, CameraMode.INTERIOR }.Select(m => new CameraSettings { name = m.ToString(), mode = m, fov = 60 }).ToArray();
-			camera.skyboxGO = Object("Skybox");
-			camera.waterDrops = Object("WaterDrops", camera.transform, false, false);
-			camera.snowDrops = Object("SnowDrops", camera.transform, false, false);
-			camera.lightning = Object("LightningFlash", camera.transform, false, false);
-			camera.cameraShakeCurveX = new AnimationCurve();
-			camera.starterAnimationCurve = new AnimationCurve();
-		});
-
+		RaceCamera();
 		Transform canvas = Object("Canvas", null, true).transform;
 		canvas.gameObject.AddComponent<Canvas>();
-		InputController input = Add<InputController>("Controls", canvas, controls =>
-		{
-			controls.controlModeMappings = Enum.GetValues(typeof(ControlMode)).Cast<ControlMode>().Select(m =>
-			{
-				Transform root = Object(m.ToString(), controls.transform, true, false).transform;
-				return new ControlModeMapping { id = m.ToString(), controlMode = m, rootGO = root.gameObject, gasSprite = UI<Image>("gas", root), brakeSprite = UI<Image>("brake", root) };
-			}).ToArray();
-			controls.nitroButtonGO = Button("Nitro", controls.transform, controls.nitroPointerDown).gameObject;
-			controls.nitroBar = UI<Image>("bar", controls.nitroButtonGO.transform);
-			controls.nitroActive = UI<Image>("active", controls.nitroButtonGO.transform);
-			controls.exitButtonGO = Button("Exit", controls.transform, controls.pauseClicked).gameObject;
-			controls.exitButtonGO.SetActive(false);
-			controls.exitButtonConfirmationGO = Object("ExitConfirmation", controls.transform, true, false);
-			Button("Pause", controls.transform, controls.pauseClicked);
-			Button("Camera", controls.transform, controls.toggleCamera);
-		});
+		InputController input = Controls(canvas, true);
 		Add<StarterController>("Starter", canvas, starter => starter.counterText = UI<Text>("counter", starter.transform));
 		Add<InGameController>("HUD", canvas, hud =>
 		{
@@ -133,5 +90,67 @@ public static partial class Scenes
 			Button("restart", c, input.restartClicked);
 		});
 		Sound();
+	}
+
+	// The level (a straight, flat road of one tile kind that loops every 500 m) and its traffic.
+	static void Road(bool multiplayer)
+	{
+		Add<LevelController>("Level", null, level =>
+		{
+			level.roadCurveX = new AnimationCurve();
+			level.roadCurveY = new AnimationCurve();
+			level.shakingCurve = new AnimationCurve();
+			level.weatherDatas = Enum.GetValues(typeof(WeatherType)).Cast<WeatherType>()
+				.Select(w => new WeatherData { name = w.ToString(), weatherType = w, skyLight = Object("sky" + w, level.transform).transform }).ToArray();
+			Add<LevelTile>("road", level.transform, tile => { tile.size = 100; tile.repeat = 4; });
+		});
+		if (multiplayer) MultiplayerTraffic(); else Add<TrafficController>("Traffic", null, traffic =>
+		{
+			traffic.trafficPrefabs = new[] { "Sedan", "Van", "Truck" }.Select(n => Resources.Load<GameObject>("Traffic/" + n)).ToArray();
+			traffic.policePrefab = Resources.Load<GameObject>("Traffic/Police");
+		});
+	}
+
+	static void RaceCamera()
+	{
+		Add<CameraController>("Main Camera", null, camera =>
+		{
+			camera.tag = "MainCamera";
+			camera.cam = camera.gameObject.AddComponent<Camera>();
+			camera.gameObject.AddComponent<MobileColorGrading>();
+			camera.gameObject.AddComponent<TiltShiftHdr>();
+			camera.cameraSettings = new[] { CameraMode.TOP, CameraMode.BACK, CameraMode.HOOD, CameraMode.INTERIOR }.Select(m => new CameraSettings { name = m.ToString(), mode = m, fov = 60 }).ToArray();
+			camera.skyboxGO = Object("Skybox");
+			camera.waterDrops = Object("WaterDrops", camera.transform, false, false);
+			camera.snowDrops = Object("SnowDrops", camera.transform, false, false);
+			camera.lightning = Object("LightningFlash", camera.transform, false, false);
+			camera.cameraShakeCurveX = new AnimationCurve();
+			camera.starterAnimationCurve = new AnimationCurve();
+		});
+
+	}
+
+	// The driving controls; a race adds its pause and exit buttons.
+	static InputController Controls(Transform canvas, bool race)
+	{
+		return Add<InputController>("Controls", canvas, controls =>
+		{
+			controls.controlModeMappings = Enum.GetValues(typeof(ControlMode)).Cast<ControlMode>().Select(m =>
+			{
+				Transform root = Object(m.ToString(), controls.transform, true, false).transform;
+				return new ControlModeMapping { id = m.ToString(), controlMode = m, rootGO = root.gameObject, gasSprite = UI<Image>("gas", root), brakeSprite = UI<Image>("brake", root) };
+			}).ToArray();
+			controls.nitroButtonGO = Button("Nitro", controls.transform, controls.nitroPointerDown).gameObject;
+			controls.nitroBar = UI<Image>("bar", controls.nitroButtonGO.transform);
+			controls.nitroActive = UI<Image>("active", controls.nitroButtonGO.transform);
+			if (race)
+			{
+				controls.exitButtonGO = Button("Exit", controls.transform, controls.pauseClicked).gameObject;
+				controls.exitButtonGO.SetActive(false);
+				controls.exitButtonConfirmationGO = Object("ExitConfirmation", controls.transform, true, false);
+				Button("Pause", controls.transform, controls.pauseClicked);
+			}
+			Button("Camera", controls.transform, controls.toggleCamera);
+		});
 	}
 }
