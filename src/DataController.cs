@@ -197,7 +197,7 @@ public class DataController
 	public int user_id { get { return ObscuredPrefs.GetInt("user_id", 0); } set { ObscuredPrefs.SetInt("user_id", value); } }
 	public string pass { get { return ObscuredPrefs.GetString("pass", string.Empty); } set { ObscuredPrefs.SetString("pass", value); } }
 	public string playerName { get { return ObscuredPrefs.GetString("playerName", string.Empty); } }
-	public int playerLevel { get { return ObscuredPrefs.GetInt("playerLevel", 1); } set { ObscuredPrefs.SetInt("playerLevel", value); } }
+	public int playerLevel { get { return ObscuredPrefs.GetInt("playerLevel", 1); } }
 	public int xp { get { return ObscuredPrefs.GetInt("xp", 0); } set { ObscuredPrefs.SetInt("xp", value); } }
 	public string pushToken { get { return ObscuredPrefs.GetString("pushToken", string.Empty); } set { ObscuredPrefs.SetString("pushToken", value); } }
 	public string referrer { get { return ObscuredPrefs.GetString("referrer", string.Empty); } set { ObscuredPrefs.SetString("referrer", value); } }

@@ -1,21 +1,18 @@
 using UnityEngine;
 
 /// <summary>
-/// The engine, nitro, brake, scratch and hit sounds of one car. It keeps the state CarController
-/// gives it; no audio is played.
+/// The engine, nitro, brake, scratch and hit sounds of one car. It keeps the engine, nitro and brake
+/// state CarController gives it; no audio is played.
 /// </summary>
 public class EngineSoundController : MonoBehaviour
 {
-	public int engineSoundId;
 	public bool isRunning;
 	public float volume;
 	public float pitch;
 	public bool isNitro;
 	public bool isBraking;
-	public bool isScratching;
-	public float scratchingVolume;
 
-	public void setCarEngineClips(int soundId) { engineSoundId = soundId; }
+	public void setCarEngineClips(int soundId) { }
 	public void startCarEngineSound() { isRunning = true; }
 	public void fadeInCarSounds() { volume = 1; }
 	public void fadeOutCarSounds() { volume = 0; }
@@ -27,9 +24,9 @@ public class EngineSoundController : MonoBehaviour
 	public void stopNitroSound() { isNitro = false; }
 	public void startBrakeSound() { isBraking = true; }
 	public void endBrakeSound() { isBraking = false; }
-	public void startScratchingSound() { isScratching = true; }
-	public void volumeScratchingSound(float value) { scratchingVolume = value; }
-	public void endScratchingSound() { isScratching = false; scratchingVolume = 0; }
+	public void startScratchingSound() { }
+	public void volumeScratchingSound(float value) { }
+	public void endScratchingSound() { }
 	public void playSmallHitSound() { }
 	public void playCrashSound() { }
 	public void playMuzzleSound() { }

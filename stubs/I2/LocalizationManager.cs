@@ -25,12 +25,6 @@ namespace I2.Loc
 			current = languages.Count > 0 ? languages[0].Key : "";
 		}
 
-		public static string CurrentLanguage
-		{
-			get { Load(); return current; }
-			set { Load(); SetLanguage(languages.FirstOrDefault(l => l.Key == value)); }
-		}
-
 		public static string CurrentLanguageCode
 		{
 			get { Load(); return languages.FirstOrDefault(l => l.Key == current).Value ?? ""; }

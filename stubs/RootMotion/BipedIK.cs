@@ -22,7 +22,7 @@ namespace RootMotion.FinalIK
 	[Serializable]
 	public class IKSolverLimb : IKSolver
 	{
-		public enum BendModifier { Animation, Target, Parent, Arm, Goal }
+		public enum BendModifier { Target }
 
 		public Transform target;
 		public float IKRotationWeight = 1f;

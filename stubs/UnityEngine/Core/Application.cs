@@ -4,10 +4,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { WindowsEditor, Android, IPhonePlayer, LinuxPlayer }
-	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
-	public enum KeyCode { None, C, R, Space, Escape, UpArrow, DownArrow, RightArrow, LeftArrow, LeftShift, RightShift, JoystickButton1, JoystickButton2, JoystickButton3, JoystickButton8, JoystickButton9 }
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum RuntimePlatform { Android, IPhonePlayer }
+	public static class SleepTimeout { public const int NeverSleep = -1; }
+	public enum KeyCode { C, R, Space, Escape, UpArrow, DownArrow, RightArrow, LeftShift, RightShift, JoystickButton1, JoystickButton2, JoystickButton3, JoystickButton8, JoystickButton9 }
 
 	public static class Application
 	{
@@ -16,7 +15,6 @@ namespace UnityEngine
 		public static int targetFrameRate { get; set; }
 		public static readonly List<string> openedURLs = new List<string>();
 		public static void OpenURL(string url) { openedURLs.Add(url); Debug.Log("OpenURL " + url); }
-		public static void Quit() { Debug.Log("Application.Quit"); }
 	}
 
 	public static class Screen
@@ -40,9 +38,7 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position, deltaPosition;
-		public TouchPhase phase;
 	}
 
 	public static class Input

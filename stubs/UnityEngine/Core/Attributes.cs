@@ -12,10 +12,9 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ImageEffectAllowedInSceneView : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } }
-	public enum RuntimeInitializeLoadType { AfterSceneLoad, BeforeSceneLoad }
+	public enum RuntimeInitializeLoadType { BeforeSceneLoad }
 	[AttributeUsage(AttributeTargets.Method)] public class RuntimeInitializeOnLoadMethodAttribute : Attribute
 	{
-		public RuntimeInitializeOnLoadMethodAttribute() { }
 		public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType) { }
 	}
 }

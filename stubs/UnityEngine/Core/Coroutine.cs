@@ -4,33 +4,16 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class YieldInstruction { }
-
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal readonly float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		readonly float until;
-		public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-		public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
-	}
+	public sealed class WaitForFixedUpdate { }
+	public sealed class WaitForEndOfFrame { }
 
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public void Reset() { }
-	}
-
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		readonly MonoBehaviour owner;
 		internal readonly IEnumerator routine;
@@ -81,8 +64,7 @@ namespace UnityEngine
 				if (done) return;
 				if (!more) { stack.Pop(); continue; }
 				object current = top.Current;
-				if (current is IEnumerator inner && !(current is CustomYieldInstruction && !((CustomYieldInstruction)current).keepWaiting)) { stack.Push(inner); continue; }
-				if (current is CustomYieldInstruction) continue;
+				if (current is IEnumerator inner) { stack.Push(inner); continue; }
 				waitingFor = current ?? EngineLoop.nextFrame;
 				if (current is WaitForSeconds s) resumeAt = Time.time + s.seconds;
 				return;
@@ -90,7 +72,6 @@ namespace UnityEngine
 			Stop();
 		}
 
-		internal bool WaitsForNextFrame { get { return waitingFor == EngineLoop.nextFrame; } }
 		internal void FrameStarted() { if (waitingFor == EngineLoop.nextFrame) waitingFor = null; }
 	}
 }

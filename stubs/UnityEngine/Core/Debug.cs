@@ -14,10 +14,8 @@ namespace UnityEngine
 		}
 
 		public static void Log(object message) { Write(message?.ToString() ?? "Null"); }
-		public static void LogWarning(object message) { Write("Warning: " + message); }
 		public static void LogError(object message) { Write("Error: " + message); }
 		public static void LogException(Exception exception) { Write("Exception: " + exception); }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color)) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color)) { }
 	}
 }

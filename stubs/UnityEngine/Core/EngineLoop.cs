@@ -175,12 +175,6 @@ namespace UnityEngine
 			SceneManagement.SceneManager.LoadPending();
 		}
 
-		// Sends a message such as OnApplicationPause to every live script.
-		public static void Broadcast(string message, object arg)
-		{
-			foreach (Component c in behaviours.ToArray()) if (Runs(c)) Send(c, message, arg);
-		}
-
 		// Destroys every live object that DontDestroyOnLoad did not keep; with all set, those too.
 		internal static void Unload(bool all)
 		{

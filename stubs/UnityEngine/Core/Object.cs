@@ -15,7 +15,6 @@ namespace UnityEngine
 		internal bool destroyed;
 
 		public virtual string name { get { return objName; } set { objName = value; } }
-		public int GetInstanceID() { return id; }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 		public override int GetHashCode() { return id; }
 		public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && destroyed); }
@@ -48,14 +47,10 @@ namespace UnityEngine
 			return found.ToArray();
 		}
 
-		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, null, null); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, null, null); }
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Clone(original, parent, null, null); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, null, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Clone(original, parent, position, rotation); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, null, position, rotation); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null); }
+		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent); }
 
-		static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation)
+		static Object Clone(Object original, Transform parent)
 		{
 			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject source = original as GameObject ?? (original as Component)?.gameObject;
@@ -70,8 +65,6 @@ namespace UnityEngine
 					if (pair.Key is Component c && !(c is Transform)) CopyFields(c, (Component)pair.Value, map);
 				copy.name = source.name + "(Clone)";
 				copy.transform.SetParent(parent, false);
-				if (position.HasValue) copy.transform.position = position.Value;
-				if (rotation.HasValue) copy.transform.rotation = rotation.Value;
 			}
 			finally { EngineLoop.holdAwake--; }
 			copy.Register();
@@ -146,7 +139,6 @@ namespace UnityEngine
 				if (!IsSerialized(f) || f.DeclaringType == typeof(Component) || f.DeclaringType == typeof(Behaviour) || f.DeclaringType == typeof(MonoBehaviour)) continue;
 				f.SetValue(to, CloneValue(f.GetValue(from), map));
 			}
-			to.OnCloned(from);
 		}
 
 		static object CloneValue(object value, Dictionary<Object, Object> map)

@@ -15,7 +15,6 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		public string text { get; internal set; }
-		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
 	}
 
 	public static class Resources
@@ -127,7 +126,5 @@ namespace UnityEngine
 				}
 			throw new TypeLoadException("No component type named " + name);
 		}
-
-		public static void UnloadUnusedAssets() { }
 	}
 }

@@ -26,7 +26,6 @@ namespace UnityEngine.SceneManagement
 			if (!builders.ContainsKey(sceneName)) throw new ArgumentException("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings");
 			pending = sceneName;
 		}
-		public static void LoadScene(int sceneBuildIndex) { LoadScene(new List<string>(builders.Keys)[sceneBuildIndex]); }
 
 		// Loads at once, as the engine does at its start, and for a host or test that sets a scene up.
 		public static void LoadNow(string sceneName)

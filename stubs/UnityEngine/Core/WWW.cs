@@ -15,7 +15,7 @@ namespace UnityEngine
 		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 	}
 
-	public class WWW : IDisposable
+	public class WWW
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		static int pendingCount;
@@ -27,7 +27,6 @@ namespace UnityEngine
 		public string error { get; private set; }
 		public bool isDone { get { return done; } }
 
-		public WWW(string url) : this(url, null) { }
 		public WWW(string url, WWWForm form)
 		{
 			this.url = url;
@@ -50,14 +49,12 @@ namespace UnityEngine
 			{
 				string target = Redirect(url);
 				if (target == null) { error = "Cannot resolve destination host"; return; }
-				HttpResponseMessage response = form == null ? await client.GetAsync(target) : await client.PostAsync(target, new FormUrlEncodedContent(form.fields));
+				HttpResponseMessage response = await client.PostAsync(target, new FormUrlEncodedContent(form.fields));
 				text = await response.Content.ReadAsStringAsync();
 				if ((int)response.StatusCode >= 400) error = (int)response.StatusCode + " " + response.ReasonPhrase;
 			}
 			catch (Exception e) { error = e.Message; }
 			finally { done = true; System.Threading.Interlocked.Decrement(ref pendingCount); }
 		}
-
-		public void Dispose() { }
 	}
 }

@@ -13,9 +13,8 @@ namespace UnityEngine
 		public void Emit(int count) { }
 	}
 
-	public class Collider : Component { }
-	public sealed class BoxCollider : Collider { }
-	public sealed class MeshCollider : Collider
+	public sealed class BoxCollider : Component { }
+	public sealed class MeshCollider : Component
 	{
 		public Mesh sharedMesh { get; set; }
 	}

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
+	public enum FogMode { Linear = 1 }
 
 	public class Renderer : Component
 	{
@@ -95,9 +95,7 @@ namespace UnityEngine
 		}
 		public static void SetGlobalFloat(string name, float value) { SetGlobalFloat(PropertyToID(name), value); }
 		public static void SetGlobalFloat(int id, float value) { globals[id] = value; }
-		public static float GetGlobalFloat(string name) { return globals.TryGetValue(PropertyToID(name), out object v) ? (float)v : 0f; }
 		public static void SetGlobalTexture(string name, Texture value) { globals[PropertyToID(name)] = value; }
-		public static Texture GetGlobalTexture(string name) { return globals.TryGetValue(PropertyToID(name), out object v) ? (Texture)v : null; }
 		public static void WarmupAllShaders() { }
 	}
 
