@@ -591,7 +591,7 @@ public class AIController : MonoBehaviour
         // Action mode scans lanes outward from the current one, starting with the current lane
         // itself. It keeps the lane with the largest gap, and looks at a farther lane only when
         // the lane between returned true. From lane 2 or 3, lanes 1 and 0 are considered only on
-        // Multiway roads.
+        // Oneway roads.
         if (actionMode)
         {
             if (currentLaneIndex == 0)

@@ -166,6 +166,10 @@ public class AllCarsController : MonoBehaviour
 		{
 			myCars.Add(new CarData(GetCarWithModel(carId)) { uniqueId = carId });
 			SaveMyCars();
+			if (GarageController.instance != null)
+			{
+				GarageController.instance.ListMyCars();
+			}
 		}
 	}
 }

@@ -1291,7 +1291,7 @@ public class CarController : MonoBehaviour
                     {
                         GameController.opponentController.totalDistance = totalDistance;
 
-                        if (MultiplayerConnection.SelectedRoomType.TargetDistance > 0 && MultiplayerConnection.SelectedRoomType.TargetDistance * 1000 - totalDistance < levelLength)
+                        if (MultiplayerConnection.SelectedRoomType.TargetDistance * 1000 - totalDistance < levelLength)
                         {
                             float finishPosZ = MultiplayerConnection.SelectedRoomType.TargetDistance * 1000 - totalDistance;
                             GameController.instance.showFinishLine(new Vector3(TrafficController.instance.getPosX(finishPosZ), TrafficController.instance.getPosY(finishPosZ), finishPosZ));

@@ -289,11 +289,11 @@ public class DataController
 	}
 
 	/// <summary>
-	/// The weather chosen for the map on screen, which the menus keep in ApplicationController.
+	/// The weather chosen for a level: its first open one.
 	/// </summary>
 	public WeatherType getSelectedWeatherForLevel(LevelType level)
 	{
-		return ApplicationController.currentWeatherType;
+		return Array.Find((WeatherType[])Enum.GetValues(typeof(WeatherType)), weather => isWeatherUnlockedForLevel(level, weather));
 	}
 
 	public int getLoseRaceCountForRace(int gangId, int raceId)

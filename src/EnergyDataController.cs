@@ -117,6 +117,10 @@ public class EnergyDataController
 
     public static void UseEnergy(int value)
     {
+        if (energy >= maxEnergy)
+        {
+            lastFreeEnergyTime = Utilities.currentTimeStampDouble;
+        }
         energy -= value;
         if (energy < 0)
         {

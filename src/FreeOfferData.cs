@@ -32,6 +32,7 @@ public class FreeOfferData
 	/// <summary>
 	/// Unknown types read as false, and writes to them are ignored.
 	/// </summary>
+	[Newtonsoft.Json.JsonIgnore]
 	public bool offerStarted
 	{
 		get
@@ -86,6 +87,7 @@ public class FreeOfferData
 	/// <summary>
 	/// Completion state lives in DataController, unlike the started state of the non-APP types.
 	/// </summary>
+	[Newtonsoft.Json.JsonIgnore]
 	public bool offerCompleted
 	{
 		get

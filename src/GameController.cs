@@ -226,6 +226,10 @@ public class GameController : MonoBehaviour
 		else
 		{
 			last.HideCar();
+			if (!racerControllers.Any(racer => racer.inGame))
+			{
+				FinishRace(true);
+			}
 		}
 	}
 

@@ -38,7 +38,8 @@ public class MenuController : MonoBehaviour
 
 	private void Start()
 	{
-		DisplayScreen(ApplicationController.shouldForwardToRaces ? MenuState.GANGS : MenuState.HOME, false, StoreTypes.Cases);
+		DisplayScreen(ApplicationController.shouldForwardToGarage ? MenuState.GARAGE : ApplicationController.shouldForwardToRaces ? MenuState.GANGS : MenuState.HOME, false, StoreTypes.Cases);
+		ApplicationController.shouldForwardToGarage = false;
 		if (GameController.prizeCard != null)
 		{
 			FindObjectOfType<PrizeManager>().ShowPrizes(GameController.prizeCard);

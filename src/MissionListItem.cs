@@ -68,7 +68,6 @@ public class MissionListItem : MonoBehaviour
 	public void SetPrizeType(PrizeType PrizeType)
 	{
 		_mission.prizeType = PrizeType;
-		SetMission(_mission);
 	}
 
 	public void SetPrizeValue(int Prize)

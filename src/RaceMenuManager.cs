@@ -6,7 +6,7 @@
  * car lives in selectedCarData and selectedCarItem, which both car lists share, and a coroutine
  * applies it again one frame after each rebuild. The start buttons spend energy, complete any
  * active go-race tutorial, set ApplicationController state and load a game scene, while fuel and
- * energy events rebuild the shown car list as long as the menu is enabled.
+ * energy events rebuild both car lists as long as the menu is enabled.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -322,7 +322,6 @@ public class RaceMenuManager : MonoBehaviour {
   public void UpdateGangRaces(Gangs gang) {
     Utilities.ClearChilds(gangRacesParent);
     mapRing.anchoredPosition = new Vector2(0, 1000);
-    currentRaceButton = null;
     UnityEngine.Random.InitState(gang.id);
 
     GameObject prevRaceItem = null;
@@ -719,8 +718,8 @@ public class RaceMenuManager : MonoBehaviour {
 
     UpdateGangRaces(RacingController.instance.gangsRaces[gangId]);
 
-    if (currentRaceButton != null && (TutorialController.ShouldDisplayTutorial(TutorialGroup.GORACE) ||
-      TutorialController.ShouldDisplayTutorial(TutorialGroup.GORACEUPGRADE))) {
+    if (TutorialController.ShouldDisplayTutorial(TutorialGroup.GORACE) ||
+      TutorialController.ShouldDisplayTutorial(TutorialGroup.GORACEUPGRADE)) {
       // The hint target is the currentRaceButton that UpdateGangRaces has just set.
       TutorialController.display(TutorialTypes.RACESELECT, currentRaceButton, 100, true);
     }
@@ -874,14 +873,12 @@ public class RaceMenuManager : MonoBehaviour {
   }
 
   /// <summary>
-  /// Rebuilds the car list of the page that is showing, and keeps the race panel's stored done and
+  /// Rebuilds both car lists whichever page is showing, and keeps the race panel's stored done and
   /// locked flags.
   /// </summary>
   void ValuesChanged() {
-    if (raceInfoGO.activeSelf)
-      UpdateRaceInfo(RacingController.instance.currentRace, currentRaceIsCompleted, currentRaceIsLocked);
-    if (freeModeInfo.activeSelf)
-      UpdateFreeModeInfo();
+    UpdateRaceInfo(RacingController.instance.currentRace, currentRaceIsCompleted, currentRaceIsLocked);
+    UpdateFreeModeInfo();
   }
 
   #endregion // Clicks

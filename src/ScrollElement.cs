@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// A level card of the map's ScrollSnap carousel; the card snapped to becomes the chosen level.
+// A level card of the map's ScrollSnap carousel; the card snapped to becomes the chosen level, with its weather.
 public class ScrollElement : MonoBehaviour
 {
 	public LevelType levelType;
@@ -9,5 +9,6 @@ public class ScrollElement : MonoBehaviour
 	{
 		DataController.instance.selectedLevel = levelType;
 		ApplicationController.currentLevelType = levelType;
+		ApplicationController.currentWeatherType = DataController.instance.getSelectedWeatherForLevel(levelType);
 	}
 }

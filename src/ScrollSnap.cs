@@ -195,6 +195,7 @@ public class ScrollSnap : MonoBehaviour
   /// </summary>
   private void GotoTarget(int target) {
     currentElement = target;
+    elements[currentElement].SetSelected();
     if(snapInH) {
       scroll.horizontalNormalizedPosition = points[currentElement];
     }

@@ -444,7 +444,7 @@ public class StoreController : MonoBehaviour
             if ((timePaused > 0) && (Time.realtimeSinceStartup - timePaused > 5))
             {
 
-                foreach (FreeOffer offer in offers ?? new List<FreeOffer>())
+                foreach (FreeOffer offer in offers)
                 {
                     if (offer.offerData.offerStarted)
                     {
