@@ -8,7 +8,7 @@ using UnityEngine.UI;
 /// </summary>
 public class CarRenderController : MonoBehaviour
 {
-	private readonly Queue<RenderQueue> queue = new Queue<RenderQueue>();
+	private Queue<RenderQueue> queue = new Queue<RenderQueue>();
 
 	private static CarRenderController _instance;
 

@@ -24,13 +24,23 @@ public class DataController
 	public static event modeChangedDelegate accelerationChanged;
 	public static event speedUnitChangedDelegate speedUnitChanged;
 
-	public static readonly DataController instance = new DataController();
+	public static DataController instance = new DataController();
 
 	private const int maxStoredTransactions = 20;
 	// vipPoint needed for VIP levels 1 to 5.
 	public int[] vipLevelPoints = { 100, 250, 500, 1000, 2000 };
 
-	public static int launchCount { get { return PlayerPrefs.GetInt("launchCount", 0); } set { PlayerPrefs.SetInt("launchCount", value); } }
+	public static int launchCount
+	{
+		get
+		{
+			return PlayerPrefs.GetInt("launchCount", 0);
+		}
+		set
+		{
+			PlayerPrefs.SetInt("launchCount", value);
+		}
+	}
 
 	// Settings
 	public float sfxVolume
@@ -121,12 +131,50 @@ public class DataController
 		}
 	}
 
-	public bool trafficDirRight { get { return PlayerPrefs.GetInt("trafficDirRight", 1) == 1; } set { PlayerPrefs.SetInt("trafficDirRight", value ? 1 : 0); } }
+	public bool trafficDirRight
+	{
+		get
+		{
+			return PlayerPrefs.GetInt("trafficDirRight", 1) == 1;
+		}
+		set
+		{
+			PlayerPrefs.SetInt("trafficDirRight", value ? 1 : 0);
+		}
+	}
 
 	// Currencies
-	public int coins { get { return ObscuredPrefs.GetInt("coins", 0); } private set { ObscuredPrefs.SetInt("coins", value); } }
-	public int golds { get { return ObscuredPrefs.GetInt("golds", 0); } }
-	public int tickets { get { return ObscuredPrefs.GetInt("tickets", 0); } set { ObscuredPrefs.SetInt("tickets", value); } }
+	public int coins
+	{
+		get
+		{
+			return ObscuredPrefs.GetInt("coins", 0);
+		}
+		private set
+		{
+			ObscuredPrefs.SetInt("coins", value);
+		}
+	}
+
+	public int golds
+	{
+		get
+		{
+			return ObscuredPrefs.GetInt("golds", 0);
+		}
+	}
+
+	public int tickets
+	{
+		get
+		{
+			return ObscuredPrefs.GetInt("tickets", 0);
+		}
+		set
+		{
+			ObscuredPrefs.SetInt("tickets", value);
+		}
+	}
 
 	public void addCoins(int amount, CoinTransactionType type)
 	{
@@ -143,7 +191,13 @@ public class DataController
 	/// <summary>
 	/// The last maxStoredTransactions coin changes as a JSON list of StoredTransaction, spends negative.
 	/// </summary>
-	public string latestCointransactions { get { return ObscuredPrefs.GetString("coinTransactions", "[]"); } }
+	public string latestCointransactions
+	{
+		get
+		{
+			return ObscuredPrefs.GetString("coinTransactions", "[]");
+		}
+	}
 
 	private void storeTransaction(CoinTransactionType type, int amount)
 	{
@@ -154,8 +208,21 @@ public class DataController
 		ObscuredPrefs.SetString("coinTransactions", JsonConvert.SerializeObject(transactions));
 	}
 
-	public bool adFree { get { return ObscuredPrefs.GetBool("adFree", false); } }
-	public string purchasedSKUS { get { return ObscuredPrefs.GetString("purchasedSKUS", string.Empty); } }
+	public bool adFree
+	{
+		get
+		{
+			return ObscuredPrefs.GetBool("adFree", false);
+		}
+	}
+
+	public string purchasedSKUS
+	{
+		get
+		{
+			return ObscuredPrefs.GetString("purchasedSKUS", string.Empty);
+		}
+	}
 
 	/// <summary>
 	/// The store's price of sku, or null while the store has not listed it.
@@ -169,7 +236,13 @@ public class DataController
 	}
 
 	// VIP
-	public int vipPoint { get { return ObscuredPrefs.GetInt("vipPoint", 0); } }
+	public int vipPoint
+	{
+		get
+		{
+			return ObscuredPrefs.GetInt("vipPoint", 0);
+		}
+	}
 
 	/// <summary>
 	/// The number of vipLevelPoints thresholds reached, 0 to 5.
@@ -194,17 +267,117 @@ public class DataController
 	}
 
 	// Profile and sync
-	public int user_id { get { return ObscuredPrefs.GetInt("user_id", 0); } set { ObscuredPrefs.SetInt("user_id", value); } }
-	public string pass { get { return ObscuredPrefs.GetString("pass", string.Empty); } set { ObscuredPrefs.SetString("pass", value); } }
-	public string playerName { get { return ObscuredPrefs.GetString("playerName", string.Empty); } }
-	public int playerLevel { get { return ObscuredPrefs.GetInt("playerLevel", 1); } }
-	public int xp { get { return ObscuredPrefs.GetInt("xp", 0); } set { ObscuredPrefs.SetInt("xp", value); } }
-	public string pushToken { get { return ObscuredPrefs.GetString("pushToken", string.Empty); } set { ObscuredPrefs.SetString("pushToken", value); } }
-	public string referrer { get { return ObscuredPrefs.GetString("referrer", string.Empty); } set { ObscuredPrefs.SetString("referrer", value); } }
-	public string advertising_id { get { return ObscuredPrefs.GetString("advertising_id", string.Empty); } }
-	public int adImpressions { get { return ObscuredPrefs.GetInt("adImpressions", 0); } }
-	public int adClicks { get { return ObscuredPrefs.GetInt("adClicks", 0); } }
-	public bool contactsSynced { get { return ObscuredPrefs.GetBool("contactsSynced", false); } set { ObscuredPrefs.SetBool("contactsSynced", value); } }
+	public int user_id
+	{
+		get
+		{
+			return ObscuredPrefs.GetInt("user_id", 0);
+		}
+		set
+		{
+			ObscuredPrefs.SetInt("user_id", value);
+		}
+	}
+
+	public string pass
+	{
+		get
+		{
+			return ObscuredPrefs.GetString("pass", string.Empty);
+		}
+		set
+		{
+			ObscuredPrefs.SetString("pass", value);
+		}
+	}
+
+	public string playerName
+	{
+		get
+		{
+			return ObscuredPrefs.GetString("playerName", string.Empty);
+		}
+	}
+
+	public int playerLevel
+	{
+		get
+		{
+			return ObscuredPrefs.GetInt("playerLevel", 1);
+		}
+	}
+
+	public int xp
+	{
+		get
+		{
+			return ObscuredPrefs.GetInt("xp", 0);
+		}
+		set
+		{
+			ObscuredPrefs.SetInt("xp", value);
+		}
+	}
+
+	public string pushToken
+	{
+		get
+		{
+			return ObscuredPrefs.GetString("pushToken", string.Empty);
+		}
+		set
+		{
+			ObscuredPrefs.SetString("pushToken", value);
+		}
+	}
+
+	public string referrer
+	{
+		get
+		{
+			return ObscuredPrefs.GetString("referrer", string.Empty);
+		}
+		set
+		{
+			ObscuredPrefs.SetString("referrer", value);
+		}
+	}
+
+	public string advertising_id
+	{
+		get
+		{
+			return ObscuredPrefs.GetString("advertising_id", string.Empty);
+		}
+	}
+
+	public int adImpressions
+	{
+		get
+		{
+			return ObscuredPrefs.GetInt("adImpressions", 0);
+		}
+	}
+
+	public int adClicks
+	{
+		get
+		{
+			return ObscuredPrefs.GetInt("adClicks", 0);
+		}
+	}
+
+	public bool contactsSynced
+	{
+		get
+		{
+			return ObscuredPrefs.GetBool("contactsSynced", false);
+		}
+		set
+		{
+			ObscuredPrefs.SetBool("contactsSynced", value);
+		}
+	}
 
 	/// <summary>
 	/// Unix time of the first launch, stored the first time it is read.
@@ -219,8 +392,29 @@ public class DataController
 		}
 	}
 
-	public int lastFreeStoreVisitTime { get { return ObscuredPrefs.GetInt("lastFreeStoreVisitTime", 0); } set { ObscuredPrefs.SetInt("lastFreeStoreVisitTime", value); } }
-	public int highscore { get { return ObscuredPrefs.GetInt("highscore", 0); } set { ObscuredPrefs.SetInt("highscore", value); } }
+	public int lastFreeStoreVisitTime
+	{
+		get
+		{
+			return ObscuredPrefs.GetInt("lastFreeStoreVisitTime", 0);
+		}
+		set
+		{
+			ObscuredPrefs.SetInt("lastFreeStoreVisitTime", value);
+		}
+	}
+
+	public int highscore
+	{
+		get
+		{
+			return ObscuredPrefs.GetInt("highscore", 0);
+		}
+		set
+		{
+			ObscuredPrefs.SetInt("highscore", value);
+		}
+	}
 
 	/// <summary>
 	/// Wipes every stored value. Energy is refilled at once, because EnergyDataController keeps its
@@ -233,10 +427,53 @@ public class DataController
 	}
 
 	// Offers and promotions
-	public bool offerSigninCompleted { get { return ObscuredPrefs.GetBool("offerSigninCompleted", false); } set { ObscuredPrefs.SetBool("offerSigninCompleted", value); } }
-	public bool offerFacebookCompleted { get { return ObscuredPrefs.GetBool("offerFacebookCompleted", false); } set { ObscuredPrefs.SetBool("offerFacebookCompleted", value); } }
-	public bool offerTwitterCompleted { get { return ObscuredPrefs.GetBool("offerTwitterCompleted", false); } set { ObscuredPrefs.SetBool("offerTwitterCompleted", value); } }
-	public bool offerRateCompleted { get { return ObscuredPrefs.GetBool("offerRateCompleted", false); } set { ObscuredPrefs.SetBool("offerRateCompleted", value); } }
+	public bool offerSigninCompleted
+	{
+		get
+		{
+			return ObscuredPrefs.GetBool("offerSigninCompleted", false);
+		}
+		set
+		{
+			ObscuredPrefs.SetBool("offerSigninCompleted", value);
+		}
+	}
+
+	public bool offerFacebookCompleted
+	{
+		get
+		{
+			return ObscuredPrefs.GetBool("offerFacebookCompleted", false);
+		}
+		set
+		{
+			ObscuredPrefs.SetBool("offerFacebookCompleted", value);
+		}
+	}
+
+	public bool offerTwitterCompleted
+	{
+		get
+		{
+			return ObscuredPrefs.GetBool("offerTwitterCompleted", false);
+		}
+		set
+		{
+			ObscuredPrefs.SetBool("offerTwitterCompleted", value);
+		}
+	}
+
+	public bool offerRateCompleted
+	{
+		get
+		{
+			return ObscuredPrefs.GetBool("offerRateCompleted", false);
+		}
+		set
+		{
+			ObscuredPrefs.SetBool("offerRateCompleted", value);
+		}
+	}
 
 	public bool isOfferAppStarted(string package)
 	{
@@ -251,7 +488,13 @@ public class DataController
 	/// <summary>
 	/// The packages of the completed APP offers, comma separated.
 	/// </summary>
-	public string offerAppCompleted { get { return ObscuredPrefs.GetString("offerAppCompleted", string.Empty); } }
+	public string offerAppCompleted
+	{
+		get
+		{
+			return ObscuredPrefs.GetString("offerAppCompleted", string.Empty);
+		}
+	}
 
 	public bool isOfferAppCompleted(string package)
 	{
@@ -275,10 +518,35 @@ public class DataController
 	}
 
 	// Race and menu selection
-	public GameType selectedGameType { get; set; }
+	public GameType selectedGameType
+	{
+		get;
+		set;
+	}
 
-	public LevelType selectedLevel { get { return (LevelType)PlayerPrefs.GetInt("selectedLevel", (int)LevelType.Village); } set { PlayerPrefs.SetInt("selectedLevel", (int)value); } }
-	public LaneType selectedLaneType { get { return (LaneType)PlayerPrefs.GetInt("selectedLaneType", (int)LaneType.Oneway); } set { PlayerPrefs.SetInt("selectedLaneType", (int)value); } }
+	public LevelType selectedLevel
+	{
+		get
+		{
+			return (LevelType)PlayerPrefs.GetInt("selectedLevel", (int)LevelType.Village);
+		}
+		set
+		{
+			PlayerPrefs.SetInt("selectedLevel", (int)value);
+		}
+	}
+
+	public LaneType selectedLaneType
+	{
+		get
+		{
+			return (LaneType)PlayerPrefs.GetInt("selectedLaneType", (int)LaneType.Oneway);
+		}
+		set
+		{
+			PlayerPrefs.SetInt("selectedLaneType", (int)value);
+		}
+	}
 
 	/// <summary>
 	/// Day is open on every level; nothing unlocks the other weathers.
@@ -307,16 +575,147 @@ public class DataController
 	}
 
 	// Customizable mode
-	public string customizableModeWeatherMode { get { return PlayerPrefs.GetString("customizableModeWeatherMode", "open"); } set { PlayerPrefs.SetString("customizableModeWeatherMode", value); } }
-	public float customizableModeTrafficRate { get { return PlayerPrefs.GetFloat("customizableModeTrafficRate", 0.5f); } set { PlayerPrefs.SetFloat("customizableModeTrafficRate", value); } }
-	public float customizableModeTrafficSpeed { get { return PlayerPrefs.GetFloat("customizableModeTrafficSpeed", 0.5f); } set { PlayerPrefs.SetFloat("customizableModeTrafficSpeed", value); } }
-	public float customizableModeTrafficMobility { get { return PlayerPrefs.GetFloat("customizableModeTrafficMobility", 0.5f); } set { PlayerPrefs.SetFloat("customizableModeTrafficMobility", value); } }
-	public float customizableModePoliceRate { get { return PlayerPrefs.GetFloat("customizableModePoliceRate", 0f); } set { PlayerPrefs.SetFloat("customizableModePoliceRate", value); } }
-	public bool customizableModeIsRacing { get { return PlayerPrefs.GetInt("customizableModeIsRacing", 0) == 1; } set { PlayerPrefs.SetInt("customizableModeIsRacing", value ? 1 : 0); } }
-	public RaceMode customizableModeRaceMode { get { return (RaceMode)PlayerPrefs.GetInt("customizableModeRaceMode", (int)RaceMode.Normal); } set { PlayerPrefs.SetInt("customizableModeRaceMode", (int)value); } }
-	public float customizableModeRaceDifficulty { get { return PlayerPrefs.GetFloat("customizableModeRaceDifficulty", 0.5f); } set { PlayerPrefs.SetFloat("customizableModeRaceDifficulty", value); } }
-	public float customizableModeRaceDistance { get { return PlayerPrefs.GetFloat("customizableModeRaceDistance", 5f); } set { PlayerPrefs.SetFloat("customizableModeRaceDistance", value); } }
-	public float customizableModeRacerCount { get { return PlayerPrefs.GetFloat("customizableModeRacerCount", 3f); } set { PlayerPrefs.SetFloat("customizableModeRacerCount", value); } }
-	public float customizableModeRaceTime { get { return PlayerPrefs.GetFloat("customizableModeRaceTime", 60f); } set { PlayerPrefs.SetFloat("customizableModeRaceTime", value); } }
-	public bool customizableModeTried { get { return PlayerPrefs.GetInt("customizableModeTried", 0) == 1; } set { PlayerPrefs.SetInt("customizableModeTried", value ? 1 : 0); } }
+	public string customizableModeWeatherMode
+	{
+		get
+		{
+			return PlayerPrefs.GetString("customizableModeWeatherMode", "open");
+		}
+		set
+		{
+			PlayerPrefs.SetString("customizableModeWeatherMode", value);
+		}
+	}
+
+	public float customizableModeTrafficRate
+	{
+		get
+		{
+			return PlayerPrefs.GetFloat("customizableModeTrafficRate", 0.5f);
+		}
+		set
+		{
+			PlayerPrefs.SetFloat("customizableModeTrafficRate", value);
+		}
+	}
+
+	public float customizableModeTrafficSpeed
+	{
+		get
+		{
+			return PlayerPrefs.GetFloat("customizableModeTrafficSpeed", 0.5f);
+		}
+		set
+		{
+			PlayerPrefs.SetFloat("customizableModeTrafficSpeed", value);
+		}
+	}
+
+	public float customizableModeTrafficMobility
+	{
+		get
+		{
+			return PlayerPrefs.GetFloat("customizableModeTrafficMobility", 0.5f);
+		}
+		set
+		{
+			PlayerPrefs.SetFloat("customizableModeTrafficMobility", value);
+		}
+	}
+
+	public float customizableModePoliceRate
+	{
+		get
+		{
+			return PlayerPrefs.GetFloat("customizableModePoliceRate", 0f);
+		}
+		set
+		{
+			PlayerPrefs.SetFloat("customizableModePoliceRate", value);
+		}
+	}
+
+	public bool customizableModeIsRacing
+	{
+		get
+		{
+			return PlayerPrefs.GetInt("customizableModeIsRacing", 0) == 1;
+		}
+		set
+		{
+			PlayerPrefs.SetInt("customizableModeIsRacing", value ? 1 : 0);
+		}
+	}
+
+	public RaceMode customizableModeRaceMode
+	{
+		get
+		{
+			return (RaceMode)PlayerPrefs.GetInt("customizableModeRaceMode", (int)RaceMode.Normal);
+		}
+		set
+		{
+			PlayerPrefs.SetInt("customizableModeRaceMode", (int)value);
+		}
+	}
+
+	public float customizableModeRaceDifficulty
+	{
+		get
+		{
+			return PlayerPrefs.GetFloat("customizableModeRaceDifficulty", 0.5f);
+		}
+		set
+		{
+			PlayerPrefs.SetFloat("customizableModeRaceDifficulty", value);
+		}
+	}
+
+	public float customizableModeRaceDistance
+	{
+		get
+		{
+			return PlayerPrefs.GetFloat("customizableModeRaceDistance", 5f);
+		}
+		set
+		{
+			PlayerPrefs.SetFloat("customizableModeRaceDistance", value);
+		}
+	}
+
+	public float customizableModeRacerCount
+	{
+		get
+		{
+			return PlayerPrefs.GetFloat("customizableModeRacerCount", 3f);
+		}
+		set
+		{
+			PlayerPrefs.SetFloat("customizableModeRacerCount", value);
+		}
+	}
+
+	public float customizableModeRaceTime
+	{
+		get
+		{
+			return PlayerPrefs.GetFloat("customizableModeRaceTime", 60f);
+		}
+		set
+		{
+			PlayerPrefs.SetFloat("customizableModeRaceTime", value);
+		}
+	}
+
+	public bool customizableModeTried
+	{
+		get
+		{
+			return PlayerPrefs.GetInt("customizableModeTried", 0) == 1;
+		}
+		set
+		{
+			PlayerPrefs.SetInt("customizableModeTried", value ? 1 : 0);
+		}
+	}
 }

@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class GGAnalytics
 {
-	public static readonly GGAnalytics instance = new GGAnalytics();
+	public static GGAnalytics instance = new GGAnalytics();
 
 	public void LogEvent(string category, string action, string label, int value = 1)
 	{

@@ -13,7 +13,7 @@ public class MenuController : MonoBehaviour
 	public RaceMenuManager raceMenu;
 	public GameObject garageNotification;
 
-	private readonly Stack<MenuState> history = new Stack<MenuState>();
+	private Stack<MenuState> history = new Stack<MenuState>();
 
 	private static MenuController _instance;
 
@@ -29,7 +29,11 @@ public class MenuController : MonoBehaviour
 		}
 	}
 
-	public static MenuState menuState { get; set; }
+	public static MenuState menuState
+	{
+		get;
+		set;
+	}
 
 	private void Awake()
 	{

@@ -13,8 +13,21 @@ public class RacingController : MonoBehaviour
     public RacingType currentRacingType;
     public RaceData customizedRace;
 
-    public Gangs currentGang { get { return gangsRaces[currentGangId]; } }
-    public RaceData currentRace { get { return currentRacingType == RacingType.Customized ? customizedRace : currentGang.races[currentGang.currentRaceId]; } }
+    public Gangs currentGang
+    {
+        get
+        {
+            return gangsRaces[currentGangId];
+        }
+    }
+
+    public RaceData currentRace
+    {
+        get
+        {
+            return currentRacingType == RacingType.Customized ? customizedRace : currentGang.races[currentGang.currentRaceId];
+        }
+    }
 
     void Awake()
     {
