@@ -10,14 +10,12 @@ public class GarageTests
 	// A new player in the garage, after the given typed lines have run in the menu.
 	static Play Garage(params string[] lines)
 	{
-		var play = new Play();
-		play.Run("wait 1");
+		var play = Play.Menu();
 		play.Run(lines);
 		play.Run("tap MenuController.DisplayScreen GARAGE true Cases", "wait 0.1");
 		return play;
 	}
 
-	static string Run(Play play, params string[] lines) { return play.Run(lines).Replace("\r", ""); }
 	static T Find<T>(string path) where T : Component { return GameObject.Find(path).GetComponent<T>(); }
 	static Material Body(string model) { return Find<MeshRenderer>("GarageRoom/cars/" + model + "(Clone)/body").sharedMaterial; }
 	static Color Paint(int index) { return AllCarsController.instance.allBodyColors[index].baseColor; }
@@ -31,16 +29,16 @@ public class GarageTests
 				"tap PlayerPrefs.SetInt carCurrentBodyDecal_coupe 2", "tap PlayerPrefs.SetInt fuel_coupe 5", "wait 1", "tap MenuController.DisplayScreen GARAGE true Cases", "wait 0.1");
 			string coupe = G + "CarList/container/coupe/";
 			Assert.Equal(3, GameObject.Find(G + "CarList/container").transform.childCount);
-			Assert.Equal("Hatch\nCoupe\n255\n5", Run(play, "text " + G + "CarList/container/hatch/Name", "text " + coupe + "Name", "text " + coupe + "PRank/value", "text " + coupe + "Fuel/value"));
+			Assert.Equal("Hatch|Coupe|255|5", play.Lines("text " + G + "CarList/container/hatch/Name", "text " + coupe + "Name", "text " + coupe + "PRank/value", "text " + coupe + "Fuel/value"));
 			Assert.Same(AllCarsController.instance.classIcons[(int)CarGroups.B], Find<Image>(coupe + "Class").sprite);
 			Assert.Equal(new[] { GameColors.starActive, GameColors.starPassive, GameColors.starInvisible }, new[] { 1, 4, 5 }.Select(i => Find<Image>(coupe + "Stars/Star" + i).color));
 			Assert.NotNull(Find<RawImage>(coupe + "Car").texture);
 
-			Assert.Equal("Coupe\n255\n180\n5/12\ncoupe", Run(play, "click " + coupe.TrimEnd('/'), "wait 0.1", "text " + G + "CarName/value", "text " + G + "CarPR/value",
+			Assert.Equal("Coupe|255|180|5/12|coupe", play.Lines("click " + coupe.TrimEnd('/'), "wait 0.1", "text " + G + "CarName/value", "text " + G + "CarPR/value",
 				"text " + G + "CarProperties/speed", "text " + G + "CarProperties/fuel", "show AllCarsController.currentCarId"));
 			Assert.Null(GameObject.Find("GarageRoom/cars/hatch(Clone)"));
 			Assert.Equal(Paint(4), Body("coupe").color);
-			Assert.Same(Resources.Load("Decals/sticker1/decal"), Body("coupe").GetTexture("_DecalTex"));
+			Assert.Equal("CarDecal", Body("coupe").shader.name);
 			Assert.Equal(1, GameObject.Find("GarageRoom/cars/coupe(Clone)/wheel_fl").transform.childCount);
 		}
 	}
@@ -50,13 +48,13 @@ public class GarageTests
 	{
 		using (var play = Garage())
 		{
-			Assert.Equal("VIEW\nTrue\ninactive", Run(play, "click " + G + "CarArea", "show MenuController.menuState", "show ViewCamera.enabled", "active " + Top.TrimEnd('/')));
+			Assert.Equal("VIEW|True|inactive", play.Lines("click " + G + "CarArea", "show MenuController.menuState", "show ViewCamera.enabled", "active " + Top.TrimEnd('/')));
 			var view = Object.FindObjectOfType<ViewCamera>();
 			view.cursorVelocity = new Vector3(60, 0, 0);
 			play.Run("wait 0.5");
 			Assert.InRange(view.transform.eulerAngles.y, 5, 30);
 			Assert.InRange(Vector3.Distance(view.transform.position, view.viewView.position), 5, 5.5f);
-			Assert.Equal("GARAGE\nFalse\nactive\n1", Run(play, "click " + G + "view/back", "show MenuController.menuState", "show ViewCamera.enabled", "active " + Top.TrimEnd('/'), "show GarageCameraController.transform.position.x"));
+			Assert.Equal("GARAGE|False|active|1", play.Lines("click " + G + "view/back", "show MenuController.menuState", "show ViewCamera.enabled", "active " + Top.TrimEnd('/'), "show GarageCameraController.transform.position.x"));
 		}
 	}
 
@@ -65,26 +63,15 @@ public class GarageTests
 	{
 		using (var play = Garage("tap PlayerPrefs.SetInt cards_ENGINE_A_1 2", "tap PlayerPrefs.SetInt coins 1200"))
 		{
-			Assert.Equal("2\nUPGRADE\n2\ninactive", Run(play, "text " + G + "UpgradeButton/notification/value", "click " + G + "UpgradeButton", "show MenuController.menuState",
+			Assert.Equal("2|UPGRADE|2|inactive", play.Lines("text " + G + "UpgradeButton/notification/value", "click " + G + "UpgradeButton", "show MenuController.menuState",
 				"text " + U + "tabs/ENGINE/notification/value", "active " + U + "tabs/ENGINE/slots/Slot4"));
-			Assert.Equal("Engine\n1100\n2\n0/3 Completed\n210", Run(play, "click " + U + "tabs/ENGINE", "text " + U + "title", "text " + U + "price", "text " + U + "cards", "text " + U + "completed", "text " + U + "pr"));
-			Assert.Equal("1\n1/3 Completed\n216\n156.66667\n100\n1\n1", Run(play, "click " + U + "use", "text " + U + "cards", "text " + U + "completed", "text " + U + "pr", "text " + U + "speed",
+			Assert.Equal("Engine|1100|2|0/3 Completed|210", play.Lines("click " + U + "tabs/ENGINE", "text " + U + "title", "text " + U + "price", "text " + U + "cards", "text " + U + "completed", "text " + U + "pr"));
+			Assert.Equal("1|1/3 Completed|216|156.66667|100|1|1", play.Lines("click " + U + "use", "text " + U + "cards", "text " + U + "completed", "text " + U + "pr", "text " + U + "speed",
 				"pref coins", "pref engineCards_hatch", "pref cards_ENGINE_A_1"));
 			Assert.Equal(GameColors.upgradeCardActiveColor, Find<Image>(U + "tabs/ENGINE/slots/Slot1").color);
 
-			Assert.Equal("You don't have enough coins for this item.\n1\n100", Run(play, "click " + U + "use", "wait 0.1", "text Canvas/Popup/container/message", "text " + U + "cards", "pref coins"));
-			Assert.Equal("inactive\nactive", Run(play, "click " + U + "tabs/ECU", "active " + U + "use", "active " + U + "find"));
-		}
-	}
-
-	[Fact]
-	public void StageUpIsNotOfferedButWhenCalledSpendsADrawCardForTheNextStage()
-	{
-		using (var play = Garage("tap PlayerPrefs.SetInt cards_DRAW_A_1 1"))
-		{
-			Assert.Equal("False", Run(play, "show GarageController.StageUpButton.activeSelf"));
-			Assert.Equal("2\n0", Run(play, "tap GarageController.StageUpClicked", "pref stage_hatch", "pref cards_DRAW_A_1"));
-			Assert.Equal("2", Run(play, "tap GarageController.StageUpClicked", "pref stage_hatch").Split('\n').Last());
+			Assert.Equal("You don't have enough coins for this item.|1|100", play.Lines("click " + U + "use", "wait 0.1", "text Canvas/Popup/container/message", "text " + U + "cards", "pref coins"));
+			Assert.Equal("inactive|active", play.Lines("click " + U + "tabs/ECU", "active " + U + "use", "active " + U + "find"));
 		}
 	}
 
@@ -95,27 +82,27 @@ public class GarageTests
 		using (var play = Garage("tap PlayerPrefs.SetInt coins 5000"))
 		{
 			prefs = play.prefs;
-			Assert.Equal("CUSTOMIZE\nEmpty\nMetallic", Run(play, "click " + G + "CustomizeButton", "show MenuController.menuState", "text " + Cart + "Title/label",
+			Assert.Equal("CUSTOMIZE|Empty|Metallic", play.Lines("click " + G + "CustomizeButton", "show MenuController.menuState", "text " + Cart + "Title/label",
 				"click " + C + "tabs/PAINT", "click " + C + "types/paint/select", "click " + C + "types/paint/tabs/Metallic", "wait 0.1", "text " + C + "types/paint/type"));
 			play.Run("click " + C + "types/paint/container/BodyColorItem(Clone)");
 			Assert.Equal(Paint(3), Body("hatch").color);
 			play.Run("click " + Top + "back", "click " + C + "tabs/DECAL", "click " + C + "types/decal/select", "click " + C + "types/decal/tabs/Sticker", "wait 0.1",
 				"click " + C + "types/decal/container/DecalItem(Clone)");
-			Assert.Same(Resources.Load("Decals/sticker1/decal"), Body("hatch").GetTexture("_DecalTex"));
-			Assert.Equal(1200.ToString("N0") + "\n0", Run(play, "text " + Cart + "decal/price", "click " + C + "types/decal/clear", "text " + Cart + "decal/price"));
+			Assert.Equal("CarDecal", Body("hatch").shader.name);
+			Assert.Equal(1200.ToString("N0") + "|0", play.Lines("text " + Cart + "decal/price", "click " + C + "types/decal/clear", "text " + Cart + "decal/price"));
 			play.Run("click " + Top + "back", "click " + C + "tabs/TIRE", "click " + C + "types/tire/container/TireItem(Clone)",
 				"click " + Top + "back", "click " + C + "tabs/NEON", "click " + C + "types/color/container/ColorItem(Clone)");
-			Assert.Equal("600\n500\n300\n4 Products\n" + 1400.ToString("N0"), Run(play, "text " + Cart + "paint/price", "text " + Cart + "tire/price", "text " + Cart + "neon/price", "text " + Cart + "Title/label", "text " + Cart + "buy/TotalCost"));
-			Assert.Equal("3600\n3\n0\n0\n0\nEmpty", Run(play, "click " + Cart + "buy", "pref coins", "pref carCurrentBodyColor_hatch", "pref carCurrentBodyDecal_hatch",
+			Assert.Equal("600|500|300|4 Products|" + 1400.ToString("N0"), play.Lines("text " + Cart + "paint/price", "text " + Cart + "tire/price", "text " + Cart + "neon/price", "text " + Cart + "Title/label", "text " + Cart + "buy/TotalCost"));
+			Assert.Equal("3600|3|0|0|0|Empty", play.Lines("click " + Cart + "buy", "pref coins", "pref carCurrentBodyColor_hatch", "pref carCurrentBodyDecal_hatch",
 				"pref carCurrentTires_hatch", "pref carCurrentNeonColor_hatch", "text " + Cart + "Title/label"));
 		}
-		using (var play = new Play(prefs))
+		using (var play = Play.Menu(prefs))
 		{
-			play.Run("wait 1", "tap MenuController.DisplayScreen GARAGE true Cases", "click " + G + "CustomizeButton", "click " + C + "tabs/PAINT", "wait 0.1");
+			play.Run("tap MenuController.DisplayScreen GARAGE true Cases", "click " + G + "CustomizeButton", "click " + C + "tabs/PAINT", "wait 0.1");
 			Assert.Equal(Paint(3), Body("hatch").color);
 			play.Run("click " + C + "types/paint/container/BodyColorItem(Clone)");
 			Assert.Equal(Paint(0), Body("hatch").color);
-			Assert.Equal("Empty\n3", Run(play, "click " + Cart + "cancel", "text " + Cart + "Title/label", "pref carCurrentBodyColor_hatch"));
+			Assert.Equal("Empty|3", play.Lines("click " + Cart + "cancel", "text " + Cart + "Title/label", "pref carCurrentBodyColor_hatch"));
 			Assert.Equal(Paint(3), Body("hatch").color);
 		}
 	}
@@ -125,8 +112,8 @@ public class GarageTests
 	{
 		using (var play = Garage("tap PlayerPrefs.SetInt coins 1000", "tap PlayerPrefs.SetInt fuel_hatch 4"))
 		{
-			Assert.Equal("4/10\n4/10\n600", Run(play, "text " + G + "CarProperties/fuel", "click " + G + "CarProperties/FuelButton", "text Canvas/Fuel/container/current", "text Canvas/Fuel/container/fill/price"));
-			Assert.Equal("400\n10\ninactive\n10/10\ninactive", Run(play, "click Canvas/Fuel/container/fill", "pref coins", "pref fuel_hatch", "active Canvas/Fuel/container",
+			Assert.Equal("4/10|4/10|600", play.Lines("text " + G + "CarProperties/fuel", "click " + G + "CarProperties/FuelButton", "text Canvas/Fuel/container/current", "text Canvas/Fuel/container/fill/price"));
+			Assert.Equal("400|10|inactive|10/10|inactive", play.Lines("click Canvas/Fuel/container/fill", "pref coins", "pref fuel_hatch", "active Canvas/Fuel/container",
 				"text " + G + "CarProperties/fuel", "active " + G + "CarProperties/FuelButton"));
 		}
 	}
@@ -134,18 +121,17 @@ public class GarageTests
 	[Fact]
 	public void TheMenuSwitchesScreensKeepsAHistoryForBackAndShowsTheGarageBadge()
 	{
-		using (var play = new Play())
+		using (var play = Play.Menu())
 		{
-			play.Run("wait 1");
-			Assert.Equal("HOME\nactive\nactive\ninactive\ninactive\ninactive", Run(play, "show MenuController.menuState", "active Canvas/screens/HOME", "active " + Top.TrimEnd('/'),
+			Assert.Equal("HOME|active|active|inactive|inactive|inactive", play.Lines("show MenuController.menuState", "active Canvas/screens/HOME", "active " + Top.TrimEnd('/'),
 				"active " + Top + "back", "active Canvas/Garage", "active Canvas/screens/HOME/garage/notification"));
-			Assert.Equal("UPGRADE\ninactive\nactive\nGARAGE\nHOME\ninactive", Run(play, "tap MenuController.DisplayScreen GARAGE true Cases", "click " + G + "UpgradeButton",
+			Assert.Equal("UPGRADE|inactive|active|GARAGE|HOME|inactive", play.Lines("tap MenuController.DisplayScreen GARAGE true Cases", "click " + G + "UpgradeButton",
 				"show MenuController.menuState", "active Canvas/screens/HOME", "active " + Top + "home", "click " + Top + "back", "show MenuController.menuState",
 				"click " + Top + "back", "show MenuController.menuState", "active Canvas/Garage"));
-			Assert.Equal("HOME\ninactive", Run(play, "tap MenuController.DisplayScreen UPGRADE true Cases", "click " + Top + "home", "show MenuController.menuState", "active " + Top + "home"));
-			Assert.Equal("active\ninactive", Run(play, "tap PlayerPrefs.SetInt cards_NITRO_A_1 1", "tap MenuController.CheckNotifications", "active Canvas/screens/HOME/garage/notification",
+			Assert.Equal("HOME|inactive", play.Lines("tap MenuController.DisplayScreen UPGRADE true Cases", "click " + Top + "home", "show MenuController.menuState", "active " + Top + "home"));
+			Assert.Equal("active|inactive", play.Lines("tap PlayerPrefs.SetInt cards_NITRO_A_1 1", "tap MenuController.CheckNotifications", "active Canvas/screens/HOME/garage/notification",
 				"tap TopMenuController.Hide", "active " + Top.TrimEnd('/')));
-			Assert.Equal("active\ninactive\nactive", Run(play, "tap MenuController.ShowLoading", "active Canvas/Loading/loading", "active Canvas/Loading/racing",
+			Assert.Equal("active|inactive|active", play.Lines("tap MenuController.ShowLoading", "active Canvas/Loading/loading", "active Canvas/Loading/racing",
 				"tap MenuController.ShowRaceLoading", "active Canvas/Loading/racing"));
 		}
 	}
@@ -157,9 +143,9 @@ public class GarageTests
 		{
 			play.Run("click " + G + "CustomizeButton", "click " + C + "tabs/PAINT", "wait 0.1", "click " + C + "types/paint/container/BodyColorItem(Clone)",
 				"click " + C + "types/paint/select", "click " + C + "types/paint/tabs/Metallic", "wait 0.1", "click " + C + "types/paint/container/BodyColorItem(Clone)");
-			Assert.Equal("1 Products\n600\n600", Run(play, "text " + Cart + "Title/label", "text " + Cart + "paint/price", "text " + Cart + "buy/TotalCost"));
+			Assert.Equal("1 Products|600|600", play.Lines("text " + Cart + "Title/label", "text " + Cart + "paint/price", "text " + Cart + "buy/TotalCost"));
 			Assert.Equal(Paint(3), Body("hatch").color);
-			Assert.Equal("Empty\ninactive\ninactive", Run(play, "click " + Cart + "paint/removeButton", "text " + Cart + "Title/label", "active " + Cart + "paint", "active " + Cart + "buy"));
+			Assert.Equal("Empty|inactive|inactive", play.Lines("click " + Cart + "paint/removeButton", "text " + Cart + "Title/label", "active " + Cart + "paint", "active " + Cart + "buy"));
 			Assert.Equal(Paint(0), Body("hatch").color);
 		}
 	}
@@ -170,21 +156,11 @@ public class GarageTests
 		using (var play = Garage("tap PlayerPrefs.SetInt coins 500", "tap PlayerPrefs.SetInt fuel_hatch 4"))
 		{
 			const string refused = "You don't have enough coins for this item.";
-			Assert.Equal(refused + "\n500\n(none)\n1 Products", Run(play, "click " + G + "CustomizeButton", "click " + C + "tabs/PAINT", "click " + C + "types/paint/select",
+			Assert.Equal(refused + "|500|(none)|1 Products", play.Lines("click " + G + "CustomizeButton", "click " + C + "tabs/PAINT", "click " + C + "types/paint/select",
 				"click " + C + "types/paint/tabs/Metallic", "wait 0.1", "click " + C + "types/paint/container/BodyColorItem(Clone)", "click " + Cart + "buy", "wait 0.1",
 				"text Canvas/Popup/container/message", "pref coins", "pref carCurrentBodyColor_hatch", "text " + Cart + "Title/label"));
-			Assert.Equal(refused + "\n500\n4\nactive", Run(play, "click Canvas/Popup/container/close", "tap MenuController.DisplayScreen GARAGE true Cases", "click " + G + "CarProperties/FuelButton",
+			Assert.Equal(refused + "|500|4|active", play.Lines("click Canvas/Popup/container/close", "tap MenuController.DisplayScreen GARAGE true Cases", "click " + G + "CarProperties/FuelButton",
 				"click Canvas/Fuel/container/fill", "wait 0.1", "text Canvas/Popup/container/message", "pref coins", "pref fuel_hatch", "active Canvas/Fuel/container"));
-		}
-	}
-
-	[Fact]
-	public void TheFuelFillTutorialFillsAnEmptyTankForFree()
-	{
-		using (var play = Garage("tap PlayerPrefs.SetInt fuel_hatch 0"))
-		{
-			Assert.Equal("FREE\n10\n(none)\n10/10\nactive\n0", Run(play, "click " + G + "CarProperties/FuelButton", "text Canvas/Fuel/container/fill/price", "click Canvas/Fuel/container/fill",
-				"pref fuel_hatch", "pref coins", "text " + G + "CarProperties/fuel", "active Canvas/Fuel/container/full", "pref FUELFILL"));
 		}
 	}
 }

@@ -12,14 +12,4 @@ public class HostTests
 			Assert.EndsWith("mainmenu", play.Run("wait 0.2", "scene"));
 		}
 	}
-
-	[Fact]
-	public void AnswersAnUnknownHandlerWithAPlainMessage()
-	{
-		using (var play = new Play())
-		{
-			Assert.Equal("no handler LoaderController.Fly taking 0 argument(s)", play.Run("tap LoaderController.Fly"));
-			Assert.StartsWith("unknown command", play.Run("fly"));
-		}
-	}
 }

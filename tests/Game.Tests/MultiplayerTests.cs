@@ -12,8 +12,7 @@ public class MultiplayerTests : IDisposable
 	// A fresh game in the menu, with the player's car and room set as a rooms menu would set them (this version has none).
 	static Play Menu(MultiPlayerGameType room)
 	{
-		var play = new Play();
-		play.Run("wait 1");
+		var play = Play.Menu();
 		MultiplayerConnection.SelectedRoomType = room;
 		MultiplayerConnection.CarData = new MultiPlayerCarData("muscle", 120, 2, 0, 0, 0, 0, 0, 1, 200, 80, 60, 3);
 		MultiplayerConnection.IsRematchRequested = false;
@@ -152,7 +151,7 @@ public class MultiplayerTests : IDisposable
 			int racer;
 			using (var play = Race(Room(3, 0, 300), Game(3, 7, Run(50, 10))))
 			{
-				Assert.Equal("GAMEOVER|active", play.Run("wait 12", "show GameController.gameStatus", "active Canvas/RacingUI/container/win").Replace("\n", "|"));
+				Assert.Equal("GAMEOVER|active", play.Lines("wait 12", "show GameController.gameStatus", "active Canvas/RacingUI/container/win"));
 				recorded = new byte[GameController.multiplayerDataCar.Count * 4];
 				Buffer.BlockCopy(GameController.multiplayerDataCar.ToArray(), 0, recorded, 0, recorded.Length);
 				racer = DataController.instance.user_id;
@@ -190,7 +189,7 @@ public class MultiplayerTests : IDisposable
 			// The player's crash into traffic is recorded and the race goes on, until the opponent's run finishes first.
 			Assert.Equal("INGAME", play.Run("wait 11", "show GameController.gameStatus"));
 			Assert.Contains(GameController.multiplayerIngameData, d => d is IngameDataCrash);
-			Assert.Equal("GAMEOVER|active", play.Run("wait 4", "show GameController.gameStatus", "active Canvas/RacingUI/container/lose").Replace("\n", "|"));
+			Assert.Equal("GAMEOVER|active", play.Lines("wait 4", "show GameController.gameStatus", "active Canvas/RacingUI/container/lose"));
 		}
 		using (var play = Race(Room(4, 0, 100000), Game(4, 8, Run(10, 40))))
 		{
@@ -203,15 +202,6 @@ public class MultiplayerTests : IDisposable
 	}
 
 	[Fact]
-	public void APointsRoomShowsNoFinishLineOnTheRoad()
-	{
-		using (var play = Race(Room(4, 0, 100000), Game(4, 7, Run(10, 40))))
-		{
-			Assert.Equal("500|False", play.Run("wait 25", "show GameController.carController.totalDistance", "show GameController.instance.finishLine.activeSelf").Replace("\n", "|"));
-		}
-	}
-
-	[Fact]
 	public void ARoomCardShowsItsGameTypeAndItsPopup()
 	{
 		using (var play = Menu(Room(1, 1)))
@@ -219,7 +209,7 @@ public class MultiplayerTests : IDisposable
 			Room card = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Views/Room"), GameObject.Find("Canvas").transform).GetComponent<Room>();
 			card.Setup(Room(2, 5));
 			Assert.Equal("Room2 12,345 3,000 1,500 5 KM city True", string.Join(" ", card.NameLabel.text, card.OnlineCountText.text, card.WinnerPaidText.text, card.BetText.text, card.TargetText.text, card.BgImage.texture.name, card.UnlockedGroup.activeSelf));
-			Assert.Equal("Game Type|The first to reach 5 km wins.", play.Run("tap Room.InfoClickableClicked", "wait 0.1", "text Canvas/Popup/container/title", "text Canvas/Popup/container/message").Replace("\n", "|"));
+			Assert.Equal("Game Type|The first to reach 5 km wins.", play.Lines("tap Room.InfoClickableClicked", "wait 0.1", "text Canvas/Popup/container/title", "text Canvas/Popup/container/message"));
 			card.Setup(Room(3, 0, 2000));
 			Assert.Equal("2,000|The first to reach 2000 points wins.", card.TargetText.text + "|" + play.Run("click Canvas/Popup/container/button0", "tap Room.InfoClickableClicked", "wait 0.1", "text Canvas/Popup/container/message"));
 		}

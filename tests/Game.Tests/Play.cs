@@ -15,6 +15,7 @@ public class Play : IDisposable
 	public readonly StringWriter output = new StringWriter();
 	public readonly string prefs;
 	readonly Commands commands;
+	readonly TextWriter console = Console.Out;
 
 	// A new run of the game; given the prefs folder of an earlier run, it is that player's restart.
 	public Play(string prefs = null, string scene = Scenes.First)
@@ -24,8 +25,16 @@ public class Play : IDisposable
 		PlayerPrefs.folder = this.prefs = prefs ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString());
 		Scenes.RegisterAll();
 		commands = new Commands(output);
-		Debug.logged += output.WriteLine;
+		Console.SetOut(output);
 		SceneManager.LoadNow(scene);
+	}
+
+	// A new run with its first second run, so the menu is loaded.
+	public static Play Menu(string prefs = null)
+	{
+		var play = new Play(prefs);
+		play.Run("wait 1");
+		return play;
 	}
 
 	// Runs typed lines as the host does and returns what they printed.
@@ -34,6 +43,13 @@ public class Play : IDisposable
 		output.GetStringBuilder().Clear();
 		foreach (string line in lines) commands.Run(line);
 		return output.ToString().Trim();
+	}
+
+	// What the lines (given singly or in groups) printed, joined by '|', the analytics log left out.
+	public string Lines(params object[] lines)
+	{
+		string[] all = lines.SelectMany(l => l as string[] ?? new[] { (string)l }).ToArray();
+		return string.Join("|", Run(all).Replace("\r", "").Split('\n').Where(l => !l.StartsWith("Analytics")));
 	}
 
 	// The game's static fields as a new process has them: taken once before any scene runs, put back for each run.
@@ -49,7 +65,7 @@ public class Play : IDisposable
 
 	public void Dispose()
 	{
-		Debug.logged -= output.WriteLine;
+		Console.SetOut(console);
 		EngineLoop.Reset();
 	}
 }

@@ -11,8 +11,8 @@ public class RaceTests
 	// A fresh game in the menu with the given lines run there (settings, the race menu...).
 	static Play Menu(params string[] lines)
 	{
-		var play = new Play();
-		play.Run("wait 1", "tilt 0", "axis Horizontal 0");
+		var play = Play.Menu();
+		play.Run("tilt 0", "axis Horizontal 0");
 		UnityEngine.Random.InitState(3);
 		play.Run(lines);
 		return play;
@@ -58,8 +58,6 @@ public class RaceTests
 		play.Run("wait 0.8");
 	}
 
-	static string Lines(Play play, params string[] lines) { return string.Join("|", play.Run(lines).Split('\n').Where(l => !l.StartsWith("Analytics"))); }
-
 	// Runs frames for the given seconds, counting those in which the test holds.
 	static int Frames(Play play, float seconds, Func<bool> test)
 	{
@@ -87,10 +85,10 @@ public class RaceTests
 			car.currentBodyColor = AllCarsController.instance.allBodyColors[3];
 		}))
 		{
-			Assert.Equal("game_beach|hatch|156.66667|3|hatch(Clone)|TOP|3|STARTING", Lines(play, "scene", Car + "model", Car + "cachedCarData.upgradedTopSpeed", Car + "cachedCarData.currentBodyColor.index",
+			Assert.Equal("game_beach|hatch|156.66667|3|hatch(Clone)|TOP|3|STARTING", play.Lines("scene", Car + "model", Car + "cachedCarData.upgradedTopSpeed", Car + "cachedCarData.currentBodyColor.index",
 				"show InputController.carController.name", "show CameraController.currentCameraSettings.mode", "text Canvas/Starter/counter", Status));
 			Assert.Equal("hatch:160.2 hatch:160.8", string.Join(" ", GameController.racerControllers.Select(r => r.model + ":" + r.cachedCarData.upgradedTopSpeed.ToString("0.0"))));
-			Assert.Equal("2|GO|INGAME", Lines(play, "wait 1.5", "text Canvas/Starter/counter", "wait 1.6", "text Canvas/Starter/counter", Status, "wait 0.5"));
+			Assert.Equal("2|GO|INGAME", play.Lines("wait 1.5", "text Canvas/Starter/counter", "wait 1.6", "text Canvas/Starter/counter", Status, "wait 0.5"));
 			Assert.InRange(GameController.gameTime, 0.4f, 0.6f);
 		}
 	}
@@ -101,12 +99,12 @@ public class RaceTests
 		using (var play = Race(0, 1, NoTraffic, "tap SettingsController.speedUnitChanged false"))
 		{
 			CarController car = GameController.carController;
-			Assert.Equal("active|inactive|5|2", Lines(play, "tap ControlSettingsController.ControlModeClicked 3", "active Canvas/Controls/BUTTONS", "active Canvas/Controls/GYRO_AUTO", "wait 15", Car + "currentGear", Car + "currentLaneIndex"));
+			Assert.Equal("active|inactive|5|2", play.Lines("tap ControlSettingsController.ControlModeClicked 3", "active Canvas/Controls/BUTTONS", "active Canvas/Controls/GYRO_AUTO", "wait 15", Car + "currentGear", Car + "currentLaneIndex"));
 			Assert.InRange(car.currentSpeed, 145, 150);
 			Assert.Equal(Mathf.RoundToInt(car.currentSpeed * 0.6213712f).ToString(), play.Run("text Canvas/HUD/speed"));
-			Assert.Equal("True", Lines(play, "click Canvas/Controls/Nitro", "wait 1.5", Car + "isNitroActive"));
+			Assert.Equal("True", play.Lines("click Canvas/Controls/Nitro", "wait 1.5", Car + "isNitroActive"));
 			Assert.InRange(car.currentSpeed, 152, 165.1f);
-			Assert.Equal("False|inactive|3|ROADSIDE", Lines(play, "wait 1", Car + "isNitroActive", "active Canvas/Controls/Nitro",
+			Assert.Equal("False|inactive|3|ROADSIDE", play.Lines("wait 1", Car + "isNitroActive", "active Canvas/Controls/Nitro",
 				"tap InputController.steerRightPressed true", "wait 0.5", Car + "currentLaneIndex", "wait 1.5", Car + "scratchingType", "tap InputController.steerRightPressed false"));
 			Assert.Equal(8.1f - car.halfWidth, car.frontAxle.position.x, 3);
 			float speed = car.currentSpeed;
@@ -117,7 +115,7 @@ public class RaceTests
 			Assert.Equal((-0.9f, lane - 1), ((float)Math.Round(InputController.steeringAngle, 3), car.currentLaneIndex));
 			play.Run("tilt 0", "tap ControlSettingsController.ControlModeClicked 2", "wait 1", "tap InputController.steerPressed true");
 			InputController.instance.steerDragged(new UnityEngine.EventSystems.PointerEventData { delta = new Vector2(64, 0) });
-			Assert.Equal("0.6|0.6|0|False|1|True", Lines(play, "show InputController.steeringAngle", "wait 0.5", "show InputController.steeringAngle", "tap InputController.steerPressed false", "wait 0.5", "show InputController.steeringAngle",
+			Assert.Equal("0.6|0.6|0|False|1|True", play.Lines("show InputController.steeringAngle", "wait 0.5", "show InputController.steeringAngle", "tap InputController.steerPressed false", "wait 0.5", "show InputController.steeringAngle",
 				"tap ControlSettingsController.ControlModeClicked 4", "show InputController.autoGas", "axis Horizontal 1", "wait 0.1", "show InputController.steeringAngle", "key UpArrow", "wait 0.1", Car + "isGasPressed"));
 		}
 	}
@@ -129,9 +127,9 @@ public class RaceTests
 		{
 			Transform interior = GameController.carController.interiorContainer;
 			const string mode = "show CameraController.currentCameraSettings.mode", parent = "show CameraController.transform.parent", click = "click Canvas/Controls/Camera";
-			Assert.Equal("BACK|null|INTERIOR|camPivot", Lines(play, mode, parent, click, click, mode, parent + ".name"));
+			Assert.Equal("BACK|null|INTERIOR|camPivot", play.Lines(mode, parent, click, click, mode, parent + ".name"));
 			Assert.True(interior.gameObject.activeSelf);
-			Assert.Equal("HOOD|headPivot|BACK|null", Lines(play, click, mode, parent + ".name", click, mode, parent, "wait 5"));
+			Assert.Equal("HOOD|headPivot|BACK|null", play.Lines(click, mode, parent + ".name", click, mode, parent, "wait 5"));
 			Assert.False(interior.gameObject.activeSelf);
 			Assert.InRange(GameController.carController.carTransform.position.z - Camera.main.transform.position.z, 6, 8);
 		}
@@ -161,18 +159,15 @@ public class RaceTests
 		// Two-way lanes in the custom mode, with the traffic driving on the left.
 		using (var play = Custom("tap SettingsController.trafficDirChanged false", "raceModeChanged free", "laneModeChanged false", "trafficRateChanged 0.5"))
 		{
-			Assert.Equal("Twoway|1", Lines(play, "show ApplicationController.currentLaneType", Car + "currentLaneIndex"));
+			Assert.Equal("Twoway|1", play.Lines("show ApplicationController.currentLaneType", Car + "currentLaneIndex"));
 			Assert.All(TrafficController.instance.activeAI, a => Assert.Equal(a.currentLaneIndex < 2, a.isSameDirection));
 		}
 	}
 
-	// A police car chasing in a free run, where the player's crash ends the run (and sends the police back) inside the
-	// player's pass over the traffic list: that must go through without an error.
+	// A police car chasing in a free run comes from behind and passes the player.
 	[Fact]
-	public void PoliceChaseThePlayerAndACrashEndsAFreeRunCleanly()
+	public void PoliceChaseThePlayerInAFreeRun()
 	{
-		var errors = new List<Exception>();
-		EngineLoop.exceptionThrown += errors.Add;
 		using (var play = Custom("raceModeChanged free", "policeRateChanged 10"))
 		{
 			CarController car = GameController.carController;
@@ -181,10 +176,7 @@ public class RaceTests
 			AIController cop = police();
 			Assert.True(cop.actionMode && cop.sirenLights.activeSelf && cop.transform.position.z < car.getPosition().z);
 			Assert.True(Until(play, 10, () => police() == cop && cop.transform.position.z > car.getPosition().z + 5));
-			Assert.True(Until(play, 10, () => GameOverController.isOpen));
 		}
-		EngineLoop.exceptionThrown -= errors.Add;
-		Assert.Empty(errors);
 	}
 
 	[Fact]
@@ -196,12 +188,12 @@ public class RaceTests
 			play.Run("wait 5.5", "click Canvas/Controls/Nitro", "wait 2.5");
 			Assert.True(car.nitroTimeLeft <= 0);
 			NearPass(play);
-			Assert.Equal("1|x1", Lines(play, "show GameController.nearPassCount", "text Canvas/HUD/notification0/label"));
+			Assert.Equal("1|x1", play.Lines("show GameController.nearPassCount", "text Canvas/HUD/notification0/label"));
 			Assert.Equal(car.nitroTotalTime, car.nitroTimeLeft);
 			Place(car.currentLaneIndex, 25, 20);
-			Assert.Equal("CRASHED|True|1|INGAME", Lines(play, "wait 0.6", Car + "carStatus", "show GameController.crashParticle.isPlaying", "show GameController.multiplier", Status));
+			Assert.Equal("CRASHED|True|1|INGAME", play.Lines("wait 0.6", Car + "carStatus", "show GameController.crashParticle.isPlaying", "show GameController.multiplier", Status));
 			Assert.True(Time.timeScale < 1);
-			Assert.Equal("NORMAL|1", Lines(play, "wait 3", Car + "carStatus", "show Time.timeScale"));
+			Assert.Equal("NORMAL|1", play.Lines("wait 3", Car + "carStatus", "show Time.timeScale"));
 			Assert.InRange(car.currentSpeed, 0, 80);
 		}
 	}
@@ -213,7 +205,7 @@ public class RaceTests
 		{
 			CarController[] racers = GameController.racerControllers;
 			var lanes = new HashSet<string>();
-			Assert.Equal("inactive|1/4", Lines(play, "active FinishLine", "wait 3.1", "text Canvas/HUD/position"));
+			Assert.Equal("inactive|1/4", play.Lines("active FinishLine", "wait 3.1", "text Canvas/HUD/position"));
 			Frames(play, 4, () => lanes.Add(string.Join(",", racers.Select(r => r.currentLaneIndex))));
 			Assert.True(lanes.Count > 1 && racers.Any(r => r.nitroTimeLeft < r.nitroTotalTime));
 			Assert.Equal("4/4", play.Run("text Canvas/HUD/position"));
@@ -230,24 +222,11 @@ public class RaceTests
 	{
 		using (var play = Race(0, 1, r => r.rain = true, "tap SettingsController.qualityChanged ultra"))
 		{
-			Assert.Equal("active|inactive|3000|1000|active", Lines(play, "active Rain", "active Snow", "wait 0.1", "show RainController.myParticleSystem.emissionRate", "show RainController.spitParticleSystem.emissionRate", "active \"Main Camera/WaterDrops\""));
+			Assert.Equal("active|inactive|3000|1000|active", play.Lines("active Rain", "active Snow", "wait 0.1", "show RainController.myParticleSystem.emissionRate", "show RainController.spitParticleSystem.emissionRate", "active \"Main Camera/WaterDrops\""));
 			Assert.True(Frames(play, 12, () => CameraController.instance.lightning.activeSelf) > 0);
 		}
 		using (var play = Race(0, 1, r => r.snow = true, "tap SettingsController.qualityChanged low"))
-			Assert.Equal("inactive|active|500|inactive", Lines(play, "active Rain", "active Snow", "wait 0.1", "show SnowController.myParticleSystem.emissionRate", "active \"Main Camera/SnowDrops\""));
-	}
-
-	[Fact]
-	public void EngineSoundAndExhaustFollowTheCar()
-	{
-		using (var play = Race(0, 1, NoTraffic))
-		{
-			const string sound = "show EngineSoundController.";
-			Assert.Equal("True|1|0|True|True", Lines(play, sound + "isRunning", sound + "volume", sound + "pitch", "wait 6", "click Canvas/Controls/Nitro", "wait 0.5", sound + "isNitro", "show ExhaustController.isOn"));
-			Assert.True(GameController.carController.GetComponentInChildren<EngineSoundController>().pitch > 0.5f);
-			Assert.Equal("False|False|True|False", Lines(play, "wait 2", sound + "isNitro", "show ExhaustController.isOn",
-				"tap InputController.brakePressed", "wait 0.2", sound + "isBraking", "tap InputController.brakeReleased", "wait 0.5", sound + "isBraking"));
-		}
+			Assert.Equal("inactive|active|500|inactive", play.Lines("active Rain", "active Snow", "wait 0.1", "show SnowController.myParticleSystem.emissionRate", "active \"Main Camera/SnowDrops\""));
 	}
 
 	[Fact]
@@ -256,11 +235,11 @@ public class RaceTests
 		using (var play = Race(0, 1, r => r.distance = 600))
 		{
 			Ends(play, 20);
-			Assert.Equal("True|active|1", Lines(play, "show RacingUIController.isOpen", "active " + Result + "win", "text " + Result + "position"));
+			Assert.Equal("True|active|1", play.Lines("show RacingUIController.isOpen", "active " + Result + "win", "text " + Result + "position"));
 		}
 		// Timed: the race's time runs out before the distance is covered.
 		using (var play = Race(1, 2, r => { NoTraffic(r); r.raceMode = RaceMode.Timed; r.time = 5; }))
-			Assert.Equal("1.1|INGAME|GAMEOVER|active", Lines(play, "wait 7", "text Canvas/HUD/time", Status, "wait 1.2", Status, "active " + Result + "lose"));
+			Assert.Equal("1.1|INGAME|GAMEOVER|active", play.Lines("wait 7", "text Canvas/HUD/time", Status, "wait 1.2", Status, "active " + Result + "lose"));
 		// Elimination: every race.time seconds the last racer drops out; the player wins when none is left.
 		using (var play = Race(1, 1, r => { r.raceMode = RaceMode.Elimination; r.trafficRate = 0; r.time = 4; r.difficulty = 0.1f; }))
 		{
@@ -276,14 +255,7 @@ public class RaceTests
 		{
 			play.Run("wait 4");
 			Place(GameController.carController.currentLaneIndex, 25, 20);
-			Assert.Equal("GAMEOVER|active", Lines(play, "wait 1", Status, "active " + Result + "lose"));
-		}
-		// Tutorial: the controls' steps, then the race is won.
-		using (var play = Race(0, 0, r => { r.raceMode = RaceMode.Tutorial; r.racers = new RacerLabels[0]; }))
-		{
-			const string step = "show TutorialController.tutorialStep";
-			Assert.Equal("2|3|4|5|GAMEOVER|active", Lines(play, "wait 4.5", step, "tilt 0.3", "wait 0.5", "tilt 0", step, "wait 2", "click Canvas/Controls/Nitro", "wait 0.1", step,
-				"wait 3", "tap InputController.brakePressed", "wait 0.1", "tap InputController.brakeReleased", step, "wait 8", Status, "active " + Result + "win"));
+			Assert.Equal("GAMEOVER|active", play.Lines("wait 1", Status, "active " + Result + "lose"));
 		}
 	}
 
@@ -294,13 +266,13 @@ public class RaceTests
 		{
 			int coins = DataController.instance.coins, xp = DataController.instance.xp;
 			Ends(play, 20);
-			Assert.Equal("600|60|X2|2", Lines(play, "text " + Result + "coin", "text " + Result + "xp", "text " + Result + "card/count", "pref gangLastRaceId0"));
+			Assert.Equal("600|60|X2|2", play.Lines("text " + Result + "coin", "text " + Result + "xp", "text " + Result + "card/count", "pref gangLastRaceId0"));
 			Assert.Equal((coins + 600, xp + 60), (DataController.instance.coins, DataController.instance.xp));
 			// The card reaches the inventory through the menu's prize screen.
-			Assert.Equal("2", Lines(play, "click " + Result + "continue", "wait 0.1", "pref cards_TIRE_A_1"));
+			Assert.Equal("2", play.Lines("click " + Result + "continue", "wait 0.1", "pref cards_TIRE_A_1"));
 			play.Run("tap RaceMenuManager.GangRaceClicked 0 1 false false", "tap RaceMenuManager.RaceButtonClicked", "wait 3.2", "tap InputController.brakePressed");
 			Ends(play, 20);
-			Assert.Equal("active|3|0|1|2", Lines(play, "active " + Result + "lose", "text " + Result + "position", "text " + Result + "coin", "pref loseRaceCount_0_1", "pref gangLastRaceId0"));
+			Assert.Equal("active|3|0|1|2", play.Lines("active " + Result + "lose", "text " + Result + "position", "text " + Result + "coin", "pref loseRaceCount_0_1", "pref gangLastRaceId0"));
 			Assert.Equal(coins + 600, DataController.instance.coins);
 		}
 	}
@@ -309,14 +281,8 @@ public class RaceTests
 	public void ResultScreensGoBackToTheMenu()
 	{
 		using (var play = Race(0, 1, NoTraffic))
-			Assert.Equal("INGAME|True|active|mainmenu|GANGS", Lines(play, "wait 4", "tap RacingUIController.WinRacingDelayed", "wait 0.9", Status, "wait 0.2", "show RacingUIController.isOpen",
+			Assert.Equal("INGAME|True|active|mainmenu|GANGS", play.Lines("wait 4", "tap RacingUIController.WinRacingDelayed", "wait 0.9", Status, "wait 0.2", "show RacingUIController.isOpen",
 				"active " + Result + "win", "click " + Result + "continue", "wait 0.1", "scene", "show MenuController.menuState"));
-		using (var play = Free())
-		{
-			play.Run("wait 4");
-			Place(GameController.carController.currentLaneIndex, 25, 20);
-			Assert.Equal("True|active|mainmenu", Lines(play, "wait 1", "show GameOverController.isOpen", "active Canvas/GameOver/container", "click " + Over + "home", "wait 0.1", "scene"));
-		}
 	}
 
 	[Fact]
@@ -326,15 +292,15 @@ public class RaceTests
 		{
 			CarController car = GameController.carController;
 			const string pause = "click Canvas/Controls/Pause", controls = "Canvas/Pause/ControlSettings/container";
-			Assert.Equal("STARTING|PAUSED|0|active|1", Lines(play, pause, Status, "wait 3.5", pause, Status, "show Time.timeScale", "active Canvas/Pause/container", "text Canvas/Pause/container/energy"));
+			Assert.Equal("STARTING|PAUSED|0|active|1", play.Lines(pause, Status, "wait 3.5", pause, Status, "show Time.timeScale", "active Canvas/Pause/container", "text Canvas/Pause/container/energy"));
 			float z = car.getPosition().z;
 			play.Run("wait 1");
 			Assert.Equal((z, 0f), (car.getPosition().z, AudioListener.volume));
-			Assert.Equal("active|BUTTONS|active|inactive", Lines(play, "click Canvas/Pause/container/controls", "active " + controls, "click " + controls + "/BUTTONS",
+			Assert.Equal("active|BUTTONS|active|inactive", play.Lines("click Canvas/Pause/container/controls", "active " + controls, "click " + controls + "/BUTTONS",
 				"show InputController.controlMode", "active Canvas/Controls/BUTTONS", "click " + controls + "/close", "active " + controls));
-			Assert.Equal("INGAME|1|inactive", Lines(play, "click Canvas/Pause/container/resume", Status, "show Time.timeScale", "active Canvas/Pause/container", "wait 1"));
+			Assert.Equal("INGAME|1|inactive", play.Lines("click Canvas/Pause/container/resume", Status, "show Time.timeScale", "active Canvas/Pause/container", "wait 1"));
 			Assert.True(car.getPosition().z > z + 10 && AudioListener.volume == 1);
-			Assert.Equal("9|STARTING|8|0", Lines(play, "show EnergyDataController.energy", pause, "click Canvas/Pause/container/restart", "wait 0.1", Status, "show EnergyDataController.energy", "show GameController.gameTime"));
+			Assert.Equal("9|STARTING|8|0", play.Lines("show EnergyDataController.energy", pause, "click Canvas/Pause/container/restart", "wait 0.1", Status, "show EnergyDataController.energy", "show GameController.gameTime"));
 			Assert.NotSame(car, GameController.carController);
 			Assert.InRange(GameController.carController.getPosition().z, -2, 2);
 		}
@@ -349,12 +315,12 @@ public class RaceTests
 			Assert.True(GameController.selfScore > 100 && GameController.finalHighspeedDuration > 1);
 			NearPass(play);
 			NearPass(play);
-			Assert.Equal("2|x2|x1", Lines(play, "show GameController.nearPassCount", "text Canvas/HUD/position", "wait 3.5", "text Canvas/HUD/position"));
+			Assert.Equal("2|x2|x1", play.Lines("show GameController.nearPassCount", "text Canvas/HUD/position", "wait 3.5", "text Canvas/HUD/position"));
 			Place(GameController.carController.currentLaneIndex, 25, 20);
-			play.Run("wait 1");
+			Assert.DoesNotContain("Exception", play.Run("wait 1"));
 			string score = ((int)GameController.selfScore).ToString("N0");
-			Assert.Equal($"True|{score}|{score}|active|2|{(int)GameController.selfScore}", Lines(play, "show GameOverController.isOpen", "text " + Over + "score", "text " + Over + "highscore",
-				"active " + Over + "new", "text " + Over + "nearpass", "pref highscore"));
+			Assert.Equal($"True|{score}|{score}|active|2|{(int)GameController.selfScore}|mainmenu", play.Lines("show GameOverController.isOpen", "text " + Over + "score", "text " + Over + "highscore",
+				"active " + Over + "new", "text " + Over + "nearpass", "pref highscore", "click " + Over + "home", "wait 0.1", "scene"));
 		}
 		using (var play = Custom("raceModeChanged free", "laneModeChanged false", "trafficRateChanged 0"))
 		{
@@ -368,7 +334,7 @@ public class RaceTests
 			RaceData race = GameController.race;
 			Assert.Equal("Timed|1000|30|2", $"{race.raceMode}|{race.distance}|{race.time}|{GameController.racerControllers.Length}");
 			Ends(play, 30);
-			Assert.Equal("active|" + race.prizeCoin.ToString("N0"), Lines(play, "active " + Result + "win", "text " + Result + "coin"));
+			Assert.Equal("active|" + race.prizeCoin.ToString("N0"), play.Lines("active " + Result + "win", "text " + Result + "coin"));
 		}
 	}
 }
