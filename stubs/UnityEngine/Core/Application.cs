@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's Application, Screen, SystemInfo, QualitySettings and Input: values kept, and input
-// that the host sets (keys pressed for a frame, axes, tilt, touches) in place of a device.
+// that the host sets (keys pressed for a frame, axes, tilt) in place of a device.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -13,8 +13,7 @@ namespace UnityEngine
 		public static bool isPlaying { get { return true; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static int targetFrameRate { get; set; }
-		public static readonly List<string> openedURLs = new List<string>();
-		public static void OpenURL(string url) { openedURLs.Add(url); Debug.Log("OpenURL " + url); }
+		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
 	}
 
 	public static class Screen
@@ -31,9 +30,7 @@ namespace UnityEngine
 
 	public static class QualitySettings
 	{
-		static int level;
-		public static void SetQualityLevel(int index) { level = index; }
-		public static int GetQualityLevel() { return level; }
+		public static void SetQualityLevel(int index) { }
 	}
 
 	public struct Touch
@@ -46,7 +43,6 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
 		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		static int keyFrame = -1;
-		public static readonly List<Touch> touches = new List<Touch>();
 		public static Vector3 acceleration { get; set; }
 
 		// The host presses or releases a key; GetKeyDown/GetKeyUp see it during the next frame.
@@ -61,7 +57,7 @@ namespace UnityEngine
 		public static bool GetKeyUp(KeyCode key) { Clear(); return Time.frameCount == keyFrame && up.Contains(key); }
 		public static void SetAxis(string axis, float value) { axes[axis] = value; }
 		public static float GetAxis(string axis) { return axes.TryGetValue(axis, out float v) ? v : 0f; }
-		public static int touchCount { get { return touches.Count; } }
-		public static Touch GetTouch(int index) { return touches[index]; }
+		public static int touchCount { get { return 0; } }
+		public static Touch GetTouch(int index) { throw new System.ArgumentException("Index out of bounds."); }
 	}
 }

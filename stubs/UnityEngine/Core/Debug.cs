@@ -1,17 +1,11 @@
-// Stand-in for UnityEngine's Debug: log lines go to the standard output (and to Debug.logged, for the host and tests).
+// Stand-in for UnityEngine's Debug: log lines go to the standard output.
 using System;
 
 namespace UnityEngine
 {
 	public static class Debug
 	{
-		public static event Action<string> logged;
-
-		static void Write(string line)
-		{
-			Console.WriteLine(line);
-			logged?.Invoke(line);
-		}
+		static void Write(string line) { Console.WriteLine(line); }
 
 		public static void Log(object message) { Write(message?.ToString() ?? "Null"); }
 		public static void LogError(object message) { Write("Error: " + message); }

@@ -20,9 +20,6 @@ namespace UnityEngine
 		internal static int holdAwake;
 		internal static bool buildingAsset;
 
-		// Raised for each message that throws, after it is logged; the host and tests may watch it.
-		public static event Action<Exception> exceptionThrown;
-
 		internal static MethodInfo Method(Type type, string name)
 		{
 			string key = type.FullName + ":" + name;
@@ -39,16 +36,10 @@ namespace UnityEngine
 			if (m == null) return null;
 			object result;
 			try { result = m.Invoke(c, m.GetParameters().Length == 1 ? new[] { arg } : null); }
-			catch (TargetInvocationException e) { Report(e.InnerException); return null; }
+			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
 			if (result is System.Collections.IEnumerator routine && m.ReturnType == typeof(System.Collections.IEnumerator) && (name == "Start" || name == "Awake" || name == "OnEnable"))
 				((MonoBehaviour)c).StartCoroutine(routine);
 			return result;
-		}
-
-		internal static void Report(Exception e)
-		{
-			Debug.LogException(e);
-			exceptionThrown?.Invoke(e);
 		}
 
 		internal static void Live(Component c)

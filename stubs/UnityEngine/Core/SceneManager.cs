@@ -34,11 +34,7 @@ namespace UnityEngine.SceneManagement
 			EngineLoop.Unload(false);
 			active = new Scene { sceneName = sceneName };
 			EngineLoop.Build(builders[sceneName]);
-			sceneLoaded?.Invoke(active);
 		}
-
-		// Raised when a scene has been built; the host's own notice, not the engine's.
-		public static event Action<Scene> sceneLoaded;
 
 		internal static void LoadPending() { if (pending != null) LoadNow(pending); }
 	}

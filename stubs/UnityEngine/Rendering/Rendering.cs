@@ -69,7 +69,6 @@ namespace UnityEngine
 		public float GetFloat(string property) { return Get<float>(property); }
 		public void SetVector(int id, Vector4 value) { values[id] = value; }
 		public void SetTexture(string property, Texture value) { values[Shader.PropertyToID(property)] = value; }
-		public Texture GetTexture(string property) { return Get<Texture>(property); }
 		public void SetTextureScale(string property, Vector2 value) { values[Shader.PropertyToID(property + "_ST")] = value; }
 	}
 
