@@ -19,7 +19,10 @@ public class AppTests
 		{
 			Assert.DoesNotContain("FIRST_LAUNCH", play.Run("wait 1"));
 			Assert.Equal("2|DE", play.Lines("show DataController.launchCount", "show ApplicationController.instance.syncedData.countryCode"));
+			// Full for an hour: the refill clock starts at the spend.
+			EnergyDataController.lastFreeEnergyTime = Utilities.currentTimeStampDouble - 3600;
 			EnergyDataController.UseEnergy(3);
+			Assert.Equal("7", play.Run("wait 1.1", "show EnergyDataController.energy"));
 			EnergyDataController.lastFreeEnergyTime = Utilities.currentTimeStampDouble - 301;
 			Assert.Equal("8", play.Run("wait 1.1", "show EnergyDataController.energy"));
 		}

@@ -23,10 +23,11 @@ public class GarageTests
 	[Fact]
 	public void ListsEveryOwnedCarAndLoadsTheSelectedOneWithItsSavedLook()
 	{
-		using (var play = new Play())
+		using (var play = Play.Menu())
 		{
-			play.Run("wait 0.1", "tap AllCarsController.SetCarFreeUntil coupe 2000000000", "tap PlayerPrefs.SetInt carCurrentBodyColor_coupe 4",
-				"tap PlayerPrefs.SetInt carCurrentBodyDecal_coupe 2", "tap PlayerPrefs.SetInt fuel_coupe 5", "wait 1", "tap MenuController.DisplayScreen GARAGE true Cases", "wait 0.1");
+			// A car lent while the menu is open joins the list.
+			play.Run("tap PlayerPrefs.SetInt carCurrentBodyColor_coupe 4", "tap PlayerPrefs.SetInt carCurrentBodyDecal_coupe 2", "tap PlayerPrefs.SetInt fuel_coupe 5",
+				"push {\"freeCar\":\"coupe\",\"freeDuration\":7200}", "tap MenuController.DisplayScreen GARAGE true Cases", "wait 0.1");
 			string coupe = G + "CarList/container/coupe/";
 			Assert.Equal(3, GameObject.Find(G + "CarList/container").transform.childCount);
 			Assert.Equal("Hatch|Coupe|255|5", play.Lines("text " + G + "CarList/container/hatch/Name", "text " + coupe + "Name", "text " + coupe + "PRank/value", "text " + coupe + "Fuel/value"));

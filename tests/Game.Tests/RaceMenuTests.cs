@@ -27,6 +27,8 @@ public class RaceMenuTests
 			Assert.Equal("Harbour Kings|Captain Ruiz|inactive", play.Lines("text gang0/gang", "text gang0/name", "active gang0/progress"));
 			Assert.Equal("Dune Runners|Sandstorm Sal|25|active|inactive", play.Lines("text gang1/gang", "text gang1/name", "text gang1/progress/value", "active gang1/active", "active gang1/lock"));
 			Assert.Equal("Neon Syndicate|active|inactive", play.Lines("text gang2/gang", "active gang2/lock", "active gang2/progress"));
+			// The group of four is named after its fourth crew.
+			Assert.Equal("Frost Wolves|active|Frost Wolves", play.Lines("text gang3/gang", "active gang3/lock", "text GangItem(Clone)/name"));
 		}
 	}
 
@@ -133,7 +135,7 @@ public class RaceMenuTests
 			play.Run("click customize/mode", "toggle modes/elimination on", "click racers/count/plus", "slider time/slider 90", "slider difficulty/slider 1", "slider trafficRate 0.8");
 			Assert.Equal("Elimination|Big Prize|inactive|inactive|active|4|01:00", play.Lines("text customize/modeLabel", "text customize/prizeTitle", "active lanes", "active racing/distance", "active racing/time", "text racers/count/value", "text time/label"));
 			play.Run("click customize/start");
-			Assert.Equal("Customized|Elimination|[Racer7, Racer8, Boss1, Boss2]|60|0.1|0.8|active|Elimination", play.Lines("show RacingController.currentRacingType", "show RacingController.customizedRace.raceMode",
+			Assert.Equal("Customized|Elimination|[Racer8, Boss1, Boss2, Boss3]|60|0.1|0.8|active|Elimination", play.Lines("show RacingController.currentRacingType", "show RacingController.customizedRace.raceMode",
 				"show RacingController.customizedRace.racers", "show RacingController.customizedRace.time", "show RacingController.customizedRace.policeRate", "show RacingController.customizedRace.trafficRate",
 				"active Loading/racing", "text racing/title/title"));
 			play.Run("wait 0.1");
@@ -145,6 +147,18 @@ public class RaceMenuTests
 			Assert.Equal("Elimination|4|1|0.8", play.Lines("text customize/modeLabel", "text racers/count/value", "text police/value", "show CustomizeUIController.trafficRateSlider.value"));
 			play.Run("click customize/close");
 			Assert.Equal("inactive|MAP", play.Lines("active MAP/customize", "show MenuController.menuState"));
+		}
+	}
+
+	[Fact]
+	public void ACustomRaceAfterANightCrewRaceRunsOnTheMapsLevelByDay()
+	{
+		using (var play = Play.Menu())
+		{
+			play.Run("tap MenuController.DisplayScreen RACES true Cases", "tap RaceMenuManager.GangRaceClicked 1 3 false false", "tap RaceMenuManager.RaceButtonClicked", "wait 4", "tap InputController.homeClicked", "wait 0.1");
+			play.Run("tap MenuController.DisplayScreen MAP true Cases", "wait 0.2", "click MAP/custom");
+			Assert.Equal("0.95c|True", play.Lines("text customize/prize", "show CustomizeUIController.weatherRain.interactable"));
+			Assert.Equal("Village|Day|Day", play.Lines("click customize/start", "show ApplicationController.currentLevelType", "show RacingController.customizedRace.weatherType", "show ApplicationController.currentWeatherType"));
 		}
 	}
 

@@ -240,7 +240,7 @@ public class RaceTests
 		// Timed: the race's time runs out before the distance is covered.
 		using (var play = Race(1, 2, r => { NoTraffic(r); r.raceMode = RaceMode.Timed; r.time = 5; }))
 			Assert.Equal("1.1|INGAME|GAMEOVER|active", play.Lines("wait 7", "text Canvas/HUD/time", Status, "wait 1.2", Status, "active " + Result + "lose"));
-		// Elimination: every race.time seconds the last racer drops out; the player wins when none is left.
+		// Elimination: every race.time seconds the last racer drops out; the player wins when the last rival drops out.
 		using (var play = Race(1, 1, r => { r.raceMode = RaceMode.Elimination; r.trafficRate = 0; r.time = 4; r.difficulty = 0.1f; }))
 		{
 			play.Run("wait 6.9");
@@ -249,6 +249,7 @@ public class RaceTests
 			Assert.Equal(2, GameController.racerControllers.Count(r => r.inGame));
 			Ends(play, 15);
 			Assert.Equal("active", play.Run("active " + Result + "win"));
+			Assert.InRange(GameController.gameTime, 11.9f, 12.1f);
 		}
 		// NoCrash: a crash loses the race.
 		using (var play = Race(1, 0, r => { r.raceMode = RaceMode.NoCrash; r.racers = new RacerLabels[0]; }))
@@ -281,8 +282,12 @@ public class RaceTests
 	public void ResultScreensGoBackToTheMenu()
 	{
 		using (var play = Race(0, 1, NoTraffic))
+		{
+			Assert.Equal("mainmenu|GARAGE", play.Lines("wait 4", "tap InputController.garageClicked", "wait 0.1", "scene", "show MenuController.menuState"));
+			play.Run("tap MenuController.DisplayScreen RACES true Cases", "tap RaceMenuManager.GangRaceClicked 0 1 false false", "tap RaceMenuManager.RaceButtonClicked", "wait 0.04");
 			Assert.Equal("INGAME|True|active|mainmenu|GANGS", play.Lines("wait 4", "tap RacingUIController.WinRacingDelayed", "wait 0.9", Status, "wait 0.2", "show RacingUIController.isOpen",
 				"active " + Result + "win", "click " + Result + "continue", "wait 0.1", "scene", "show MenuController.menuState"));
+		}
 	}
 
 	[Fact]

@@ -41,7 +41,7 @@ public class StoreTests
 	{
 		using (var play = Play.Menu())
 		{
-			// As the server's settings send them: FBLIKE, SIGNIN, RATE, APP, MAIL, TWITTER.
+			// Each type the server's settings may send: FBLIKE, SIGNIN, RATE, APP, MAIL, TWITTER.
 			ApplicationController.instance.syncedData.freeOffers = JsonConvert.DeserializeObject<List<FreeOfferData>>(
 				"[{offerType:0,coins:100},{offerType:1,coins:100},{offerType:2,coins:100},{offerType:3,coins:100,appName:'Example App',appPackage:'com.example.app'},{offerType:4,coins:100},{offerType:6,coins:100}]");
 			play.Run("tap MenuController.DisplayScreen STORE true Packages", "wait 0.1");
@@ -53,6 +53,30 @@ public class StoreTests
 				"show StoreController.freeOffersContainer.childCount", "text Canvas/Store/container/free/offers/FreeOffer(Clone)/title"));
 			play.Run("tap StoreController.OnApplicationPause true", "wait 6", "tap StoreController.OnApplicationPause false");
 			Assert.Equal("100", play.Lines("show DataController.instance.coins"));
+		}
+	}
+
+	[Fact]
+	public void AFreeOfferFromTheServerStaysCompletedAndUnpaidAfterRestarts()
+	{
+		using (new Server())
+		{
+			string prefs;
+			using (var play = Play.Menu())
+			{
+				prefs = play.prefs;
+				play.Run("tap MenuController.DisplayScreen STORE true Packages", "wait 0.1");
+				StoreController.instance.getOfferWithType(FreeOfferType.FBLIKE).button.onClick.Invoke();
+				play.Run("tap StoreController.OnApplicationPause true", "wait 6", "tap StoreController.OnApplicationPause false", "wait 1");
+				Assert.Equal(100, DataController.instance.coins);
+			}
+			for (int start = 0; start < 2; start++)
+				using (var play = Play.Menu(prefs))
+				{
+					play.Run("tap MenuController.DisplayScreen STORE true Packages", "wait 0.1", "tap StoreController.OnApplicationPause true", "wait 6", "tap StoreController.OnApplicationPause false", "wait 0.1");
+					Assert.Equal("100|4", play.Lines("show DataController.instance.coins", "show StoreController.freeOffersContainer.childCount"));
+					Assert.Null(StoreController.instance.getOfferWithType(FreeOfferType.FBLIKE));
+				}
 		}
 	}
 

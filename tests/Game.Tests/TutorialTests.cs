@@ -107,8 +107,11 @@ public class TutorialTests
 	{
 		using (var play = Play.Menu())
 		{
+			// After a crew race: the scenario has none of its racers.
+			play.Run("tap MenuController.DisplayScreen RACES true Cases", "tap RaceMenuManager.GangRaceClicked 0 1 false false", "tap RaceMenuManager.RaceButtonClicked", "wait 4", "tap InputController.homeClicked", "wait 0.1");
 			play.Run("tap MenuController.DisplayScreen GARAGE true Cases", "tap SettingsController.buttonResetGameClicked", "wait 0.2", "click Canvas/Popup/container/button1", "wait 0.1");
 			Assert.Equal(GameStatus.SCENARIO, GameController.gameStatus);
+			Assert.Empty(GameController.racerControllers);
 			Assert.Equal("scenario|(none)|hatch|hatch|inactive", play.Lines("scene", "pref CARBUILD", "show ScenarioController.carController.model",
 				"show CameraController.carController.model", "active Canvas/Controls/Nitro"));
 			Transform car = ScenarioController.carController.carTransform;
