@@ -1,4 +1,4 @@
-// The typed lines of the host: taps on handlers, toggles, sliders and fields, waiting, and looking at values.
+// The typed lines of the host: taps on handlers, presses and drags, toggles, sliders and fields, waiting, and looking at values.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public class Commands
@@ -38,6 +39,9 @@ public class Commands
 				case "tap": Tap(words[1], words.Skip(2).ToArray()); break;
 				case "tapat": Tap(words[2], words.Skip(3).ToArray(), GameObject.Find(words[1]) ?? throw new ArgumentException("no active object at " + words[1])); break;
 				case "click": Find<Button>(words[1]).onClick.Invoke(); break;
+				case "press": Pointer<IPointerDownHandler>(words, h => h.OnPointerDown(new PointerEventData())); break;
+				case "release": Pointer<IPointerUpHandler>(words, h => h.OnPointerUp(new PointerEventData())); break;
+				case "drag": Pointer<IDragHandler>(words, h => h.OnDrag(new PointerEventData { delta = new Vector2(float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture)) })); break;
 				case "toggle": Find<Toggle>(words[1]).isOn = words[2] == "on"; break;
 				case "slider": Find<Slider>(words[1]).value = float.Parse(words[2], CultureInfo.InvariantCulture); break;
 				case "input": Find<InputField>(words[1]).text = string.Join(" ", words.Skip(2)); break;
@@ -77,6 +81,15 @@ public class Commands
 	{
 		GameObject go = GameObject.Find(path) ?? throw new ArgumentException("no active object at " + path);
 		return go.GetComponent<T>() ?? throw new ArgumentException(path + " has no " + typeof(T).Name);
+	}
+
+	// A touch on the object at the path (press, release, drag): the event sent to its handlers, as the event system does.
+	static void Pointer<T>(string[] words, Action<T> send)
+	{
+		GameObject go = GameObject.Find(words[1]) ?? throw new ArgumentException("no active object at " + words[1]);
+		T[] handlers = go.GetComponents<T>();
+		if (handlers.Length == 0) throw new ArgumentException(words[1] + " takes no " + words[0]);
+		foreach (T handler in handlers) send(handler);
 	}
 
 	// The live component of the named type, on the given object if one is named (or a static class of that name).

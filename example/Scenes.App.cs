@@ -1,5 +1,5 @@
-// The app's part of the scenes: ApplicationController (kept across scenes), the sound pool of each scene, and in
-// the menu the popup, the settings screen and the energy panel.
+// The app's part of the scenes: ApplicationController (kept across scenes), the sound pool of each scene, the popup
+// of the menu and the race scenes, and in the menu the settings screen and the energy panel.
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -24,19 +24,7 @@ public static partial class Scenes
 
 	static void AppMenu(Transform canvas)
 	{
-		Add<PopupController>("Popup", canvas, popup =>
-		{
-			popup.container = Object("container", popup.transform, true, false);
-			popup.titleLabel = UI<Text>("title", popup.container.transform);
-			popup.messageLabel = UI<Text>("message", popup.container.transform);
-			Button("close", popup.container.transform, popup.buttonCloseClicked);
-			for (int i = 0; i < 2; i++)
-			{
-				Button button = Button("button" + i, popup.container.transform);
-				button.gameObject.SetActive(false);
-				popup.usableButtons.Add(new PopupButton { gameObject = button.gameObject, buttonSprite = button.GetComponent<Image>(), buttonLabel = UI<Text>("label", button.transform) });
-			}
-		});
+		Popup(canvas);
 		Add<SettingsController>("Settings", canvas, settings =>
 		{
 			Transform c = (settings.container = Object("container", settings.transform, true, false)).transform;
@@ -47,15 +35,18 @@ public static partial class Scenes
 			settings.speedUnitKMHToggle = UI<Toggle>("kmh", c);
 			settings.speedUnitKMHToggle.onValueChanged.AddListener(settings.speedUnitChanged);
 			settings.speedUnitMPHToggle = UI<Toggle>("mph", c);
+			Group(UI<ToggleGroup>("units", c), settings.speedUnitKMHToggle, settings.speedUnitMPHToggle);
 			settings.trafficDirRightToggle = UI<Toggle>("right", c);
 			settings.trafficDirRightToggle.onValueChanged.AddListener(settings.trafficDirChanged);
 			settings.trafficDirLeftToggle = UI<Toggle>("left", c);
+			Group(UI<ToggleGroup>("traffic", c), settings.trafficDirRightToggle, settings.trafficDirLeftToggle);
 			settings.sensitivitySlider = UI<Slider>("sensitivity", c);
 			settings.sensitivitySlider.maxValue = 10;
 			settings.sensitivitySlider.onValueChanged.AddListener(settings.sensitivityChanged);
 			settings.controlList = SelectBox("control", c, settings.controlChanged, "gyro", "buttons", "wheel", "joystick");
 			settings.accelerationList = SelectBox("acceleration", c, settings.accelerationChanged, "manuel", "auto");
 			settings.qualityList = SelectBox("quality", c, settings.qualityChanged, "low", "medium", "high", "ultra");
+			SelectBox("camera", c, settings.cameraChanged, "top", "helmet", "hood", "back");
 			settings.languageList = SelectBox("language", c, settings.languageChanged);
 			Add<CountrySelectBox>("country", c, box =>
 			{
@@ -81,6 +72,24 @@ public static partial class Scenes
 		});
 	}
 
+	// The popup, in the menu and the race scenes.
+	static void Popup(Transform canvas)
+	{
+		Add<PopupController>("Popup", canvas, popup =>
+		{
+			popup.container = Object("container", popup.transform, true, false);
+			popup.titleLabel = UI<Text>("title", popup.container.transform);
+			popup.messageLabel = UI<Text>("message", popup.container.transform);
+			Button("close", popup.container.transform, popup.buttonCloseClicked);
+			for (int i = 0; i < 2; i++)
+			{
+				Button button = Button("button" + i, popup.container.transform);
+				button.gameObject.SetActive(false);
+				popup.usableButtons.Add(new PopupButton { gameObject = button.gameObject, buttonSprite = button.GetComponent<Image>(), buttonLabel = UI<Text>("label", button.transform) });
+			}
+		});
+	}
+
 	// The scene's sound pool; built last, so that the volumes the other objects set on waking are read at its Start.
 	public static MenuSoundController Sound()
 	{
@@ -92,6 +101,7 @@ public static partial class Scenes
 		});
 	}
 
+	// A switch as the settings view holds it: checked, as sound is on by default.
 	static Checkbox Checkbox(string name, Transform parent, UnityEngine.Events.UnityAction<bool> changed)
 	{
 		return Add<Checkbox>(name, parent, box =>
@@ -99,6 +109,7 @@ public static partial class Scenes
 			box.toggleTransform = UI<RectTransform>("knob", box.transform);
 			box.activeTransform = UI<RectTransform>("active", box.transform);
 			box.toggleLabel = UI<Text>("label", box.transform);
+			box.isChecked = true;
 			box.eventListener.AddListener(changed);
 		});
 	}

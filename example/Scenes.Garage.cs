@@ -163,7 +163,7 @@ public static partial class Scenes
 			menu.screens = screens;
 			menu.garage = garage;
 			menu.raceMenu = raceMenu;
-			menu.garageNotification = Object("notification", Object("garage", screens.Find("HOME"), true).transform, true, false);
+			menu.garageNotification = Object("notification", screens.Find("HOME/garage"), true, false);
 		});
 	}
 

@@ -1,8 +1,10 @@
 // The race scenes ("game_beach", "game_beach_night", "game"): the level, the traffic, GameController with its
-// finish line and weather, the camera, and the race's panels on the canvas. The three are built alike.
+// finish line and weather, the camera, and the race's panels and popup on the canvas. The three are built alike.
 using System;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static partial class Scenes
@@ -60,8 +62,9 @@ public static partial class Scenes
 			Button("controls", c, pause.ButtonControlsClicked);
 			pause.controlSettingsController = Add<ControlSettingsController>("ControlSettings", pause.transform, settings =>
 			{
+				// The modes that the settings screen's control list knows.
 				Transform s = (settings.container = Object("container", settings.transform, true, false)).transform;
-				foreach (ControlMode m in Enum.GetValues(typeof(ControlMode))) Button(m.ToString(), s, () => settings.ControlModeClicked((int)m));
+				foreach (ControlMode m in new[] { ControlMode.GYRO_AUTO, ControlMode.BUTTONS, ControlMode.STEERING_WHEEL, ControlMode.JOYSTICK }) Button(m.ToString(), s, () => settings.ControlModeClicked((int)m));
 				Button("close", s, settings.Hide);
 			});
 		});
@@ -76,6 +79,8 @@ public static partial class Scenes
 			result.cardGO = Object("card", c, true);
 			result.cardText = UI<Text>("count", result.cardGO.transform);
 			Button("continue", c, result.ButtonContinueClicked);
+			Button("next", c, input.nextClicked);
+			Button("garage", c, input.garageClicked);
 		});
 		Add<GameOverController>("GameOver", canvas, over =>
 		{
@@ -88,7 +93,9 @@ public static partial class Scenes
 			over.wrongLaneText = UI<Text>("wronglane", c);
 			Button("home", c, input.homeClicked);
 			Button("restart", c, input.restartClicked);
+			Button("garage", c, input.garageClicked);
 		});
+		Popup(canvas);
 		Sound();
 	}
 
@@ -138,7 +145,16 @@ public static partial class Scenes
 			controls.controlModeMappings = Enum.GetValues(typeof(ControlMode)).Cast<ControlMode>().Select(m =>
 			{
 				Transform root = Object(m.ToString(), controls.transform, true, false).transform;
-				return new ControlModeMapping { id = m.ToString(), controlMode = m, rootGO = root.gameObject, gasSprite = UI<Image>("gas", root), brakeSprite = UI<Image>("brake", root) };
+				var mapping = new ControlModeMapping { id = m.ToString(), controlMode = m, rootGO = root.gameObject, gasSprite = UI<Image>("gas", root), brakeSprite = UI<Image>("brake", root) };
+				Trigger(mapping.gasSprite, e => controls.gasPressed(), e => controls.gasReleased());
+				Trigger(mapping.brakeSprite, e => controls.brakePressed(), e => controls.brakeReleased());
+				if (m == ControlMode.BUTTONS)
+				{
+					Trigger(UI<Image>("left", root), e => controls.steerLeftPressed(true), e => controls.steerLeftPressed(false));
+					Trigger(UI<Image>("right", root), e => controls.steerRightPressed(true), e => controls.steerRightPressed(false));
+				}
+				if (m == ControlMode.STEERING_WHEEL) Trigger(UI<Image>("wheel", root), e => controls.steerPressed(true), e => controls.steerPressed(false), controls.steerDragged);
+				return mapping;
 			}).ToArray();
 			controls.nitroButtonGO = Button("Nitro", controls.transform, controls.nitroPointerDown).gameObject;
 			controls.nitroBar = UI<Image>("bar", controls.nitroButtonGO.transform);
@@ -152,5 +168,18 @@ public static partial class Scenes
 			}
 			Button("Camera", controls.transform, controls.toggleCamera);
 		});
+	}
+
+	// An EventTrigger on the control, its pointer down, up and drag entries calling the handlers, as the editor wires them.
+	static void Trigger(Component control, UnityAction<BaseEventData> down, UnityAction<BaseEventData> up, UnityAction<BaseEventData> drag = null)
+	{
+		EventTrigger trigger = control.gameObject.AddComponent<EventTrigger>();
+		foreach (var (id, call) in new[] { (EventTriggerType.PointerDown, down), (EventTriggerType.PointerUp, up), (EventTriggerType.Drag, drag) })
+		{
+			if (call == null) continue;
+			var entry = new EventTrigger.Entry { eventID = id };
+			entry.callback.AddListener(call);
+			trigger.triggers.Add(entry);
+		}
 	}
 }

@@ -11,13 +11,12 @@ public static partial class Scenes
 {
 	static partial void RaceMenu(Transform canvas, Transform screens)
 	{
-		// Blank art named after what it shows; toggles in a group, as the editor's ToggleGroup: the one turned on
-		// turns the others off and reports its name.
+		// Blank art named after what it shows; toggles in a ToggleGroup on the holder, the one turned on reporting its name.
 		Sprite Blank(string name) { Sprite s = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.zero); s.name = name; return s; }
-		void Group(Toggle[] toggles, Action<string> picked)
+		void Picked(GameObject holder, Toggle[] toggles, Action<string> picked)
 		{
-			foreach (Toggle t in toggles)
-				t.onValueChanged.AddListener(on => { if (!on) return; foreach (Toggle o in toggles) if (o != t) o.isOn = false; picked?.Invoke(t.name); });
+			Group(holder.AddComponent<ToggleGroup>(), toggles);
+			foreach (Toggle t in toggles) t.onValueChanged.AddListener(on => { if (on) picked(t.name); });
 		}
 		Slider Range(string name, Transform parent, float min, float max, UnityAction<float> changed)
 		{
@@ -141,7 +140,7 @@ public static partial class Scenes
 			Transform box = (c.container = Object("customize", t, true, false)).transform;
 			Button("mode", box, c.openModeSelect);
 			c.modeList = Object("modes", box, true);
-			Group(new[] { "free", "normal", "nitro", "notraffic", "nocrash", "elimination", "timed" }.Select(n => UI<Toggle>(n, c.modeList.transform)).ToArray(), c.raceModeChanged);
+			Picked(c.modeList, new[] { "free", "normal", "nitro", "notraffic", "nocrash", "elimination", "timed" }.Select(n => UI<Toggle>(n, c.modeList.transform)).ToArray(), c.raceModeChanged);
 			c.rightTitle = UI<Text>("rightTitle", box);
 			c.modeLabel = UI<Text>("modeLabel", box);
 			c.modeComment = UI<Text>("modeComment", box);
@@ -150,13 +149,13 @@ public static partial class Scenes
 			c.prizeTitle = UI<Text>("prizeTitle", box);
 			c.prizeText = UI<Text>("prize", box);
 			Transform weather = Object("weather", box, true).transform;
-			Group(new[] { c.weatherOpen = UI<Toggle>("open", weather), c.weatherRain = UI<Toggle>("rain", weather), c.weatherSnow = UI<Toggle>("snow", weather) }, c.weatherChanged);
+			Picked(weather.gameObject, new[] { c.weatherOpen = UI<Toggle>("open", weather), c.weatherRain = UI<Toggle>("rain", weather), c.weatherSnow = UI<Toggle>("snow", weather) }, c.weatherChanged);
 			c.trafficRateSlider = Range("trafficRate", box, 0, 1, c.trafficRateChanged);
 			c.trafficSpeedSlider = Range("trafficSpeed", box, 0, 1, c.trafficSpeedChanged);
 			c.trafficMobilitySlider = Range("trafficMobility", box, 0, 1, c.trafficMobilityChanged);
 			c.policeRateNumerator = Counter("police", box, 0, 10, c.policeRateChanged);
 			Transform lanes = (c.laneSettings = Object("lanes", box, true)).transform;
-			Group(new[] { c.oneWayRow = UI<Toggle>("oneway", lanes), c.twoWayRow = UI<Toggle>("twoway", lanes) }, null);
+			Group(c.laneSettings.AddComponent<ToggleGroup>(), c.oneWayRow = UI<Toggle>("oneway", lanes), c.twoWayRow = UI<Toggle>("twoway", lanes));
 			c.oneWayRow.onValueChanged.AddListener(c.laneModeChanged);
 			Transform racing = (c.racingSettings = Object("racing", box, true, false)).transform;
 			Transform row = (c.raceDifficultyRow = Object("difficulty", racing, true, false)).transform;

@@ -19,10 +19,9 @@ public static partial class Scenes
 			store.noOffersLeftGO = Object("noOffers", store.freeTabGO.transform, true);
 			store.freeOffersContainer = Object("offers", store.freeTabGO.transform, true).transform;
 			store.freeOfferPrefab = Resources.Load<GameObject>("Views/FreeOffer");
-			// The four tab toggles, one on at a time as a toggle group keeps them.
-			Toggle[] tabs = { store.coinsToggle = Tab("coinsToggle", c, store.tabCoinsClicked), store.freeToggle = Tab("freeToggle", c, store.tabFreeClicked),
-				store.ticketsToggle = Tab("ticketsToggle", c, store.tabTicketsClicked), store.vipToggle = Tab("vipToggle", c, store.tabVipClicked) };
-			foreach (Toggle tab in tabs) tab.onValueChanged.AddListener(on => { if (on) foreach (Toggle other in tabs) if (other != tab) other.isOn = false; });
+			// The four tab toggles, one on at a time in their toggle group.
+			Group(c.gameObject.AddComponent<ToggleGroup>(), store.coinsToggle = Tab("coinsToggle", c, store.tabCoinsClicked), store.freeToggle = Tab("freeToggle", c, store.tabFreeClicked),
+				store.ticketsToggle = Tab("ticketsToggle", c, store.tabTicketsClicked), store.vipToggle = Tab("vipToggle", c, store.tabVipClicked));
 			StoreData packs = Data<StoreData>("Data/Store");
 			store.coinPacks = packs.goldPacks.Select((p, i) =>
 			{

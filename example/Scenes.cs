@@ -27,15 +27,19 @@ public static partial class Scenes
 	}
 
 	// The menu: each area adds its objects under the canvas; screens holds one child per MenuController screen
-	// that is not the garage's or the race menu's (HOME first). The garage's part comes last: MenuController
-	// needs the others in place.
+	// that is not the garage's or the race menu's (HOME first, with a button per screen and the settings). The
+	// garage's part comes last: MenuController needs the others in place.
 	static void MainMenu()
 	{
 		Object("Main Camera").tag = "MainCamera";
 		Transform canvas = Object("Canvas", null, true).transform;
 		canvas.gameObject.AddComponent<Canvas>();
 		Transform screens = Object("screens", canvas, true).transform;
-		Object("HOME", screens, true);
+		Transform home = Object("HOME", screens, true).transform;
+		foreach (var (name, state) in new[] { ("garage", MenuState.GARAGE), ("crews", MenuState.GANGS), ("free", MenuState.FREEMODE), ("map", MenuState.MAP),
+			("store", MenuState.STORE), ("inventory", MenuState.INVENTORY) })
+			Button(name, home, () => MenuController.instance.DisplayScreen(state, true, StoreTypes.Gold));
+		Button("settings", home, SettingsController.display);
 		AppMenu(canvas);
 		Store(canvas, screens);
 		RaceMenu(canvas, screens);
@@ -76,6 +80,12 @@ public static partial class Scenes
 		button.gameObject.AddComponent<Image>();
 		if (onClick != null) button.onClick.AddListener(onClick);
 		return button;
+	}
+
+	// The toggles in the group, as the editor puts them in a ToggleGroup: one turned on turns the others off.
+	public static void Group(ToggleGroup group, params Toggle[] toggles)
+	{
+		foreach (Toggle toggle in toggles) toggle.group = group;
 	}
 
 	// A blank audio clip for every value of the enum, as the sound pools' inspector lists hold.

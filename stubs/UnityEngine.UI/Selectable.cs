@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.UI's controls (Selectable, Button, Toggle, Slider, InputField): values kept, events raised on change as the engine does.
+// Stand-in for UnityEngine.UI's controls (Selectable, Button, Toggle, ToggleGroup, Slider, InputField): values kept, events raised on change as the engine does.
 using System;
+using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -25,11 +26,25 @@ namespace UnityEngine.UI
 		[Serializable] public class ToggleEvent : UnityEvent<bool> { }
 		public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
 		bool on;
+		ToggleGroup toggleGroup;
 		public bool isOn
 		{
 			get { return on; }
-			set { if (on == value) return; on = value; onValueChanged.Invoke(value); }
+			set { if (on == value) return; on = value; if (on) toggleGroup?.NotifyToggleOn(this); onValueChanged.Invoke(value); }
 		}
+		// As the engine's: a toggle of a group turned on turns the group's others off (raising their events) before its own event.
+		public ToggleGroup group
+		{
+			get { return toggleGroup; }
+			set { toggleGroup?.toggles.Remove(this); toggleGroup = value; toggleGroup?.toggles.Add(this); }
+		}
+	}
+
+	// The engine's ToggleGroup as with allowSwitchOff set: a toggle of it may also be turned off.
+	public class ToggleGroup : UIBehaviour
+	{
+		internal readonly List<Toggle> toggles = new List<Toggle>();
+		public void NotifyToggleOn(Toggle toggle) { foreach (Toggle other in toggles.ToArray()) if (other != toggle) other.isOn = false; }
 	}
 
 	public class Slider : Selectable
