@@ -13,11 +13,20 @@ public class ControlsTests
 		return string.Join("|", play.Run(lines).Replace("\r", "").Split('\n').Where(l => !l.StartsWith("Analytics")));
 	}
 
+	// A new player in the menu, the traffic of later races from a fixed seed.
+	static Play Player()
+	{
+		var play = new Play();
+		play.Run("wait 1", "tilt 0");
+		UnityEngine.Random.InitState(3);
+		return play;
+	}
+
 	// A new player in a crew race, past its countdown.
 	static Play Race()
 	{
-		var play = new Play();
-		play.Run("wait 1", "tilt 0", Home + "crews", "tap RaceMenuManager.GangRaceClicked 0 1 false false", "click Canvas/RaceMenu/raceInfo/raceButton", "wait 4");
+		Play play = Player();
+		play.Run(Home + "crews", "tap RaceMenuManager.GangRaceClicked 0 1 false false", "click Canvas/RaceMenu/raceInfo/raceButton", "wait 4");
 		return play;
 	}
 
@@ -37,9 +46,9 @@ public class ControlsTests
 	[Fact]
 	public void TheFirstCrewRacesBrakeStepIsPassedByPressingTheBrake()
 	{
-		using (var play = new Play())
+		using (Play play = Player())
 		{
-			play.Run("wait 1", Home + "crews", "tap RaceMenuManager.GangRaceClicked 0 0 False False", "click Canvas/RaceMenu/raceInfo/raceButton", "wait 4.6",
+			play.Run(Home + "crews", "tap RaceMenuManager.GangRaceClicked 0 0 False False", "click Canvas/RaceMenu/raceInfo/raceButton", "wait 4.6",
 				"tilt 0.3", "wait 0.2", "tilt 0", "wait 2.1", "click Canvas/Controls/Nitro", "wait 3.1");
 			Assert.Equal("active|inactive|active", Lines(play, "active Tutorial(Clone)/controls/brake", "press Canvas/Controls/GYRO_AUTO/brake", "wait 0.1",
 				"release Canvas/Controls/GYRO_AUTO/brake", "active Tutorial(Clone)/controls/brake", "wait 2.1", "active Tutorial(Clone)/controls/camera"));
