@@ -283,7 +283,7 @@ public class RaceTests
 	{
 		using (var play = Race(0, 1, NoTraffic))
 		{
-			Assert.Equal("mainmenu|GARAGE", play.Lines("wait 4", "tap InputController.garageClicked", "wait 0.1", "scene", "show MenuController.menuState"));
+			Assert.Equal("mainmenu|GARAGE", play.Lines("wait 4", "tap RacingUIController.WinRacingDelayed", "wait 1.1", "click " + Result + "garage", "wait 0.1", "scene", "show MenuController.menuState"));
 			play.Run("tap MenuController.DisplayScreen RACES true Cases", "tap RaceMenuManager.GangRaceClicked 0 1 false false", "tap RaceMenuManager.RaceButtonClicked", "wait 0.04");
 			Assert.Equal("INGAME|True|active|mainmenu|GANGS", play.Lines("wait 4", "tap RacingUIController.WinRacingDelayed", "wait 0.9", Status, "wait 0.2", "show RacingUIController.isOpen",
 				"active " + Result + "win", "click " + Result + "continue", "wait 0.1", "scene", "show MenuController.menuState"));
