@@ -6,19 +6,10 @@ public class ControlsTests
 {
 	const string Home = "click Canvas/screens/HOME/", Pause = "click Canvas/Controls/Pause", Panel = "Canvas/Pause/ControlSettings/container/", Settings = "Canvas/Settings/container/";
 
-	// A new player in the menu, the traffic of later races from a fixed seed.
-	static Play Player()
-	{
-		var play = Play.Menu();
-		play.Run("tilt 0");
-		UnityEngine.Random.InitState(3);
-		return play;
-	}
-
 	// A new player in a crew race, past its countdown.
 	static Play Race()
 	{
-		Play play = Player();
+		Play play = Play.Driver();
 		play.Run(Home + "crews", "tap RaceMenuManager.GangRaceClicked 0 1 false false", "click Canvas/RaceMenu/raceInfo/raceButton", "wait 4");
 		return play;
 	}
@@ -26,9 +17,8 @@ public class ControlsTests
 	[Fact]
 	public void TheHomeButtonsOpenEachScreen()
 	{
-		using (var play = new Play())
+		using (var play = Play.Menu())
 		{
-			play.Run("wait 1");
 			string back = "click Canvas/TopMenu/container/home", state = "show MenuController.menuState";
 			Assert.Equal("GARAGE|GANGS|FREEMODE|MAP|INVENTORY", play.Lines(Home + "garage", state, back, Home + "crews", state, back, Home + "free", state, back,
 				Home + "map", state, back, Home + "inventory", state, back));
@@ -39,7 +29,7 @@ public class ControlsTests
 	[Fact]
 	public void TheFirstCrewRacesBrakeStepIsPassedByPressingTheBrake()
 	{
-		using (Play play = Player())
+		using (Play play = Play.Driver())
 		{
 			play.Run(Home + "crews", "tap RaceMenuManager.GangRaceClicked 0 0 False False", "click Canvas/RaceMenu/raceInfo/raceButton", "wait 4.6",
 				"tilt 0.3", "wait 0.2", "tilt 0", "wait 2.1", "click Canvas/Controls/Nitro", "wait 3.1");

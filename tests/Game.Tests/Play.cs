@@ -37,6 +37,17 @@ public class Play : IDisposable
 		return play;
 	}
 
+	// A new player in the menu, the device at rest and the traffic of races started later from a fixed seed, with the
+	// given lines run there.
+	public static Play Driver(params string[] lines)
+	{
+		var play = Menu();
+		play.Run("tilt 0", "axis Horizontal 0");
+		UnityEngine.Random.InitState(3);
+		play.Run(lines);
+		return play;
+	}
+
 	// Runs typed lines as the host does and returns what they printed.
 	public string Run(params string[] lines)
 	{

@@ -8,31 +8,21 @@ public class RaceTests
 {
 	const string Car = "show GameController.carController.", Result = "Canvas/RacingUI/container/", Over = "Canvas/GameOver/container/", Status = "show GameController.gameStatus";
 
-	// A fresh game in the menu with the given lines run there (settings, the race menu...).
-	static Play Menu(params string[] lines)
-	{
-		var play = Play.Menu();
-		play.Run("tilt 0", "axis Horizontal 0");
-		UnityEngine.Random.InitState(3);
-		play.Run(lines);
-		return play;
-	}
-
 	// A crew's race started from the race menu, its data first changed as the test needs.
 	static Play Race(int gang, int race, Action<RaceData> change = null, params string[] menu)
 	{
-		Play play = Menu(menu);
+		Play play = Play.Driver(menu);
 		play.Run("tap MenuController.DisplayScreen RACES true Cases", "tap RaceMenuManager.GangRaceClicked " + gang + " " + race + " false false");
 		change?.Invoke(RacingController.instance.currentRace);
 		play.Run("tap RaceMenuManager.RaceButtonClicked", "wait 0.04");
 		return play;
 	}
 
-	static Play Free() { return Menu("tap MenuController.DisplayScreen RACES true Cases", "tap RaceMenuManager.FreeModeButtonClicked", "wait 0.04"); }
+	static Play Free() { return Play.Driver("tap MenuController.DisplayScreen RACES true Cases", "tap RaceMenuManager.FreeModeButtonClicked", "wait 0.04"); }
 
 	static Play Custom(params string[] settings)
 	{
-		return Menu(new[] { "tap MenuController.DisplayScreen MAP true Cases" }.Concat(settings.Select(s => s.StartsWith("tap ") ? s : "tap CustomizeUIController." + s)).Concat(new[] { "tap CustomizeUIController.buttonStartClicked", "wait 0.04" }).ToArray());
+		return Play.Driver(new[] { "tap MenuController.DisplayScreen MAP true Cases" }.Concat(settings.Select(s => s.StartsWith("tap ") ? s : "tap CustomizeUIController." + s)).Concat(new[] { "tap CustomizeUIController.buttonStartClicked", "wait 0.04" }).ToArray());
 	}
 
 	static void NoTraffic(RaceData r) { r.raceMode = RaceMode.NoTraffic; r.trafficRate = 0; r.racers = new RacerLabels[0]; }

@@ -54,9 +54,8 @@ public class TutorialTests
 	[Fact]
 	public void TheFirstCrewRaceCoachesEachControlOnceThenIsWon()
 	{
-		using (var play = Play.Menu())
+		using (var play = Play.Driver())
 		{
-			Random.InitState(3);
 			play.Run("tap SettingsController.controlChanged joystick", "tap MenuController.DisplayScreen GANGS true Cases", "tap RaceMenuManager.GangRaceClicked 0 0 False False", "click Canvas/RaceMenu/raceInfo/raceButton", "wait 3.5");
 			Assert.Equal("Tutorial|INGAME|active|inactive", play.Lines("show GameController.race.raceMode", "show GameController.gameStatus", "active " + Controls + "gas", "active Canvas/Controls/Nitro"));
 			Assert.Equal("inactive|active", play.Lines("key UpArrow", "wait 0.1", "active " + Controls + "gas", "wait 1.1", "active " + Controls + "steering"));
