@@ -132,11 +132,13 @@ public class MenuSoundController : MonoBehaviour
 
     public void fadeInAllSounds()
     {
-        StartCoroutine(fadeAllSounds(this.sfxVolume));
+        StopAllCoroutines();
+        StartCoroutine(fadeAllSounds(1f));
     }
 
     public void fadeOutAllSounds()
     {
+        StopAllCoroutines();
         StartCoroutine(fadeAllSounds(0f));
     }
 

@@ -140,6 +140,7 @@ public class EnergyDataController
                 if (fillCount > 0)
                 {
                     AddEnergy(fillCount);
+                    lastFreeEnergyTime = Utilities.currentTimeStampDouble - elapsed % energyRenewTime;
                 }
             }
         }

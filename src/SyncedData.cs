@@ -117,7 +117,7 @@ public class SyncedData
 				{
 					offersChanged = true;
 				}
-				else if (!campaignsChanged && field.Name.StartsWith("campaign") && !oldString.Equals(newString))
+				else if (!campaignsChanged && field.Name.Equals("promotions") && !oldString.Equals(newString))
 				{
 					campaignsChanged = true;
 				}

@@ -35,18 +35,21 @@ public class AppTests
 		using (var play = new Play())
 		{
 			Assert.Equal("FIRST_LAUNCH|0", play.Lines("wait 1", "show DataController.instance.user_id", "show ApplicationController.instance.syncedData.countryCode"));
+			// Settings kept from an earlier sync, whose campaigns the server has since ended.
+			ObscuredPrefs.SetString("settings", "{\"promotions\":[{\"id\":\"old\"}]}");
 			prefs = play.prefs;
 		}
 		using (new Server())
 		using (var play = new Play(prefs))
 		{
-			int offersChanged = 0;
+			int offersChanged = 0, campaignsChanged = 0;
 			SyncedData.offersChanged += () => offersChanged++;
+			SyncedData.campaignsChanged += () => campaignsChanged++;
 			play.Run("wait 1");
 			int id = DataController.instance.user_id;
 			Assert.True(id > 0 && DataController.instance.pass != "");
 			Assert.Equal("TR", ApplicationController.instance.syncedData.countryCode);
-			Assert.Equal(1, offersChanged);
+			Assert.Equal((1, 1), (offersChanged, campaignsChanged));
 			play.Run("tap ApplicationController.referrerReceived friend", "wait 1");
 			using (Play.Menu(prefs))
 				Assert.Equal(id, DataController.instance.user_id);

@@ -289,12 +289,14 @@ public class RaceTests
 			const string pause = "click Canvas/Controls/Pause", controls = "Canvas/Pause/ControlSettings/container";
 			Assert.Equal("STARTING|PAUSED|0|active|1", play.Lines(pause, Status, "wait 3.5", pause, Status, "show Time.timeScale", "active Canvas/Pause/container", "text Canvas/Pause/container/energy"));
 			float z = car.getPosition().z;
-			play.Run("wait 1");
+			play.Run("wait 1", "slider Canvas/Pause/container/sound 0.5");
 			Assert.Equal((z, 0f), (car.getPosition().z, AudioListener.volume));
 			Assert.Equal("active|BUTTONS|active|inactive", play.Lines("click Canvas/Pause/container/controls", "active " + controls, "click " + controls + "/BUTTONS",
 				"show InputController.controlMode", "active Canvas/Controls/BUTTONS", "click " + controls + "/close", "active " + controls));
 			Assert.Equal("INGAME|1|inactive", play.Lines("click Canvas/Pause/container/resume", Status, "show Time.timeScale", "active Canvas/Pause/container", "wait 1"));
 			Assert.True(car.getPosition().z > z + 10 && AudioListener.volume == 1);
+			play.Run(pause, "wait 0.1", "click Canvas/Pause/container/resume", "wait 1");
+			Assert.Equal(1f, AudioListener.volume);
 			Assert.Equal("9|STARTING|8|0", play.Lines("show EnergyDataController.energy", pause, "click Canvas/Pause/container/restart", "wait 0.1", Status, "show EnergyDataController.energy", "show GameController.gameTime"));
 			Assert.NotSame(car, GameController.carController);
 			Assert.InRange(GameController.carController.getPosition().z, -2, 2);
