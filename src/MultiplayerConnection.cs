@@ -143,11 +143,11 @@ public class MultiplayerConnection : MonoBehaviour
 
 		WWW www = new WWW("http://game-server.example/cmd/findgame", form);
 		yield return www;
+		IsRematchRequested = false;
 		if (www.error == null) {
 			try {
 				GameData gameData = JsonConvert.DeserializeObject<GameData>(www.text);
 				if (gameData != null) {
-					IsRematchRequested = false;
 					// reuse some stuff
 					Texture2D oldPictureTexture = GameData.Opponent.PictureTexture;
 					GameData = gameData;

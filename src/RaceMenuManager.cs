@@ -332,7 +332,7 @@ public class RaceMenuManager : MonoBehaviour {
 
     // The points share the panel width minus 400, but never sit closer than 250 apart. For
     // example, a width of 1400 with 6 races gives 1000 / 5 = 200, so the step becomes 250.
-    float ringPointerStep = Mathf.Max((scr_rect.width - 400) / (gang.races.Length-1), 250);
+    float ringPointerStep = Mathf.Max((scr_rect.width - 400) / Mathf.Max(gang.races.Length-1, 1), 250);
     
     for (int i = 0; i < gang.races.Length; i++) {
       bool isDone = false;

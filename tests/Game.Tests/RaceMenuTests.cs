@@ -46,6 +46,10 @@ public class RaceMenuTests
 			Assert.Equal(points.GetChild(1).GetComponent<RectTransform>().anchoredPosition, GameObject.Find("map/ring").GetComponent<RectTransform>().anchoredPosition);
 			points.GetChild(2).GetComponent<Button>().onClick.Invoke();
 			Assert.Equal("RACEINFO|active|inactive", play.Lines("show MenuController.menuState", "active raceInfo/locked", "active raceInfo/raceButton"));
+			// A crew of one race puts its point at the start of the map.
+			Object.FindObjectOfType<RaceMenuManager>().UpdateGangRaces(new Gangs { races = new[] { RacingController.instance.gangsRaces[0].races[0] } });
+			play.Run("wait 0.1");
+			Assert.Equal(200f, Points().GetChild(0).GetComponent<RectTransform>().anchoredPosition.x);
 		}
 	}
 
