@@ -48,6 +48,7 @@ public class CaptureScreen : MonoBehaviour
         tex.ReadPixels(new Rect(0f, 0f, (float)width, (float)height), 0, 0);
         tex.Apply();
         byte[] screenshot = ImageConversion.EncodeToPNG(tex);
+        Object.Destroy(tex);
         System.IO.File.WriteAllBytes(savePath + "/" + fileName + ".png", screenshot);
         yield break;
     }

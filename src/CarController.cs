@@ -216,7 +216,7 @@ public class CarController : MonoBehaviour
         Shader.SetGlobalFloat(opponentOpacityShaderID, opacity);
     }
 
-    public void SetOpponentShaders(CarBodyColor bodyColor, CarTireColor tireColor, CarColor windowColor, CarDecal bodyDecal, CarDecal tireDecal, CarDecal decal, CarTire tire)
+    public void SetOpponentShaders(CarBodyColor bodyColor, CarTireColor tireColor, CarColor windowColor, CarDecal decal, CarDecal tireDecal, CarDecal windowDecal, CarTire tire)
     {
         MeshRenderer[] renderers = GetComponentsInChildren<MeshRenderer>();
         for (int i = 0, il = renderers.Length; i < il; i++)
@@ -374,7 +374,7 @@ public class CarController : MonoBehaviour
                 {
                     if (decal.folder == "0")
                     {
-                        material.shader = bodyGlossShader;
+                        material.shader = material.shader == bodyWithDecalShader ? bodyGlossShader : material.shader;
                     }
                     else
                     {
@@ -830,6 +830,7 @@ public class CarController : MonoBehaviour
         currentLaneIndex = startLaneIndex;
         targetLaneIndex = startLaneIndex;
         currentGear = 1;
+        isChangingGear = false;
         steeringAngle = 0.0f;
         oldSeeringAngle = 0.0f;
         currentBlinkDuration = 0.0f;
@@ -849,6 +850,7 @@ public class CarController : MonoBehaviour
 
         if (carType == CarType.PLAYER)
         {
+            Time.timeScale = 1.0f;
             totalGasDuration = 0.0f;
             totalGasPressedDuration = 0.0f;
             totalNitroPressedDuration = 0.0f;
@@ -1205,9 +1207,10 @@ public class CarController : MonoBehaviour
             }
         }
 
+        // Above 60 the score grows by the second, by what 30 frames of the speed's cube add.
         if (currentSpeed > 60)
         {
-            GameController.selfScore += currentSpeed * currentSpeed * currentSpeed * 0.000001f * Time.timeScale;
+            GameController.selfScore += currentSpeed * currentSpeed * currentSpeed * 0.000001f * Time.deltaTime * 30;
         }
     }
 

@@ -111,7 +111,7 @@ public class PlayerCar : MonoBehaviour {
 			}
 		}
 			
-		float f = Mathf.Clamp(10/currentSpeed , .01f , 100);
+		float f = Mathf.Clamp(10/Mathf.Abs(currentSpeed) , .01f , 100);
 		steeringAngle = Mathf.Clamp (steering * f , -1f , 1f)* 30;
 
 		frontTarget.rotation = Quaternion.Euler (rearTarget.eulerAngles.x , rearTarget.eulerAngles.y + steeringAngle , rearTarget.eulerAngles.z);

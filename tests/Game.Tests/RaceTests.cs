@@ -77,6 +77,7 @@ public class RaceTests
 		{
 			Assert.Equal("game_beach|hatch|156.66667|3|hatch(Clone)|TOP|3|STARTING", play.Lines("scene", Car + "model", Car + "cachedCarData.upgradedTopSpeed", Car + "cachedCarData.currentBodyColor.index",
 				"show InputController.carController.name", "show CameraController.currentCameraSettings.mode", "text Canvas/Starter/counter", Status));
+			Assert.Equal("CarMetallic", GameController.carController.bodyTransform.GetComponent<MeshRenderer>().sharedMaterial.shader.name);
 			Assert.Equal("hatch:160.2 hatch:160.8", string.Join(" ", GameController.racerControllers.Select(r => r.model + ":" + r.cachedCarData.upgradedTopSpeed.ToString("0.0"))));
 			Assert.Equal("2|GO|INGAME", play.Lines("wait 1.5", "text Canvas/Starter/counter", "wait 1.6", "text Canvas/Starter/counter", Status, "wait 0.5"));
 			Assert.InRange(GameController.gameTime, 0.4f, 0.6f);
@@ -166,6 +167,9 @@ public class RaceTests
 			AIController cop = police();
 			Assert.True(cop.actionMode && cop.sirenLights.activeSelf && cop.transform.position.z < car.getPosition().z);
 			Assert.True(Until(play, 10, () => police() == cop && cop.transform.position.z > car.getPosition().z + 5));
+			// Running into the player's back, the police car crashes: it slows down and is recycled.
+			car.AIColliderEnter(Vector2.zero, CollisionType.BACK, cop);
+			Assert.True(cop.isCrashed && Until(play, 15, () => !TrafficController.instance.activeAI.Contains(cop)));
 		}
 	}
 
@@ -185,6 +189,15 @@ public class RaceTests
 			Assert.True(Time.timeScale < 1);
 			Assert.Equal("NORMAL|1", play.Lines("wait 3", Car + "carStatus", "show Time.timeScale"));
 			Assert.InRange(car.currentSpeed, 0, 80);
+			// A reset in the crash's slow motion or in a gear shift gives back the time scale and the gearbox.
+			play.Run("wait 2");
+			Place(car.currentLaneIndex, 25, 20);
+			Assert.True(Until(play, 1, () => Time.timeScale < 1));
+			car.ResetCar();
+			Assert.True(Time.timeScale == 1 && Until(play, 3, () => car.isChangingGear));
+			car.ResetCar();
+			play.Run("wait 2");
+			Assert.True(car.currentGear > 1);
 		}
 	}
 
@@ -323,6 +336,13 @@ public class RaceTests
 			Assert.InRange(GameController.carController.currentLaneIndex, 0, 1);
 			Assert.True(GameController.finalWrongLaneDuration > 1);
 			Assert.Equal(GameController.currentOppositeLaneDuration.ToString("0.0"), play.Run("text Canvas/HUD/notification0/label"));
+			// The score goes by the second: a second of 60 frames adds what a second of 30 frames adds.
+			play.Run("wait 10");
+			float score = GameController.selfScore;
+			play.Run("wait 1");
+			float second = GameController.selfScore - score;
+			for (int i = 0; i < 60; i++) EngineLoop.Step(1 / 60f);
+			Assert.InRange(GameController.selfScore - score - second, second * 0.95f, second * 1.05f);
 		}
 		using (var play = Custom("raceModeChanged timed", "raceTimeChanged 30", "raceDistanceChanged 1", "racerCountChanged 2", "trafficRateChanged 0"))
 		{
