@@ -319,7 +319,7 @@ public class CameraController : MonoBehaviour
     {
         float intensity = Mathf.Clamp(carSpeed / 160f, 0.1f, 1f);
         float duration = Mathf.Clamp(carSpeed / 160f, 0.2f, 0.4f);
-        base.StartCoroutine(this.ShakeCameraAnim(intensity, duration));
+        base.StartCoroutine(this.cameraEnumerator = this.ShakeCameraAnim(intensity, duration));
     }
 
     public IEnumerator ShakeCameraAnim(float intensity, float duration)
@@ -332,7 +332,7 @@ public class CameraController : MonoBehaviour
             float innerEndTime = Time.time + 0.04f;
             while (Time.time < innerEndTime)
             {
-                this.shakePosition = Vector3.Lerp(start, endPos, (innerEndTime - Time.time) / 0.04f);
+                this.shakePosition = Vector3.Lerp(start, endPos, 1f - (innerEndTime - Time.time) / 0.04f);
                 yield return new WaitForEndOfFrame();
             }
         }

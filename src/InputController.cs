@@ -320,7 +320,7 @@ public class InputController : MonoBehaviour {
 
     private void Update() {
 
-        if (!TutorialController.isOpen && Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.JoystickButton9)) {
+        if (!TutorialController.isOpen && (Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.JoystickButton9))) {
             if (RacingUIController.isOpen) {
                 RacingUIController.instance.ButtonContinueClicked();
             } else if (ControlSettingsController.isOpen) {

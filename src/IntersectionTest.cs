@@ -8,7 +8,7 @@ public partial class IntersectionTest {
     public static bool GetCollisionPoint(CollisionData data1, CollisionData data2, out Vector2 averageCollisionPoint, out CollisionType collisionType) {
         averageCollisionPoint = Vector2.zero;
         collisionType = CollisionType.NONE;
-        if (Vector2.Distance(data1.position, data2.position) > 10f) {
+        if (Vector2.Distance(new Vector2(data1.position.x, data1.position.z), new Vector2(data2.position.x, data2.position.z)) > 10f) {
             return false;
         }
         collisionPoints.Clear();

@@ -65,6 +65,7 @@ public class Studio : MonoBehaviour
         Destroy(rt);
 
         byte[] byteArray = img.EncodeToPNG();
+        Destroy(img);
         System.IO.File.WriteAllBytes("ScreenShot.png", byteArray);
         Debug.Log("ScreenShot saved to Project folder (ScreenShot.png)");
     }

@@ -11,9 +11,9 @@ namespace MeltaRa.Utillities
 	{
 		public static void GizmosDrawCircle(Vector3 position, Vector3 up, float size, int divisions)
 		{
-			// The start point is up scaled by size and turned 90 degrees about world X, so it lies
-			// size away from position.
-			var positionOnCircle = Quaternion.Euler(90f, 0f, 0f) * (up*size);
+			// The start point is world up scaled by size and turned by the rotation that takes world
+			// forward onto up, so it lies size away from position, at right angles to the axis.
+			var positionOnCircle = Quaternion.LookRotation(up) * (Vector3.up*size);
 
 			for(int i = 0; i < divisions; i++)
 			{
