@@ -443,6 +443,8 @@ public class StoreController : MonoBehaviour
 
             if ((timePaused > 0) && (Time.realtimeSinceStartup - timePaused > 5))
             {
+                if (offers == null)
+                    updateOffers();
 
                 foreach (FreeOffer offer in offers)
                 {

@@ -44,6 +44,8 @@ public class StoreTests
 			// Each type the server's settings may send: FBLIKE, SIGNIN, RATE, APP, MAIL, TWITTER.
 			ApplicationController.instance.syncedData.freeOffers = JsonConvert.DeserializeObject<List<FreeOfferData>>(
 				"[{offerType:0,coins:100},{offerType:1,coins:100},{offerType:2,coins:100},{offerType:3,coins:100,appName:'Example App',appPackage:'com.example.app'},{offerType:4,coins:100},{offerType:6,coins:100}]");
+			// The app resumed before the store was ever opened.
+			Assert.Equal("5", play.Lines("tap StoreController.OnApplicationPause true", "wait 6", "tap StoreController.OnApplicationPause false", "wait 0.1", "show StoreController.freeOffersContainer.childCount"));
 			play.Run("tap MenuController.DisplayScreen STORE true Packages", "wait 0.1");
 			Assert.Equal("active|inactive|5|Like us on Facebook", play.Lines("active Canvas/Store/container/free", "active Canvas/Store/container/free/noOffers",
 				"show StoreController.freeOffersContainer.childCount", "text Canvas/Store/container/free/offers/FreeOffer(Clone)/title"));
