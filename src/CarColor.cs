@@ -4,4 +4,6 @@
 [System.Serializable]
 public class CarColor : CarBodyColor
 {
+	// One colour serves the windows, calipers and neon, so each pick is a copy with its own itemType.
+	public CarColor Copy() { return (CarColor)MemberwiseClone(); }
 }

@@ -1256,6 +1256,7 @@ public class GarageController : MonoBehaviour
 
     void ColorClicked(CarColor color)
     {
+        color = color.Copy();
         color.itemType = currentCustomizeType;
         AddToShopCart(color);
     }

@@ -148,6 +148,9 @@ public class GarageTests
 			Assert.Equal(Paint(3), Body("hatch").color);
 			Assert.Equal("Empty|inactive|inactive", play.Lines("click " + Cart + "paint/removeButton", "text " + Cart + "Title/label", "active " + Cart + "paint", "active " + Cart + "buy"));
 			Assert.Equal(Paint(0), Body("hatch").color);
+			// The same colour for the windows and then the neon: two products, one of each.
+			Assert.Equal("2 Products|active|active", play.Lines("click " + Top + "back", "click " + C + "tabs/WINDOW", "click " + C + "types/color/container/ColorItem(Clone)",
+				"click " + Top + "back", "click " + C + "tabs/NEON", "click " + C + "types/color/container/ColorItem(Clone)", "text " + Cart + "Title/label", "active " + Cart + "window", "active " + Cart + "neon"));
 		}
 	}
 
