@@ -475,6 +475,18 @@ public class DataController
 		}
 	}
 
+	public bool offerMailCompleted
+	{
+		get
+		{
+			return ObscuredPrefs.GetBool("offerMailCompleted", false);
+		}
+		set
+		{
+			ObscuredPrefs.SetBool("offerMailCompleted", value);
+		}
+	}
+
 	public bool isOfferAppStarted(string package)
 	{
 		return ObscuredPrefs.GetBool("offerAppStarted_" + package, false);

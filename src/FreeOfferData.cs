@@ -102,6 +102,8 @@ public class FreeOfferData
 				return DataController.instance.offerTwitterCompleted;
 			case FreeOfferType.RATE:
 				return DataController.instance.offerRateCompleted;
+			case FreeOfferType.MAIL:
+				return DataController.instance.offerMailCompleted;
 			case FreeOfferType.APP:
 				return DataController.instance.isOfferAppCompleted(appPackage);
 			default:
@@ -123,6 +125,9 @@ public class FreeOfferData
 				break;
 			case FreeOfferType.RATE:
 				DataController.instance.offerRateCompleted = value;
+				break;
+			case FreeOfferType.MAIL:
+				DataController.instance.offerMailCompleted = value;
 				break;
 			case FreeOfferType.APP:
 				DataController.instance.setOfferAppCompleted(appPackage);
