@@ -67,6 +67,7 @@ public class DailyMissionListItem : MonoBehaviour
     public void SetPrizeType(PrizeType PrizeType)
     {
         _dailyMission.prizeType = PrizeType;
+        SetMission(_dailyMission);
     }
 
     public void SetPrizeValue(int Prize)

@@ -68,6 +68,7 @@ public class MissionListItem : MonoBehaviour
 	public void SetPrizeType(PrizeType PrizeType)
 	{
 		_mission.prizeType = PrizeType;
+		SetMission(_mission);
 	}
 
 	public void SetPrizeValue(int Prize)
