@@ -121,7 +121,7 @@ public class CustomizeUIController : MonoBehaviour
         toggle.isOn = toggle.name == "free";
     }
 
-    raceModeChanged (isRacing ? raceMode.ToString() : "free");
+    raceModeChanged (isRacing ? raceMode.ToString().ToLower() : "free");
 	}
 
   public void display()
@@ -549,7 +549,7 @@ public class CustomizeUIController : MonoBehaviour
 
   void OnLocalize()
   {
-    raceModeChanged(isRacing ? raceMode.ToString() : "free");
+    raceModeChanged(isRacing ? raceMode.ToString().ToLower() : "free");
     calculatePrize();
   }
 }
