@@ -8,9 +8,9 @@ public class NotificationWidget : MonoBehaviour {
 	public Image notificationBG;
 	public Image widget;
 
-	private float dissappearTime;
-	private bool isDissapearing;
-	private float dissappearDuration = 0.5f;
+	private float disappearTime;
+	private bool isDisappearing;
+	private float disappearDuration = 0.5f;
 	private float activeDuration = 2.0f;
 	private Color transparentColor = new Color(1,1,1,0);
 	
@@ -21,11 +21,11 @@ public class NotificationWidget : MonoBehaviour {
 		notificationLabel.enabled = true;
 		notificationBG.enabled = true;
 		if (newType == NotificationType.OPPOSITE_DIRECTION){
-		    dissappearTime = Time.time;
+		    disappearTime = Time.time;
 		} else {
-			dissappearTime = Time.time + activeDuration;
+			disappearTime = Time.time + activeDuration;
 		}
-		isDissapearing = false;
+		isDisappearing = false;
 		enabled = true;
 		widget.color = Color.white;
 	}
@@ -37,14 +37,14 @@ public class NotificationWidget : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		if (dissappearTime < Time.time) {
-			isDissapearing = true;
-			widget.color = Color.Lerp(Color.white,transparentColor,(Time.time - dissappearTime)/dissappearDuration);
+		if (disappearTime < Time.time) {
+			isDisappearing = true;
+			widget.color = Color.Lerp(Color.white,transparentColor,(Time.time - disappearTime)/disappearDuration);
 		}
 
-		if (isDissapearing && Time.time > dissappearTime + dissappearDuration) {
+		if (isDisappearing && Time.time > disappearTime + disappearDuration) {
 			InGameController.instance.disableNotification(this);
-			isDissapearing = false;
+			isDisappearing = false;
 			enabled = false;
 		}
 	}
