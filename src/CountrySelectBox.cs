@@ -126,12 +126,12 @@ public class CountrySelectBox : MonoBehaviour, IPointerClickHandler
     private Transform findCanvasParent()
     {
         Transform parent = this.transform;
-        Canvas grandParent = null;
+        Canvas canvas = null;
         do
         {
             parent = parent.parent;
-            grandParent = parent.GetComponent<Canvas>();
-        } while (grandParent == null);
+            canvas = parent.GetComponent<Canvas>();
+        } while (canvas == null);
         return parent;
     }
 
@@ -167,9 +167,9 @@ public class CountrySelectBox : MonoBehaviour, IPointerClickHandler
         }
 
         value = selectedOption.value;
-        CountryData selecteceCountryData = getCountryDataFromCode(selectedOption.value);
-        label.text = selecteceCountryData.name;
-        flag.sprite = selecteceCountryData.flag;
+        CountryData selectedCountryData = getCountryDataFromCode(selectedOption.value);
+        label.text = selectedCountryData.name;
+        flag.sprite = selectedCountryData.flag;
         eventListener.Invoke(selectedOption.value);
         currentOption = selectedOption;
     }
