@@ -61,13 +61,13 @@ public class SyncedData
 
 	public void Init()
 	{
-		string lasyncedData = ObscuredPrefs.GetString ("settings");
+		string lastSyncedData = ObscuredPrefs.GetString ("settings");
 		// Only a non-empty saved string is parsed; a string that fails to parse is logged and
 		// skipped, leaving the field defaults.
-		if (lasyncedData != string.Empty)
+		if (lastSyncedData != string.Empty)
 		{
 			try {
-				SyncedData savedSync = JsonConvert.DeserializeObject<SyncedData> (lasyncedData);
+				SyncedData savedSync = JsonConvert.DeserializeObject<SyncedData> (lastSyncedData);
 				SetValuesWithObject (savedSync);
 			}
 			catch
