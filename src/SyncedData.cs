@@ -185,7 +185,7 @@ public class SyncedData
 		form.AddField ("ad_clicks", DataController.instance.adClicks);
 		form.AddField ("referrer", DataController.instance.referrer);
 		form.AddField ("language", LocalizationManager.CurrentLanguageCode);
-		form.AddField ("version", 17);
+		form.AddField ("version", GameConstants.versionCode);
 		form.AddField ("quality", DataController.instance.qualityLevel);
 		form.AddField ("coin_transactions", DataController.instance.latestCointransactions);
 		foreach (CarData car in AllCarsController.instance.cars)
