@@ -191,7 +191,7 @@ public class DataController
 	/// <summary>
 	/// The last maxStoredTransactions coin changes as a JSON list of StoredTransaction, spends negative.
 	/// </summary>
-	public string latestCointransactions
+	public string latestCoinTransactions
 	{
 		get
 		{
@@ -201,7 +201,7 @@ public class DataController
 
 	private void storeTransaction(CoinTransactionType type, int amount)
 	{
-		List<StoredTransaction> transactions = JsonConvert.DeserializeObject<List<StoredTransaction>>(latestCointransactions);
+		List<StoredTransaction> transactions = JsonConvert.DeserializeObject<List<StoredTransaction>>(latestCoinTransactions);
 		transactions.Add(new StoredTransaction { transactionType = type, date = DateTime.UtcNow, coins = amount });
 		if (transactions.Count > maxStoredTransactions)
 			transactions.RemoveAt(0);

@@ -187,7 +187,7 @@ public class SyncedData
 		form.AddField ("language", LocalizationManager.CurrentLanguageCode);
 		form.AddField ("version", GameConstants.versionCode);
 		form.AddField ("quality", DataController.instance.qualityLevel);
-		form.AddField ("coin_transactions", DataController.instance.latestCointransactions);
+		form.AddField ("coin_transactions", DataController.instance.latestCoinTransactions);
 		foreach (CarData car in AllCarsController.instance.cars)
 		{
 			if (car.isAvailable)
