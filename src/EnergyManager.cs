@@ -112,7 +112,7 @@ public class EnergyManager : MonoBehaviour
         var energy = EnergyDataController.energy;
         var maxEnergy = EnergyDataController.maxEnergy;
         counter = (maxEnergy - energy);
-        energyBarFg.fillAmount = Clamp((float)energy / (float)maxEnergy, 0.078f, 0.922f);
+        energyBarFg.fillAmount = Clamp((float)energy / maxEnergy, minEnergyBar, maxEnergyBar);
         if (shouldDisplayTutorial)
         {
             priceLabel.text = LocalizationManager.GetTranslation("free");
