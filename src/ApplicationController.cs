@@ -57,7 +57,7 @@ public class ApplicationController : MonoBehaviour
 
 	private void Awake()
 	{		
-		if ((bool)instance)
+		if (instance)
 		{
 			Object.Destroy(base.gameObject);
 			return;
@@ -170,8 +170,7 @@ public class ApplicationController : MonoBehaviour
 
 	public CountryData getCountryFromCode(string code)
 	{
-		CountryData[] array = countries;
-		foreach (CountryData countryData in array)
+		foreach (CountryData countryData in countries)
 		{
 			if (countryData.code == code)
 			{
