@@ -50,8 +50,8 @@ public static partial class Scenes
 			g.GarageContainer = Object("view", t, true).transform;
 			g.BackButton = Button("back", g.GarageContainer, () => MenuController.instance.Back()).gameObject;
 			g.CarList = Object("CarList", t, true);
-			g.CarListContianer = Object("container", g.CarList.transform, true);
-			Object("new_car_item", g.CarListContianer.transform, true);
+			g.CarListContainer = Object("container", g.CarList.transform, true);
+			Object("new_car_item", g.CarListContainer.transform, true);
 			g.CarPrefab = Resources.Load<GameObject>("Views/CarItem");
 			g.CarArea = Button("CarArea", t, g.CarAreaClicked).gameObject;
 			g.Name = UI<Text>("value", (g.CarName = Object("CarName", t, true)).transform);

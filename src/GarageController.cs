@@ -80,7 +80,7 @@ public class GarageController : MonoBehaviour
 
     //Properties
     public GameObject CarPrefab;
-    public GameObject CarListContianer;
+    public GameObject CarListContainer;
     public GameObject Stars;
     public GameObject FuelButton;
     public GameObject FuelContainer;
@@ -281,8 +281,8 @@ public class GarageController : MonoBehaviour
 
             var carItem = Instantiate(CarPrefab);
             carItem.name = carData.uniqueId;
-            carItem.transform.SetParent(CarListContianer.transform);
-            carItem.transform.localScale = CarListContianer.transform.localScale;
+            carItem.transform.SetParent(CarListContainer.transform);
+            carItem.transform.localScale = CarListContainer.transform.localScale;
             carItem.transform.localPosition = new Vector3(carItem.transform.localPosition.x, carItem.transform.localPosition.y, 0);
 
             GetChild.Text(carItem, "Name").text = carData.name;
@@ -306,7 +306,7 @@ public class GarageController : MonoBehaviour
 
     private void UpdateCarListPhoto(CarData carData)
     {
-        var carItem = CarListContianer.transform.Find(carData.uniqueId).gameObject;
+        var carItem = CarListContainer.transform.Find(carData.uniqueId).gameObject;
 
         CarRenderController.instance.getCarTextureAsync(carData, GetChild.RawImage(carItem, "Car"));
     }
@@ -323,7 +323,7 @@ public class GarageController : MonoBehaviour
 
     private void ClearCars()
     {
-        foreach (Transform item in CarListContianer.transform)
+        foreach (Transform item in CarListContainer.transform)
         {
             if (item.name != "new_car_item")
             {
@@ -350,7 +350,7 @@ public class GarageController : MonoBehaviour
                 GetChild.Object(selectedCarItem, "Selection").SetActive(false);
             }
 
-            Transform selectedTransform = CarListContianer.transform.Find(carId);
+            Transform selectedTransform = CarListContainer.transform.Find(carId);
 
             if (selectedTransform != null)
             {
@@ -399,11 +399,11 @@ public class GarageController : MonoBehaviour
 
     private void UpdateCarListNotifications()
     {
-        if (CarListContianer.transform.childCount > 1)
+        if (CarListContainer.transform.childCount > 1)
         {
             for (int a = 0; a < AllCarsController.instance.myCars.Count; a++)
             {
-                var carItem = CarListContianer.transform.GetChild(a + 1).gameObject;
+                var carItem = CarListContainer.transform.GetChild(a + 1).gameObject;
 
                 CarData carData = AllCarsController.GetMyCarWithId(carItem.name);
 
@@ -425,11 +425,11 @@ public class GarageController : MonoBehaviour
 
     private void UpdateCarListValues()
     {
-        if (CarListContianer.transform.childCount > 1)
+        if (CarListContainer.transform.childCount > 1)
         {
             for (int a = 0; a < AllCarsController.instance.myCars.Count; a++)
             {
-                var carItem = CarListContianer.transform.GetChild(a + 1).gameObject;
+                var carItem = CarListContainer.transform.GetChild(a + 1).gameObject;
 
                 CarData carData = AllCarsController.GetMyCarWithId(carItem.name);
 
