@@ -13,7 +13,7 @@ public class CaseController : MonoBehaviour
 {
 	public static CaseController instance;
 	// The screen holds a case (spun or not); isBusy is true while the strip runs or a piece reveals.
-	public static bool isSpining;
+	public static bool isSpinning;
 	public static CasePiece activePiece;
 	public bool isBusy;
 
@@ -50,7 +50,7 @@ public class CaseController : MonoBehaviour
 	public void display(Case newCase)
 	{
 		currentCase = newCase;
-		isSpining = true;
+		isSpinning = true;
 		activePiece = null;
 		container.SetActive(true);
 		fadeOutBG(true);
@@ -71,7 +71,7 @@ public class CaseController : MonoBehaviour
 	{
 		if (isBusy) return;
 		container.SetActive(false);
-		isSpining = false;
+		isSpinning = false;
 	}
 
 	IEnumerator spin()

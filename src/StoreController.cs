@@ -106,7 +106,7 @@ public class StoreController : MonoBehaviour
     public void display(StoreTypes type = StoreTypes.Gold)
     {
 
-        if (CaseController.isSpining)
+        if (CaseController.isSpinning)
         {
 
             //Can't leave now! You havent spinned yet.
