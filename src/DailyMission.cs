@@ -2,10 +2,10 @@ using UnityEngine;
 
 public struct DailyMission
 {
-	public DailyMission(string Id, string Title, string Decription, int ProgressPercent, bool Completed, PrizeType PrizeType, int PrizeValue) {
+	public DailyMission(string Id, string Title, string Description, int ProgressPercent, bool Completed, PrizeType PrizeType, int PrizeValue) {
 		this.id = Id;
 		this.title = Title;
-		this.decription = Decription;
+		this.description = Description;
 		this.progressPercent = ProgressPercent;
 		this.completed = Completed;
 		this.prizeType = PrizeType;
@@ -14,7 +14,7 @@ public struct DailyMission
 
 	public string id;
 	public string title;
-	public string decription;
+	public string description;
 	public int progressPercent;
 	public bool completed;
 	public PrizeType prizeType;

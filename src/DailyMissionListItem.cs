@@ -23,7 +23,7 @@ public class DailyMissionListItem : MonoBehaviour
         _dailyMission = dailyMission;
 
         title.text = dailyMission.title;
-        desc.text = dailyMission.decription;
+        desc.text = dailyMission.description;
         prizeValue.text = dailyMission.prizeValue.ToString();
 
         missionCompleted.gameObject.SetActive(dailyMission.completed);
@@ -60,7 +60,7 @@ public class DailyMissionListItem : MonoBehaviour
 
     public void SetDescription(string Description)
     {
-        _dailyMission.decription = Description;
+        _dailyMission.description = Description;
         desc.text = Description;
     }
 

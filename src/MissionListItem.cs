@@ -23,7 +23,7 @@ public class MissionListItem : MonoBehaviour
 	{
 		_mission = mission;
 		title.text = mission.title;
-		desc.text = mission.decription;
+		desc.text = mission.description;
 		prizeValue.text = mission.prizeValue.ToString();
 
 		missionCompleted.gameObject.SetActive(mission.completed);
@@ -61,7 +61,7 @@ public class MissionListItem : MonoBehaviour
 
 	public void SetDescription(string Description)
 	{
-		_mission.decription = Description;
+		_mission.description = Description;
 		desc.text = Description;
 	}
 
