@@ -407,10 +407,9 @@ public class GarageController : MonoBehaviour
 
                 CarData carData = AllCarsController.GetMyCarWithId(carItem.name);
 
-                int carIsUpgradedTime = AllCarsController.instance.CarIsUpgradable(carData);
-                int carIsUpgradedValue = 0;
+                int upgradableCardCount = AllCarsController.instance.CarIsUpgradable(carData);
 
-                if (carIsUpgradedTime + carIsUpgradedValue > 0)
+                if (upgradableCardCount > 0)
                 {
                     GetChild.Object(carItem, "Notification").SetActive(true);
                 }
@@ -466,23 +465,23 @@ public class GarageController : MonoBehaviour
         Fuel.text = currentCarData.currentFuel + "/" + currentCarData.maxFuel;
 
 
-        int carIsUpgradedTime = AllCarsController.instance.CarIsUpgradable(currentCarData);
-        bool carIsUpgradedValue = false;
+        int upgradableCardCount = AllCarsController.instance.CarIsUpgradable(currentCarData);
+        bool canStageUp = false;
 
-        if (carIsUpgradedTime > 0 || carIsUpgradedValue)
+        if (upgradableCardCount > 0 || canStageUp)
         {
             GetChild.Object(UpgradeButton, "notification").SetActive(true);
 
-            if (carIsUpgradedTime > 0)
+            if (upgradableCardCount > 0)
             {
-                GetChild.Text(UpgradeButton, "notification", "value").text = carIsUpgradedTime.ToString();
+                GetChild.Text(UpgradeButton, "notification", "value").text = upgradableCardCount.ToString();
             }
             else
             {
                 GetChild.Text(UpgradeButton, "notification", "value").text = "!";
             }
 
-            StageUpButton.SetActive(carIsUpgradedValue);
+            StageUpButton.SetActive(canStageUp);
         }
         else
         {
