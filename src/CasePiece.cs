@@ -39,9 +39,8 @@ public class CasePiece : MonoBehaviour
 		this.cardIcon.enabled = false;
 		this.groupLabel.enabled = false;
 		this.groupIcon.enabled = false;
-		Image[] stars = this.stars;
-		for (int i = 0; i < stars.Length; i++) {
-			stars[i].enabled = false;
+		for (int i = 0; i < this.stars.Length; i++) {
+			this.stars[i].enabled = false;
 		}
 		if (this.data.frequency == CasePieceFrequency.Epic) {
 			this.bottomGlow.enabled = true;
