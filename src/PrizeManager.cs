@@ -181,9 +181,9 @@ public class PrizeManager : MonoBehaviour
 
         // A card counts as opened once its turn has started, because the flag is cleared at the
         // start of the animation, not at its end.
-        foreach (Transform card_ in cardsContainer.transform)
+        foreach (Transform cardTransform in cardsContainer.transform)
         {
-            if (GetChild.Button(card_.gameObject, "Back").interactable) {
+            if (GetChild.Button(cardTransform.gameObject, "Back").interactable) {
                 isAllOpened = false;
             }
         }
