@@ -54,5 +54,5 @@ public class GoTweenConfig
 	}
 
 	public GoTweenConfig setEaseType(GoEaseType easeType) { this.easeType = easeType; return this; }
-	public GoTweenConfig setUpdateType(GoUpdateType setUpdateType) { updateType = setUpdateType; return this; }
+	public GoTweenConfig setUpdateType(GoUpdateType updateType) { this.updateType = updateType; return this; }
 }
