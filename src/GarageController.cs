@@ -771,7 +771,7 @@ public class GarageController : MonoBehaviour
         return UpgradeTypes.NONE;
     }
 
-    public void SetUpgradeTabSlots(GameObject slots, CardTypes cardType, int currentStage, int maxStage)
+    public void SetUpgradeTabSlots(GameObject slots, CardTypes cardType, int usedSlotCount, int slotCount)
     {
         var cards = InventoryController.GetCards(cardType, currentCarData.group, currentCarData.currentStage);
 
@@ -780,11 +780,11 @@ public class GarageController : MonoBehaviour
             var slot = GetChild.Image(slots, "Slot" + (a + 1));
             slot.gameObject.SetActive(true);
 
-            if (a < currentStage)
+            if (a < usedSlotCount)
             {
                 slot.color = GameColors.upgradeCardActiveColor;
             }
-            else if (a < maxStage)
+            else if (a < slotCount)
             {
                 if (cards > 0)
                 {
