@@ -49,7 +49,7 @@ public class Dashboard : MonoBehaviour
 
     private void Update()
     {
-        float speed = carController.currentSpeed * (speedUnitKMH ? 1f : 0.6213712f);
+        float speed = carController.currentSpeed * (speedUnitKMH ? 1f : GameConstants.kmToMilFactor);
 
         if (indicatorType == IndicatorType.Analog)
         {

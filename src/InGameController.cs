@@ -76,7 +76,7 @@ public class InGameController : MonoBehaviour
 	{
 		CarController car = GameController.carController;
 		RaceData race = GameController.race;
-		speedText.text = Mathf.RoundToInt(car.currentSpeed * (DataController.instance.speedUnitKMH ? 1f : 0.6213712f)).ToString();
+		speedText.text = Mathf.RoundToInt(car.currentSpeed * (DataController.instance.speedUnitKMH ? 1f : GameConstants.kmToMilFactor)).ToString();
 		if (race == null)
 		{
 			scoreText.text = ((int)GameController.selfScore).ToString("N0");

@@ -60,7 +60,7 @@ public class IngameDataCrash : IngameData
 	
 	public override byte[] Serialize ()
 	{
-		byte[] bytes = new byte[11];
+		byte[] bytes = new byte[LENGTH];
 
 		bytes[0] = DataType;
 		System.Buffer.BlockCopy(System.BitConverter.GetBytes(Time),        0, bytes, 1, 4);
@@ -92,7 +92,7 @@ public class IngameDataMultiplierChanged : IngameData
 	
 	public override byte[] Serialize ()
 	{
-		byte[] bytes = new byte[11];
+		byte[] bytes = new byte[LENGTH];
 		
 		bytes[0] = DataType;
 		System.Buffer.BlockCopy(System.BitConverter.GetBytes(Time),        0, bytes, 1, 4);
@@ -122,7 +122,7 @@ public class IngameDataNitroChanged : IngameData
 	
 	public override byte[] Serialize ()
 	{
-		byte[] bytes = new byte[11];
+		byte[] bytes = new byte[LENGTH];
 		
 		bytes[0] = DataType;
 		System.Buffer.BlockCopy(System.BitConverter.GetBytes(Time),      0, bytes, 1, 4);
@@ -152,7 +152,7 @@ public class IngameDataLiftChanged : IngameData
 	
 	public override byte[] Serialize ()
 	{
-		byte[] bytes = new byte[11];
+		byte[] bytes = new byte[LENGTH];
 		
 		bytes[0] = DataType;
 		System.Buffer.BlockCopy(System.BitConverter.GetBytes(Time),      0, bytes, 1, 4);
@@ -180,7 +180,7 @@ public class IngameDataFinished : IngameData
 	
 	public override byte[] Serialize ()
 	{
-		byte[] bytes = new byte[11];
+		byte[] bytes = new byte[LENGTH];
 		
 		bytes[0] = DataType;
 		System.Buffer.BlockCopy(System.BitConverter.GetBytes(Time),        0, bytes, 1, 4);
