@@ -31,7 +31,7 @@ public class CameraController : MonoBehaviour
         this.mobileColorGrading = base.GetComponent<MobileColorGrading>();
         this.tiltShiftHdr = base.GetComponent<TiltShiftHdr>();
         this.cameraShakeCurveY = LevelController.instance.shakingCurve;
-        this.totalRoadLenght = LevelController.instance.levelLength;
+        this.totalRoadLength = LevelController.instance.levelLength;
         this.ChangeCamera(true);
         this.camTransform = base.transform;
         this.defaultColorGradingB = this.mobileColorGrading.B;
@@ -253,7 +253,7 @@ public class CameraController : MonoBehaviour
         {
             this.shakePosition = Vector3.Lerp(this.shakePosition, new Vector3(UnityEngine.Random.Range(-this.shakeIntensity, this.shakeIntensity), UnityEngine.Random.Range(-this.shakeIntensity * 3f, this.shakeIntensity * 3f), 0f), Time.deltaTime * 75f);
             this.shakeRotation = new Vector3(UnityEngine.Random.Range(-this.shakeIntensity, this.shakeIntensity), UnityEngine.Random.Range(-this.shakeIntensity, this.shakeIntensity), 0f) * 5f;
-            Vector3 curveOffset = new Vector3(this.cameraShakeCurveX.Evaluate(this.shakeAnimationTime), this.cameraShakeCurveY.Evaluate(this.carController.getPosition().z / this.totalRoadLenght) * 0.5f, 0f);
+            Vector3 curveOffset = new Vector3(this.cameraShakeCurveX.Evaluate(this.shakeAnimationTime), this.cameraShakeCurveY.Evaluate(this.carController.getPosition().z / this.totalRoadLength) * 0.5f, 0f);
             if (this.currentCameraSettings.mode == CameraMode.HOOD)
             {
                 this.targetPosition = new Vector3(this.carController.steeringAngle * -0.003f, 0f, this.acceleration * 0.4f) + this.shakePosition + curveOffset;
@@ -422,7 +422,7 @@ public class CameraController : MonoBehaviour
 
     public float cameraDistance = 5f;
 
-    private float totalRoadLenght;
+    private float totalRoadLength;
 
     private Transform carTransform;
 

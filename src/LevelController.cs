@@ -143,21 +143,21 @@ public class LevelController : MonoBehaviour
 	{
 		Mesh mesh = meshFilter.mesh;
 
-		Vector3[] verticles = mesh.vertices;
-		Vector3[] newVerticles = new Vector3[verticles.Length];
+		Vector3[] vertices = mesh.vertices;
+		Vector3[] newVertices = new Vector3[vertices.Length];
 
-		for (int i = 0; i < newVerticles.Length; i++) 
+		for (int i = 0; i < newVertices.Length; i++) 
 		{
-			float z = verticles[i].z + meshFilter.transform.position.z;
+			float z = vertices[i].z + meshFilter.transform.position.z;
 
 			Vector3 shift = new Vector3(roadCurveX.Evaluate(z / levelLength), roadCurveY.Evaluate(z / levelLength), 0);
 			
-			Vector3 v = verticles[i] + shift;
+			Vector3 v = vertices[i] + shift;
 
-			newVerticles[i] = v; 
+			newVertices[i] = v; 
 		}
 
-		mesh.vertices = newVerticles;
+		mesh.vertices = newVertices;
 		
 		mesh.RecalculateNormals();
 		mesh.RecalculateBounds();

@@ -9,7 +9,7 @@ public class World : MonoBehaviour
     [System.Serializable]
     public class WorldPointData
     {
-        public Transform tranform;
+        public Transform transform;
         public bool isVisible;
         public Image image;
         public bool isAnimating;
@@ -64,7 +64,7 @@ public class World : MonoBehaviour
         Gizmos.color = Color.yellow;
         foreach (var worldPointData in points)
         {
-            Gizmos.DrawSphere(worldPointData.tranform.position, .1f);
+            Gizmos.DrawSphere(worldPointData.transform.position, .1f);
         }
     }
     void Update()
@@ -77,28 +77,28 @@ public class World : MonoBehaviour
             {
                 if (!worldPointData.isVisible && !worldPointData.isAnimating)
                 {
-                    if (worldPointData.tranform.eulerAngles.y > 110 && worldPointData.tranform.eulerAngles.y < 230)
+                    if (worldPointData.transform.eulerAngles.y > 110 && worldPointData.transform.eulerAngles.y < 230)
                     {
                         StartCoroutine(worldPointData.makeVisible());
                     }
                 }
                 if (worldPointData.isVisible && !worldPointData.isAnimating)
                 {
-                    if (worldPointData.tranform.eulerAngles.y > 230)
+                    if (worldPointData.transform.eulerAngles.y > 230)
                     {
                         StartCoroutine(worldPointData.makeHidden());
                     }
                 }
-                worldPointData.image.rectTransform.position = new Vector3(worldPointData.tranform.position.x, worldPointData.tranform.position.y, 1);
+                worldPointData.image.rectTransform.position = new Vector3(worldPointData.transform.position.x, worldPointData.transform.position.y, 1);
             }
         }
         else
         {
             foreach (var worldPointData in points)
             {
-                worldPointData.tranform.localPosition = Vector3.Normalize(worldPointData.tranform.localPosition) / 2f;
-                worldPointData.tranform.LookAt(2 * worldPointData.tranform.position - transform.position);
-                worldPointData.tranform.eulerAngles = new Vector3(0, worldPointData.tranform.eulerAngles.y, 0);
+                worldPointData.transform.localPosition = Vector3.Normalize(worldPointData.transform.localPosition) / 2f;
+                worldPointData.transform.LookAt(2 * worldPointData.transform.position - transform.position);
+                worldPointData.transform.eulerAngles = new Vector3(0, worldPointData.transform.eulerAngles.y, 0);
             }
         }
     }
