@@ -337,7 +337,6 @@ public class CameraController : MonoBehaviour
             }
         }
         this.shakePosition = Vector3.zero;
-        yield break;
     }
 
     public void ResetCamera()

@@ -45,12 +45,11 @@ public class CaptureScreen : MonoBehaviour
         int width = Screen.width;
         int height = Screen.height;
         Texture2D tex = new Texture2D(width, height, this.transparent ? TextureFormat.ARGB32 : TextureFormat.RGB24, false);
-        tex.ReadPixels(new Rect(0f, 0f, (float)width, (float)height), 0, 0);
+        tex.ReadPixels(new Rect(0f, 0f, width, height), 0, 0);
         tex.Apply();
         byte[] screenshot = ImageConversion.EncodeToPNG(tex);
         Object.Destroy(tex);
         System.IO.File.WriteAllBytes(savePath + "/" + fileName + ".png", screenshot);
-        yield break;
     }
 
     public bool transparent;

@@ -71,7 +71,7 @@ public class Dashboard : MonoBehaviour
         {
             if (nextUIUpdate < Time.time)
             {
-                nextUIUpdate = Time.time + 0.1f; ;
+                nextUIUpdate = Time.time + 0.1f;
                 if (dashboardType == DashboardType.Speed)
                 {
                     digital.text = Mathf.Ceil(speed).ToString();

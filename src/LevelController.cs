@@ -52,7 +52,7 @@ public class LevelController : MonoBehaviour
 		{
 			Transform t = rp.transform;
 
-			float z = t.transform.position.z;
+			float z = t.position.z;
 			t.position = new Vector3(roadCurveX.Evaluate(z / levelLength), roadCurveY.Evaluate(z / levelLength) + 1.5f, z);
 		}
 		
@@ -90,7 +90,7 @@ public class LevelController : MonoBehaviour
 		float dist = 0;
 
 		//Add last tile to start
-		GameObject go = GameObject.Instantiate(tiles[0].gameObject) as GameObject;
+		GameObject go = GameObject.Instantiate(tiles[0].gameObject);
 		go.isStatic = true;
 		go.name = tiles[0].name;		
 		go.transform.SetParent(transform, true);
@@ -113,7 +113,7 @@ public class LevelController : MonoBehaviour
 
 			for (int j = 0; j < tile.repeat; j++) 
 			{
-				GameObject newtile = GameObject.Instantiate(tile.gameObject) as GameObject;
+				GameObject newtile = GameObject.Instantiate(tile.gameObject);
 				newtile.isStatic = true;
 				newtile.name = tile.name;		
 				newtile.transform.SetParent(transform, true);

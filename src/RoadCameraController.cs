@@ -152,7 +152,7 @@ public class RoadCameraController : MonoBehaviour
 		// Device tilt becomes camera tilt of up to 5 degrees per g on each axis: accelerometer y
 		// turns around X, and x turns around Y.
 		Vector3 pointerOffset = new Vector3 (-(Input.acceleration.y * 5), (Input.acceleration.x * 5), 0);
-		roadCameraOrbit.transform.localRotation = Quaternion.Lerp (roadCameraOrbit.transform.localRotation, Quaternion.Euler (pointerOffset), Time.deltaTime * 20);
+		roadCameraOrbit.localRotation = Quaternion.Lerp (roadCameraOrbit.localRotation, Quaternion.Euler (pointerOffset), Time.deltaTime * 20);
 	}
 
 	public void ShowMoto()

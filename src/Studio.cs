@@ -23,9 +23,6 @@ public class Studio : MonoBehaviour
         carGO = (GameObject)Instantiate(Resources.Load("Cars/" + cars[current]));
         CarController carController = carGO.GetComponent<CarController>();
 
-        CarDecal decal = new CarDecal();
-        decal.folder = "0";
-
         carController.shadowTransform.gameObject.SetActive(false);
         carGO.transform.SetParent(GameObject.Find("carPos").transform);
         carGO.transform.localPosition = Vector3.zero;
