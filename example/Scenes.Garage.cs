@@ -21,7 +21,7 @@ public static partial class Scenes
 			c.gameObject.AddComponent<Camera>();
 			c.positions = positions;
 			c.viewCamera = c.gameObject.AddComponent<ViewCamera>();
-			c.viewCamera.viewView = carContainer;
+			c.viewCamera.viewTarget = carContainer;
 			c.viewCamera.cursorSpeed = Vector3.one;
 			c.viewCamera.dampening = new Vector2(2, 2);
 			c.viewCamera.minDistance = 3;

@@ -1,9 +1,9 @@
 /*
- * Each frame, after other updates have run, touch input steers an orbit around viewView. One
+ * Each frame, after other updates have run, touch input steers an orbit around viewTarget. One
  * finger adds to a rotation velocity that persists across frames, so the view keeps turning after
  * release and slows down. Two fingers pinch to change targetDistance. The camera then turns around
  * world up and pitches only within 0 to 60 degrees. Its distance eases toward the target, and it
- * is placed that far back along its own forward axis from viewView.
+ * is placed that far back along its own forward axis from viewTarget.
  */
 using UnityEngine;
 
@@ -18,7 +18,7 @@ public class ViewCamera : MonoBehaviour {
     public float minDistance = 0;
     public float maxDistance;
     public Vector2 dampening;
-    public Transform viewView;
+    public Transform viewTarget;
 
     private Transform camTransform;
     private float targetHeight = 0.6f;
@@ -92,10 +92,10 @@ public class ViewCamera : MonoBehaviour {
         cursorVelocity.x = Mathf.Lerp (cursorVelocity.x, 0, Time.deltaTime* dampening.x);
         cursorVelocity.y = Mathf.Lerp (cursorVelocity.y, 0, Time.deltaTime* dampening.y);
 
-        // ff is 0 when the view is perpendicular to world Z, 0.2 at an absolute dot of 0.5, and
+        // extraDistance is 0 when the view is perpendicular to world Z, 0.2 at an absolute dot of 0.5, and
         // 0.4 when looking along Z.
-        var ff = -0.2f * (Mathf.Cos(Mathf.PI * Mathf.Abs( Vector3.Dot(GetComponent<Camera>().transform.forward,  Vector3.forward)))- 1);
-        camTransform.position =  camTransform.rotation * new Vector3 (0, 0, -distance - ff) + viewView.position;
+        var extraDistance = -0.2f * (Mathf.Cos(Mathf.PI * Mathf.Abs( Vector3.Dot(GetComponent<Camera>().transform.forward,  Vector3.forward)))- 1);
+        camTransform.position =  camTransform.rotation * new Vector3 (0, 0, -distance - extraDistance) + viewTarget.position;
 
         cursorVelocity.z = 0;
     }

@@ -54,7 +54,7 @@ public class GarageTests
 			view.cursorVelocity = new Vector3(60, 0, 0);
 			play.Run("wait 0.5");
 			Assert.InRange(view.transform.eulerAngles.y, 5, 30);
-			Assert.InRange(Vector3.Distance(view.transform.position, view.viewView.position), 5, 5.5f);
+			Assert.InRange(Vector3.Distance(view.transform.position, view.viewTarget.position), 5, 5.5f);
 			Assert.Equal("GARAGE|False|active|1", play.Lines("click " + G + "view/back", "show MenuController.menuState", "show ViewCamera.enabled", "active " + Top.TrimEnd('/'), "show GarageCameraController.transform.position.x"));
 		}
 	}
