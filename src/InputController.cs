@@ -210,11 +210,11 @@ public class InputController : MonoBehaviour {
         isSteerRightPressed = isPressed;
     }
 
-    public void steerDragged(BaseEventData pData) {
-        steeringAngle = Mathf.Clamp(steeringAngle + ((PointerEventData)pData).delta.x / Screen.width * 2 * sensitivity, -1f, 1f);
+    public void steerDragged(BaseEventData eventData) {
+        steeringAngle = Mathf.Clamp(steeringAngle + ((PointerEventData)eventData).delta.x / Screen.width * 2 * sensitivity, -1f, 1f);
     }
 
-    IEnumerator disableexitButtonConfirmationGO() {
+    IEnumerator disableExitButtonConfirmationGO() {
         yield return new WaitForSeconds(3f);
         exitButtonConfirmationGO.SetActive(false);
     }
@@ -225,7 +225,7 @@ public class InputController : MonoBehaviour {
                 homeClicked();
             } else {
                 exitButtonConfirmationGO.SetActive(true);
-                StartCoroutine(disableexitButtonConfirmationGO());
+                StartCoroutine(disableExitButtonConfirmationGO());
             }
         } else {
 
@@ -367,9 +367,9 @@ public class InputController : MonoBehaviour {
 
         } else if (controlMode == ControlMode.GYRO_AUTO || controlMode == ControlMode.GYRO_MANUEL) {
 
-            float velocAccel = 0f;
+            float steeringVelocity = 0f;
             float xInput = Mathf.Clamp(Input.acceleration.x * 3f, -1f, 1f);
-            steeringAngle = Mathf.SmoothDamp(steeringAngle, xInput, ref velocAccel, Time.deltaTime * (2.0f / sensitivity));
+            steeringAngle = Mathf.SmoothDamp(steeringAngle, xInput, ref steeringVelocity, Time.deltaTime * (2.0f / sensitivity));
 
             if (autoGas) {
                 isGasPressed = true;
