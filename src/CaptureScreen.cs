@@ -12,16 +12,16 @@ public class CaptureScreen : MonoBehaviour
         {
             Time.captureFramerate = 0;
         }
-        this.i = PlayerPrefs.GetInt("screenshotID", 0);
+        this.screenshotId = PlayerPrefs.GetInt("screenshotID", 0);
     }
 
     private void Update()
     {
         if (this.startOnPlay)
         {
-            base.StartCoroutine(this.TakeScreenshot(this.savePath, this.fileName + "-" + this.i.ToString()));
-            this.i++;
-            PlayerPrefs.SetInt("screenshotID", this.i);
+            base.StartCoroutine(this.TakeScreenshot(this.savePath, this.fileName + "-" + this.screenshotId.ToString()));
+            this.screenshotId++;
+            PlayerPrefs.SetInt("screenshotID", this.screenshotId);
             if (this.captureOneShot)
             {
                 this.startOnPlay = false;
@@ -62,5 +62,5 @@ public class CaptureScreen : MonoBehaviour
 
     public string fileName;
 
-    private int i;
+    private int screenshotId;
 }

@@ -29,11 +29,11 @@ public class Test : MonoBehaviour
 		Shader.SetGlobalFloat("_TrafficLights", trafficLights ? 1.0f : 0.0f);
 		// Every active car gets a rider; the last one found stays in currentCar and ends up
 		// holding the main camera.
-		foreach (CarController go in GameObject.FindObjectsOfType<CarController>())
+		foreach (CarController car in GameObject.FindObjectsOfType<CarController>())
 		{
-			if (go.gameObject.activeSelf)
+			if (car.gameObject.activeSelf)
 			{
-				currentCar = go;
+				currentCar = car;
 				// carData is set before the color, decal and tire calls, which read cachedCarData.
 				currentCar.carData = AllCarsController.GetCarWithModel(currentCar.model);
 				currentCar.SetLights (false);

@@ -23,11 +23,11 @@ public class Test1 : MonoBehaviour
 		Shader.SetGlobalTexture("_ReflectionTex", reflectionTexture);
 		// Lights are forced on here, and no car data is loaded or look applied.
 		Shader.SetGlobalFloat("_Lights", 1.0f);
-		foreach (CarController go in GameObject.FindObjectsOfType<CarController>())
+		foreach (CarController car in GameObject.FindObjectsOfType<CarController>())
 		{
-			if (go.gameObject.activeSelf)
+			if (car.gameObject.activeSelf)
 			{
-				currentCar = go;
+				currentCar = car;
 				SetRider ();
 			}
 		}
