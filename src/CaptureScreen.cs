@@ -12,16 +12,16 @@ public class CaptureScreen : MonoBehaviour
         {
             Time.captureFramerate = 0;
         }
-        this.i = PlayerPrefs.GetInt("screenshotID", 0);
+        this.screenshotId = PlayerPrefs.GetInt("screenshotID", 0);
     }
 
     private void Update()
     {
         if (this.startOnPlay)
         {
-            base.StartCoroutine(this.TakeScreenshot(this.savePath, this.fileName + "-" + this.i.ToString()));
-            this.i++;
-            PlayerPrefs.SetInt("screenshotID", this.i);
+            base.StartCoroutine(this.TakeScreenshot(this.savePath, this.fileName + "-" + this.screenshotId.ToString()));
+            this.screenshotId++;
+            PlayerPrefs.SetInt("screenshotID", this.screenshotId);
             if (this.captureOneShot)
             {
                 this.startOnPlay = false;
@@ -45,12 +45,11 @@ public class CaptureScreen : MonoBehaviour
         int width = Screen.width;
         int height = Screen.height;
         Texture2D tex = new Texture2D(width, height, this.transparent ? TextureFormat.ARGB32 : TextureFormat.RGB24, false);
-        tex.ReadPixels(new Rect(0f, 0f, (float)width, (float)height), 0, 0);
+        tex.ReadPixels(new Rect(0f, 0f, width, height), 0, 0);
         tex.Apply();
         byte[] screenshot = ImageConversion.EncodeToPNG(tex);
         Object.Destroy(tex);
         System.IO.File.WriteAllBytes(savePath + "/" + fileName + ".png", screenshot);
-        yield break;
     }
 
     public bool transparent;
@@ -63,5 +62,5 @@ public class CaptureScreen : MonoBehaviour
 
     public string fileName;
 
-    private int i;
+    private int screenshotId;
 }

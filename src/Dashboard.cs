@@ -49,7 +49,7 @@ public class Dashboard : MonoBehaviour
 
     private void Update()
     {
-        float speed = carController.currentSpeed * (speedUnitKMH ? 1f : 0.6213712f);
+        float speed = carController.currentSpeed * (speedUnitKMH ? 1f : GameConstants.kmToMilFactor);
 
         if (indicatorType == IndicatorType.Analog)
         {
@@ -71,7 +71,7 @@ public class Dashboard : MonoBehaviour
         {
             if (nextUIUpdate < Time.time)
             {
-                nextUIUpdate = Time.time + 0.1f; ;
+                nextUIUpdate = Time.time + 0.1f;
                 if (dashboardType == DashboardType.Speed)
                 {
                     digital.text = Mathf.Ceil(speed).ToString();

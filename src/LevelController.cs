@@ -52,7 +52,7 @@ public class LevelController : MonoBehaviour
 		{
 			Transform t = rp.transform;
 
-			float z = t.transform.position.z;
+			float z = t.position.z;
 			t.position = new Vector3(roadCurveX.Evaluate(z / levelLength), roadCurveY.Evaluate(z / levelLength) + 1.5f, z);
 		}
 		
@@ -90,7 +90,7 @@ public class LevelController : MonoBehaviour
 		float dist = 0;
 
 		//Add last tile to start
-		GameObject go = GameObject.Instantiate(tiles[0].gameObject) as GameObject;
+		GameObject go = GameObject.Instantiate(tiles[0].gameObject);
 		go.isStatic = true;
 		go.name = tiles[0].name;		
 		go.transform.SetParent(transform, true);
@@ -113,7 +113,7 @@ public class LevelController : MonoBehaviour
 
 			for (int j = 0; j < tile.repeat; j++) 
 			{
-				GameObject newtile = GameObject.Instantiate(tile.gameObject) as GameObject;
+				GameObject newtile = GameObject.Instantiate(tile.gameObject);
 				newtile.isStatic = true;
 				newtile.name = tile.name;		
 				newtile.transform.SetParent(transform, true);
@@ -143,21 +143,21 @@ public class LevelController : MonoBehaviour
 	{
 		Mesh mesh = meshFilter.mesh;
 
-		Vector3[] verticles = mesh.vertices;
-		Vector3[] newVerticles = new Vector3[verticles.Length];
+		Vector3[] vertices = mesh.vertices;
+		Vector3[] newVertices = new Vector3[vertices.Length];
 
-		for (int i = 0; i < newVerticles.Length; i++) 
+		for (int i = 0; i < newVertices.Length; i++) 
 		{
-			float z = verticles[i].z + meshFilter.transform.position.z;
+			float z = vertices[i].z + meshFilter.transform.position.z;
 
 			Vector3 shift = new Vector3(roadCurveX.Evaluate(z / levelLength), roadCurveY.Evaluate(z / levelLength), 0);
 			
-			Vector3 v = verticles[i] + shift;
+			Vector3 v = vertices[i] + shift;
 
-			newVerticles[i] = v; 
+			newVertices[i] = v; 
 		}
 
-		mesh.vertices = newVerticles;
+		mesh.vertices = newVertices;
 		
 		mesh.RecalculateNormals();
 		mesh.RecalculateBounds();
