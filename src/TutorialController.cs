@@ -467,7 +467,7 @@ public class TutorialController : MonoBehaviour
         float endTime = startTime + duration;
         float startRadius = 2f;
         // Converts the pixel radius into mask units by dividing by 720; 60 px becomes about 0.083.
-        float endRadius = radius / ((float)720) /* uiScale*/;
+        float endRadius = radius / 720f /* uiScale*/;
         float currentRadius = startRadius;
 
         while (Time.time < endTime)
@@ -505,16 +505,16 @@ public class TutorialController : MonoBehaviour
         Image arrowImage = GetChild.Image(uiButtonArrow);
         Vector3 startScale = new Vector3(1, 1, 1);
         Vector3 endScale = new Vector3(0.6f, 0.6f, 0.6f);
-        Vector3 currretScale = Vector3.one;
+        Vector3 currentScale = Vector3.one;
         Color color1 = new Color(1, 1, 1, 0);
         Color color2 = new Color(0.93f, 0.44f, 0.27f, 1f);
         Color currentColor = Color.white;
         while (Time.time < endTime)
         {
             float lerpValue = (Time.time - startTime) / duration;
-            currretScale = sinVecLerp(startScale, endScale, lerpValue);
+            currentScale = sinVecLerp(startScale, endScale, lerpValue);
             currentColor = sinColorLerp(color1, color2, lerpValue);
-            uiButtonArrow.transform.localScale = currretScale;
+            uiButtonArrow.transform.localScale = currentScale;
             arrowImage.color = currentColor;
             yield return new WaitForEndOfFrame();
         }
@@ -530,9 +530,9 @@ public class TutorialController : MonoBehaviour
         while (Time.time < endTime)
         {
             float lerpValue = (Time.time - startTime) / duration;
-            currretScale = sinVecLerp(startScale, endScale, lerpValue);
+            currentScale = sinVecLerp(startScale, endScale, lerpValue);
             currentColor = sinColorLerp(color2, color1, lerpValue);
-            uiButtonArrow.transform.localScale = currretScale;
+            uiButtonArrow.transform.localScale = currentScale;
             arrowImage.color = currentColor;
             yield return new WaitForEndOfFrame();
         }
