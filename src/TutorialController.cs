@@ -79,7 +79,7 @@ public class TutorialController : MonoBehaviour
     /// <summary>
     /// Steering angle sampled when the steering step begins; progress is measured against it.
     /// </summary>
-    float tmpSteeringAngle;
+    float startSteeringAngle;
 
     /// <summary>
     /// Keyed by the ToString() name of each TutorialTypes value, giving the coaching line for that
@@ -182,37 +182,37 @@ public class TutorialController : MonoBehaviour
     /// </summary>
     void DisplayControlSteps()
     {
-        TutorialTypes tapped = TutorialTypes.NONE;
+        TutorialTypes shownStep = TutorialTypes.NONE;
 
         if (tutorialStep == 1)
         {
             StartCoroutine(GasTutorialAnimation());
-            tapped = TutorialTypes.GAS;
+            shownStep = TutorialTypes.GAS;
         }
         else if (tutorialStep == 2)
         {
             StartCoroutine(SteeringTutorialAnimation());
-            tapped = TutorialTypes.STEERING;
+            shownStep = TutorialTypes.STEERING;
         }
         else if (tutorialStep == 3)
         {
             StartCoroutine(NitroTutorialAnimation());
-            tapped = TutorialTypes.NITRO;
+            shownStep = TutorialTypes.NITRO;
         }
         else if (tutorialStep == 4)
         {
             StartCoroutine(BrakeTutorialAnimation());
-            tapped = TutorialTypes.BRAKE;
+            shownStep = TutorialTypes.BRAKE;
         }
         else if (tutorialStep == 5)
         {
             StartCoroutine(CameraTutorialAnimation());
-            tapped = TutorialTypes.CAMERA;
+            shownStep = TutorialTypes.CAMERA;
         }
         else if (tutorialStep == 6)
         {
             controlsGO.SetActive(false);
-            tapped = TutorialTypes.CONTROLOK;
+            shownStep = TutorialTypes.CONTROLOK;
             CompletedTutorial(TutorialGroup.CONTROLS);
             if (ApplicationController.currentGameType == GameType.Racing)
             {
@@ -220,7 +220,7 @@ public class TutorialController : MonoBehaviour
             }
         }
 
-        GGAnalytics.instance.LogEvent("TutorialControls", tapped.ToString(), string.Empty, 1);
+        GGAnalytics.instance.LogEvent("TutorialControls", shownStep.ToString(), string.Empty, 1);
     }
 
     /// <summary>
@@ -259,14 +259,14 @@ public class TutorialController : MonoBehaviour
     IEnumerator SteeringTutorialAnimation()
     {
         // Baseline taken here, so a wheel that is already turned does not count as a move.
-        tmpSteeringAngle = InputController.steeringAngle;
+        startSteeringAngle = InputController.steeringAngle;
         steeringTutorial.SetActive(true);
         while (tutorialStep == 2)
         {
             // Advances once the angle has moved more than 0.3 from the baseline in either
             // direction; for example, a baseline of 0.1 and a reading of 0.45 differ by 0.35 and
             // pass.
-            if (Mathf.Abs(InputController.steeringAngle - tmpSteeringAngle) > 0.3f || Mathf.Abs(InputController.steeringAngle - tmpSteeringAngle) < -0.3f)
+            if (Mathf.Abs(InputController.steeringAngle - startSteeringAngle) > 0.3f || Mathf.Abs(InputController.steeringAngle - startSteeringAngle) < -0.3f)
             {
                 tutorialStep++;
             }
