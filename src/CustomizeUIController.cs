@@ -210,86 +210,86 @@ public class CustomizeUIController : MonoBehaviour
 
   private void calculatePrize()
   {
-    float multipler = 0f;
+    float multiplier = 0f;
 
     if(isRacing)
     {
       if(raceMode == RaceMode.Normal)
-        multipler += 3000f;
+        multiplier += 3000f;
       if(raceMode == RaceMode.Nitro)
-        multipler += 4000f;
+        multiplier += 4000f;
       if(raceMode == RaceMode.NoCrash)
-        multipler += 5000f;
+        multiplier += 5000f;
 
       if(raceMode == RaceMode.Elimination)
       {
-        multipler += 6000f;
-        multipler *= raceTime * 0.01f;
+        multiplier += 6000f;
+        multiplier *= raceTime * 0.01f;
       }
 
       if(raceMode == RaceMode.NoTraffic)
       {
-        multipler += 5000;
+        multiplier += 5000;
       }
 
       if(raceMode == RaceMode.Timed)
       {
-        multipler += 6000f;
-        multipler += 1000f * (raceDistance / maxPolice);
-        multipler *= 1.5f - (raceTime / 450f);
+        multiplier += 6000f;
+        multiplier += 1000f * (raceDistance / maxPolice);
+        multiplier *= 1.5f - (raceTime / 450f);
       }
 
       if(raceMode != RaceMode.NoTraffic)
       {
-        multipler *= trafficRate + 0.5f;
-        multipler *= 0.95f + trafficMobility * 0.1f;
-        multipler *= 1.5f - trafficSpeed * 0.5f;
+        multiplier *= trafficRate + 0.5f;
+        multiplier *= 0.95f + trafficMobility * 0.1f;
+        multiplier *= 1.5f - trafficSpeed * 0.5f;
       }
 
       if(raceMode != RaceMode.Timed)
       {
-        multipler += 500f * racerCount;
-        multipler += 1000f * (raceDistance / maxPolice);
+        multiplier += 500f * racerCount;
+        multiplier += 1000f * (raceDistance / maxPolice);
       }
 
-      multipler *= raceDifficulty + 1;
-      multipler *= 1f + policeRate * 0.1f;
+      multiplier *= raceDifficulty + 1;
+      multiplier *= 1f + policeRate * 0.1f;
 
 
       if(ApplicationController.currentWeatherType == WeatherType.Evening)
-        multipler *= 1.1f;
+        multiplier *= 1.1f;
       if(ApplicationController.currentWeatherType == WeatherType.Night)
-        multipler *= 1.2f;
+        multiplier *= 1.2f;
       if (weatherMode == "rain")
-        multipler *= 1.1f;
+        multiplier *= 1.1f;
       if (weatherMode == "snow")
-        multipler *= 1.2f;
+        multiplier *= 1.2f;
 
-      prizeCoin = (int)multipler;
+      prizeCoin = (int)multiplier;
       prizeText.text = prizeCoin.ToString("N0") + "C";
       prizeTitle.text = LocalizationManager.GetTranslation("bigprize");
     }
     else
     {
-      multipler = trafficRate * 1.5f;
-      multipler *= 1.25f - (trafficSpeed * 0.25f);
-      multipler *= 1f + trafficMobility * 0.25f;
+      multiplier = trafficRate * 1.5f;
+      multiplier *= 1.25f - (trafficSpeed * 0.25f);
+      multiplier *= 1f + trafficMobility * 0.25f;
       if(laneType == LaneType.Twoway)
-        multipler *= 1.1f;
+        multiplier *= 1.1f;
       
-      multipler += policeRate * 1f;
+      multiplier += policeRate * 1f;
       if (weatherMode == "rain")
-        multipler += 0.1f;
+        multiplier += 0.1f;
       if (weatherMode == "snow")
-        multipler += 0.2f;
+        multiplier += 0.2f;
       
       if(ApplicationController.currentWeatherType == WeatherType.Evening)
-        multipler *= 1.1f;
+        multiplier *= 1.1f;
       else if(ApplicationController.currentWeatherType == WeatherType.Night)
-        multipler *= 1.2f;
+        multiplier *= 1.2f;
 
-      prizeCoin = (int)(multipler * 100);
-      prizeText.text = multipler.ToString("0.00") + "c";
+      prizeCoin = (int)(multiplier * 100);
+      prizeText.text = multiplier.ToString("0.00") + "c";
       prizeTitle.text = LocalizationManager.GetTranslation("gainmultiplier");
     }
   }
