@@ -235,7 +235,7 @@ public class CustomizeUIController : MonoBehaviour
       if(raceMode == RaceMode.Timed)
       {
         multiplier += 6000f;
-        multiplier += 1000f * (raceDistance / maxPolice);
+        multiplier += 1000f * (raceDistance / 10f);
         multiplier *= 1.5f - (raceTime / 450f);
       }
 
@@ -249,7 +249,7 @@ public class CustomizeUIController : MonoBehaviour
       if(raceMode != RaceMode.Timed)
       {
         multiplier += 500f * racerCount;
-        multiplier += 1000f * (raceDistance / maxPolice);
+        multiplier += 1000f * (raceDistance / 10f);
       }
 
       multiplier *= raceDifficulty + 1;
