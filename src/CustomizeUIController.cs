@@ -189,7 +189,7 @@ public class CustomizeUIController : MonoBehaviour
     if (DataController.instance.speedUnitKMH) {
       racingController.customizedRace.distance = raceDistance * 1000f;
     } else {
-      racingController.customizedRace.distance = raceDistance * 1609.344f; // milles
+      racingController.customizedRace.distance = raceDistance * 1609.344f; // miles
     }
 
     if (DataController.instance.customizableModeWeatherMode == "rain") {
@@ -200,9 +200,9 @@ public class CustomizeUIController : MonoBehaviour
 
     int rCount = (int)racerCount;
     racingController.customizedRace.racers = new RacerLabels[rCount];
-    int pIndex = 1 + Mathf.FloorToInt((racingController.racers.Length - rCount - 2) * racingController.customizedRace.difficulty);
+    int firstRacerIndex = 1 + Mathf.FloorToInt((racingController.racers.Length - rCount - 2) * racingController.customizedRace.difficulty);
     for (int i = 0; i < racingController.customizedRace.racers.Length; i++) {
-      racingController.customizedRace.racers[i] = racingController.racers [pIndex + i].label;
+      racingController.customizedRace.racers[i] = racingController.racers [firstRacerIndex + i].label;
     }
     racingController.customizedRace.prizeCoin = prizeCoin;
     racingController.customizedRace.prizeXP = prizeCoin / 10;
