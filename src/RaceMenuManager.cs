@@ -296,22 +296,21 @@ public class RaceMenuManager : MonoBehaviour {
 
   /// <summary>
   /// Finds the last open, unfinished crew and takes the x position of its group. Integer division
-  /// maps crew 9 to group 2. The variable yPos actually holds that x value, and it stays 0 when no
-  /// crew matches, which scrolls toward the start.
+  /// maps crew 9 to group 2. xPos stays 0 when no crew matches, which scrolls toward the start.
   /// </summary>
   void ScrollToCurrentGang() {
-    float yPos = 0;
+    float xPos = 0;
     for (int i = 0; i < RacingController.instance.gangsRaces.Length; i++) {
       var gangData = RacingController.instance.gangsRaces[i];
       if (gangData.isOpen && !gangData.isDone) {
-        int listParent = Mathf.FloorToInt(i / 4);
-        yPos = GetChild.RectTransform(gangsListParent.transform.GetChild(listParent).gameObject).anchoredPosition.x;
+        int groupIndex = Mathf.FloorToInt(i / 4);
+        xPos = GetChild.RectTransform(gangsListParent.transform.GetChild(groupIndex).gameObject).anchoredPosition.x;
       }
     }
 
     // The group's x is turned into a normalized scroll value against the width of the crew list
     // parent.
-    gangsScroll.horizontalNormalizedPosition = ScrollToPosition(yPos, gangsListParent.GetComponent<RectTransform>().sizeDelta);
+    gangsScroll.horizontalNormalizedPosition = ScrollToPosition(xPos, gangsListParent.GetComponent<RectTransform>().sizeDelta);
   }
 
   /// <summary>
