@@ -202,7 +202,7 @@ public class RaceMenuManager : MonoBehaviour {
     int count = 0;
     bool isLocked = true;
 
-    GameObject tempList = null;
+    GameObject gangGroup = null;
 
     // Crews are packed four to a gangItemPrefab instance, in slots named gang0 to gang3. For
     // example, crew index 5 lands in the second group, in slot gang1.
@@ -211,10 +211,10 @@ public class RaceMenuManager : MonoBehaviour {
       var bossRacer = RacingController.instance.GetRacerDataFromName(gangData.boss);
 
       if (count == 0) {
-        tempList = Utilities.AddChild(gangsListParent, gangItemPrefab);
+        gangGroup = Utilities.AddChild(gangsListParent, gangItemPrefab);
       }
       
-      GameObject newGangItem = GetChild.Object(tempList, "Gangs", "gang" + count);
+      GameObject newGangItem = GetChild.Object(gangGroup, "Gangs", "gang" + count);
       // lastRaceId is clamped to the range 0 to races.Length, so progress never passes 100%. For
       // example, 2 of 8 races gives 0.25, which shows "25".
       int lastCompletedRaceId = Mathf.Clamp(gangData.lastRaceId, 0, gangData.races.Length);
@@ -266,16 +266,16 @@ public class RaceMenuManager : MonoBehaviour {
       // avatar are hidden.
       if (count > 3) {
         count = 0;
-        GetChild.Text(tempList, "name").text = gangData.name;
-        var list_avatar = GetChild.Image(tempList, "avatar");
-        list_avatar.sprite = bossRacer.avatar.avatar;
-        list_avatar.SetNativeSize();
+        GetChild.Text(gangGroup, "name").text = gangData.name;
+        var groupAvatar = GetChild.Image(gangGroup, "avatar");
+        groupAvatar.sprite = bossRacer.avatar.avatar;
+        groupAvatar.SetNativeSize();
 
         if (isLocked) {
-          GetChild.RectTransform(tempList).sizeDelta = new Vector2(333, 607);
-          GetChild.Object(tempList, "lock").SetActive(true);
-          GetChild.Object(tempList, "Gangs").SetActive(false);
-          list_avatar.color = GameColors.transparent;
+          GetChild.RectTransform(gangGroup).sizeDelta = new Vector2(333, 607);
+          GetChild.Object(gangGroup, "lock").SetActive(true);
+          GetChild.Object(gangGroup, "Gangs").SetActive(false);
+          groupAvatar.color = GameColors.transparent;
         }
         
         // The flag is reset so the next group of four is judged on its own crews.
