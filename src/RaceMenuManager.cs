@@ -686,9 +686,8 @@ public class RaceMenuManager : MonoBehaviour {
   /// 2000 gives about 0.909. Points near either end give values outside the range 0 to 1.
   /// </summary>
   float ScrollToPosition(float pos, Vector2 size) {
-    var sizeX = size.x;
     var ratio = (float)Screen.width / Screen.height;
-    var scale = sizeX / (sizeX - ratio * size.y);
+    var scale = size.x / (size.x - ratio * size.y);
     var posN = pos / size.x;
     return 0.5f + (posN - 0.5f) * scale;
   }
