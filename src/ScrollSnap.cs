@@ -81,7 +81,7 @@ public class ScrollSnap : MonoBehaviour
       // must hold the i-th one.
       elements[i] = scroll.content.transform.GetComponentsInChildren<ScrollElement>()[i];
     }
-    screenRate = (float)Screen.width/(float)Screen.height;
+    screenRate = (float)Screen.width/Screen.height;
     // setPositions runs 0.1 s later rather than here, so points is built from the content width
     // and child positions at that moment.
     Invoke("setPositions", 0.1f);
@@ -94,12 +94,12 @@ public class ScrollSnap : MonoBehaviour
 			points = new float[pageCount];
 			for (int i = 0; i < pageCount; i++) {
 				// Stretches child proportions around the centre. For example, with totalWidth 2000
-				// and screenRate 16/9, temp is 2000/720 ≈ 2.78, so a child at x 640 (proportion
+				// and screenRate 16/9, scale is 2000/720 ≈ 2.78, so a child at x 640 (proportion
 				// 0.32) maps to 0.5 − 0.18·2.78 ≈ 0, and one at x 1000 maps to 0.5.
-				float temp = totalWidth / (totalWidth - screenRate * 720);
+				float scale = totalWidth / (totalWidth - screenRate * 720);
 				float posX = scroll.content.transform.GetChild(i).GetComponent<RectTransform> ().anchoredPosition.x;
 				float proportion = posX / totalWidth;
-				float newPosX = 0.5f + (proportion - 0.5f) * temp;
+				float newPosX = 0.5f + (proportion - 0.5f) * scale;
 				points [i] = newPosX;
 			}
 		} else {
@@ -212,7 +212,7 @@ public class ScrollSnap : MonoBehaviour
   /// </summary>
   public void GotoLevel(LevelType levelType) {
     for(int i=0;i<pageCount;i++) {
-      if(elements[i].GetComponent<ScrollElement>().levelType == levelType) {
+      if(elements[i].levelType == levelType) {
         currentElement = i;
         if(snapInH) {
           targetH = points[currentElement];
