@@ -73,8 +73,8 @@ public class RacesEditorController : MonoBehaviour
         string raceString = string.Empty;
         for (int i = 0; i < raceData.racers.Length; i++)
         {
-            string appendChar = (i < raceData.racers.Length - 1) ? "," : string.Empty;
-            raceString = raceString + raceData.racers[i].ToString() + appendChar;
+            string separator = (i < raceData.racers.Length - 1) ? "," : string.Empty;
+            raceString = raceString + raceData.racers[i].ToString() + separator;
 
         }
         racers.text = raceString;
@@ -83,7 +83,7 @@ public class RacesEditorController : MonoBehaviour
         distance.text = raceData.distance.ToString();
         time.text = raceData.time.ToString();
 
-        float loseCount = DataController.instance.getLoseRaceCountForRace(RacingController.instance.currentGangId, RacingController.instance.currentRace.id);        
+        int loseCount = DataController.instance.getLoseRaceCountForRace(RacingController.instance.currentGangId, RacingController.instance.currentRace.id);        
         lostRaceCount.text = loseCount.ToString();
     }
 
