@@ -202,7 +202,7 @@ public class RaceMenuManager : MonoBehaviour {
     int count = 0;
     bool isLocked = true;
 
-    GameObject tempList = null;
+    GameObject gangGroup = null;
 
     // Crews are packed four to a gangItemPrefab instance, in slots named gang0 to gang3. For
     // example, crew index 5 lands in the second group, in slot gang1.
@@ -211,10 +211,10 @@ public class RaceMenuManager : MonoBehaviour {
       var bossRacer = RacingController.instance.GetRacerDataFromName(gangData.boss);
 
       if (count == 0) {
-        tempList = Utilities.AddChild(gangsListParent, gangItemPrefab);
+        gangGroup = Utilities.AddChild(gangsListParent, gangItemPrefab);
       }
       
-      GameObject newGangItem = GetChild.Object(tempList, "Gangs", "gang" + count);
+      GameObject newGangItem = GetChild.Object(gangGroup, "Gangs", "gang" + count);
       // lastRaceId is clamped to the range 0 to races.Length, so progress never passes 100%. For
       // example, 2 of 8 races gives 0.25, which shows "25".
       int lastCompletedRaceId = Mathf.Clamp(gangData.lastRaceId, 0, gangData.races.Length);
@@ -266,16 +266,16 @@ public class RaceMenuManager : MonoBehaviour {
       // avatar are hidden.
       if (count > 3) {
         count = 0;
-        GetChild.Text(tempList, "name").text = gangData.name;
-        var list_avatar = GetChild.Image(tempList, "avatar");
-        list_avatar.sprite = bossRacer.avatar.avatar;
-        list_avatar.SetNativeSize();
+        GetChild.Text(gangGroup, "name").text = gangData.name;
+        var groupAvatar = GetChild.Image(gangGroup, "avatar");
+        groupAvatar.sprite = bossRacer.avatar.avatar;
+        groupAvatar.SetNativeSize();
 
         if (isLocked) {
-          GetChild.RectTransform(tempList).sizeDelta = new Vector2(333, 607);
-          GetChild.Object(tempList, "lock").SetActive(true);
-          GetChild.Object(tempList, "Gangs").SetActive(false);
-          list_avatar.color = GameColors.transparent;
+          GetChild.RectTransform(gangGroup).sizeDelta = new Vector2(333, 607);
+          GetChild.Object(gangGroup, "lock").SetActive(true);
+          GetChild.Object(gangGroup, "Gangs").SetActive(false);
+          groupAvatar.color = GameColors.transparent;
         }
         
         // The flag is reset so the next group of four is judged on its own crews.
@@ -296,22 +296,21 @@ public class RaceMenuManager : MonoBehaviour {
 
   /// <summary>
   /// Finds the last open, unfinished crew and takes the x position of its group. Integer division
-  /// maps crew 9 to group 2. The variable yPos actually holds that x value, and it stays 0 when no
-  /// crew matches, which scrolls toward the start.
+  /// maps crew 9 to group 2. xPos stays 0 when no crew matches, which scrolls toward the start.
   /// </summary>
   void ScrollToCurrentGang() {
-    float yPos = 0;
+    float xPos = 0;
     for (int i = 0; i < RacingController.instance.gangsRaces.Length; i++) {
       var gangData = RacingController.instance.gangsRaces[i];
       if (gangData.isOpen && !gangData.isDone) {
-        int listParent = Mathf.FloorToInt(i / 4);
-        yPos = GetChild.RectTransform(gangsListParent.transform.GetChild(listParent).gameObject).anchoredPosition.x;
+        int groupIndex = Mathf.FloorToInt(i / 4);
+        xPos = GetChild.RectTransform(gangsListParent.transform.GetChild(groupIndex).gameObject).anchoredPosition.x;
       }
     }
 
     // The group's x is turned into a normalized scroll value against the width of the crew list
     // parent.
-    gangsScroll.horizontalNormalizedPosition = ScrollToPosition(yPos, gangsListParent.GetComponent<RectTransform>().sizeDelta);
+    gangsScroll.horizontalNormalizedPosition = ScrollToPosition(xPos, gangsListParent.GetComponent<RectTransform>().sizeDelta);
   }
 
   /// <summary>
@@ -687,9 +686,8 @@ public class RaceMenuManager : MonoBehaviour {
   /// 2000 gives about 0.909. Points near either end give values outside the range 0 to 1.
   /// </summary>
   float ScrollToPosition(float pos, Vector2 size) {
-    var sizeX = size.x;
     var ratio = (float)Screen.width / Screen.height;
-    var scale = sizeX / (sizeX - ratio * size.y);
+    var scale = size.x / (size.x - ratio * size.y);
     var posN = pos / size.x;
     return 0.5f + (posN - 0.5f) * scale;
   }

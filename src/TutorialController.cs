@@ -79,7 +79,7 @@ public class TutorialController : MonoBehaviour
     /// <summary>
     /// Steering angle sampled when the steering step begins; progress is measured against it.
     /// </summary>
-    float tmpSteeringAngle;
+    float startSteeringAngle;
 
     /// <summary>
     /// Keyed by the ToString() name of each TutorialTypes value, giving the coaching line for that
@@ -182,37 +182,37 @@ public class TutorialController : MonoBehaviour
     /// </summary>
     void DisplayControlSteps()
     {
-        TutorialTypes tapped = TutorialTypes.NONE;
+        TutorialTypes shownStep = TutorialTypes.NONE;
 
         if (tutorialStep == 1)
         {
             StartCoroutine(GasTutorialAnimation());
-            tapped = TutorialTypes.GAS;
+            shownStep = TutorialTypes.GAS;
         }
         else if (tutorialStep == 2)
         {
             StartCoroutine(SteeringTutorialAnimation());
-            tapped = TutorialTypes.STEERING;
+            shownStep = TutorialTypes.STEERING;
         }
         else if (tutorialStep == 3)
         {
             StartCoroutine(NitroTutorialAnimation());
-            tapped = TutorialTypes.NITRO;
+            shownStep = TutorialTypes.NITRO;
         }
         else if (tutorialStep == 4)
         {
             StartCoroutine(BrakeTutorialAnimation());
-            tapped = TutorialTypes.BRAKE;
+            shownStep = TutorialTypes.BRAKE;
         }
         else if (tutorialStep == 5)
         {
             StartCoroutine(CameraTutorialAnimation());
-            tapped = TutorialTypes.CAMERA;
+            shownStep = TutorialTypes.CAMERA;
         }
         else if (tutorialStep == 6)
         {
             controlsGO.SetActive(false);
-            tapped = TutorialTypes.CONTROLOK;
+            shownStep = TutorialTypes.CONTROLOK;
             CompletedTutorial(TutorialGroup.CONTROLS);
             if (ApplicationController.currentGameType == GameType.Racing)
             {
@@ -220,7 +220,7 @@ public class TutorialController : MonoBehaviour
             }
         }
 
-        GGAnalytics.instance.LogEvent("TutorialControls", tapped.ToString(), string.Empty, 1);
+        GGAnalytics.instance.LogEvent("TutorialControls", shownStep.ToString(), string.Empty, 1);
     }
 
     /// <summary>
@@ -259,14 +259,14 @@ public class TutorialController : MonoBehaviour
     IEnumerator SteeringTutorialAnimation()
     {
         // Baseline taken here, so a wheel that is already turned does not count as a move.
-        tmpSteeringAngle = InputController.steeringAngle;
+        startSteeringAngle = InputController.steeringAngle;
         steeringTutorial.SetActive(true);
         while (tutorialStep == 2)
         {
             // Advances once the angle has moved more than 0.3 from the baseline in either
             // direction; for example, a baseline of 0.1 and a reading of 0.45 differ by 0.35 and
             // pass.
-            if (Mathf.Abs(InputController.steeringAngle - tmpSteeringAngle) > 0.3f || Mathf.Abs(InputController.steeringAngle - tmpSteeringAngle) < -0.3f)
+            if (Mathf.Abs(InputController.steeringAngle - startSteeringAngle) > 0.3f || Mathf.Abs(InputController.steeringAngle - startSteeringAngle) < -0.3f)
             {
                 tutorialStep++;
             }
@@ -467,7 +467,7 @@ public class TutorialController : MonoBehaviour
         float endTime = startTime + duration;
         float startRadius = 2f;
         // Converts the pixel radius into mask units by dividing by 720; 60 px becomes about 0.083.
-        float endRadius = radius / ((float)720) /* uiScale*/;
+        float endRadius = radius / 720f /* uiScale*/;
         float currentRadius = startRadius;
 
         while (Time.time < endTime)
@@ -505,16 +505,16 @@ public class TutorialController : MonoBehaviour
         Image arrowImage = GetChild.Image(uiButtonArrow);
         Vector3 startScale = new Vector3(1, 1, 1);
         Vector3 endScale = new Vector3(0.6f, 0.6f, 0.6f);
-        Vector3 currretScale = Vector3.one;
+        Vector3 currentScale = Vector3.one;
         Color color1 = new Color(1, 1, 1, 0);
         Color color2 = new Color(0.93f, 0.44f, 0.27f, 1f);
         Color currentColor = Color.white;
         while (Time.time < endTime)
         {
             float lerpValue = (Time.time - startTime) / duration;
-            currretScale = sinVecLerp(startScale, endScale, lerpValue);
+            currentScale = sinVecLerp(startScale, endScale, lerpValue);
             currentColor = sinColorLerp(color1, color2, lerpValue);
-            uiButtonArrow.transform.localScale = currretScale;
+            uiButtonArrow.transform.localScale = currentScale;
             arrowImage.color = currentColor;
             yield return new WaitForEndOfFrame();
         }
@@ -530,9 +530,9 @@ public class TutorialController : MonoBehaviour
         while (Time.time < endTime)
         {
             float lerpValue = (Time.time - startTime) / duration;
-            currretScale = sinVecLerp(startScale, endScale, lerpValue);
+            currentScale = sinVecLerp(startScale, endScale, lerpValue);
             currentColor = sinColorLerp(color2, color1, lerpValue);
-            uiButtonArrow.transform.localScale = currretScale;
+            uiButtonArrow.transform.localScale = currentScale;
             arrowImage.color = currentColor;
             yield return new WaitForEndOfFrame();
         }
