@@ -1,6 +1,6 @@
 /*
  * Drives one computer-controlled car along the lanes that TrafficController describes. Each active
- * frame, Update first runs SetDrivingDinamics for tires, body bob and brake lights. Outside
+ * frame, Update first runs SetDrivingDynamics for tires, body bob and brake lights. Outside
  * multiplayer it then lets CheckFrontCar pick a target speed, eases the real speed toward it, and
  * moves the car along Z while setting X to its lane or along an eased curve between lanes. Lane
  * choices go from CheckFrontCar through HandleLaneChange or ForceLaneChange, which draw candidates
@@ -132,7 +132,7 @@ public class AIController : MonoBehaviour
 
     private float accelerationSpeed;
     private float brakeSpeed;
-    private float singleblinkDuration = 0.1f;
+    private float singleBlinkDuration = 0.1f;
     private float invulnerableDuration = 1f;
     private float blinkerDuration = 0.15f;
     private float laneChangeDuration = 3f;
@@ -189,7 +189,7 @@ public class AIController : MonoBehaviour
     private float playerPositionZ;
     private float distanceToPlayer;
     private AnimationCurve shakingCurve;
-    private float totalRoadLenght;
+    private float totalRoadLength;
     private CollisionData _collisionData;
 
     public bool isCrashed
@@ -276,7 +276,7 @@ public class AIController : MonoBehaviour
         lightState = ApplicationController.currentWeatherType == WeatherType.Day ? false : true;
         SwitchStops(false);
         shakingCurve = LevelController.instance.shakingCurve;
-        totalRoadLenght = LevelController.instance.levelLength;
+        totalRoadLength = LevelController.instance.levelLength;
     }
 
     /// <summary>
@@ -887,7 +887,7 @@ public class AIController : MonoBehaviour
     {
         if (isActive)
         {
-            SetDrivingDinamics();
+            SetDrivingDynamics();
             if (ApplicationController.currentGameType != GameType.Multiplayer)
             {
                 if (actionMode)
@@ -946,7 +946,7 @@ public class AIController : MonoBehaviour
                     }
                     if (ApplicationController.currentGameType == GameType.Multiplayer || speed < 5 || (aiTransform.position.x > 6 || aiTransform.position.x < -6))
                     {
-                        if (currentBlinkDuration > singleblinkDuration)
+                        if (currentBlinkDuration > singleBlinkDuration)
                         {
                             currentBlinkDuration = 0;
                         }
@@ -1217,7 +1217,7 @@ public class AIController : MonoBehaviour
     /// same-direction cars bobs along the level's shaking curve, sampled by Z as a fraction of
     /// level length, and police bob at 70%.
     /// </summary>
-    private void SetDrivingDinamics()
+    private void SetDrivingDynamics()
     {
         if (DataController.instance.qualityLevel > 1)
         {
@@ -1232,7 +1232,7 @@ public class AIController : MonoBehaviour
 
             if (isSameDirection)
             {
-                float posY = shakingCurve.Evaluate(aiTransform.position.z / totalRoadLenght);
+                float posY = shakingCurve.Evaluate(aiTransform.position.z / totalRoadLength);
                 if (type == AIType.POLICE) posY *= 0.7f;
                 bodyContainer.localPosition = new Vector3(bodyContainer.localPosition.x, posY, bodyContainer.localPosition.z);
             }
@@ -1280,7 +1280,7 @@ public class AIController : MonoBehaviour
         }
         if (ApplicationController.currentGameType == GameType.Multiplayer || speed < 25 || (aiTransform.position.x > 6 || aiTransform.position.x < -6))
         {
-            if (currentBlinkDuration > singleblinkDuration)
+            if (currentBlinkDuration > singleBlinkDuration)
             {
                 currentBlinkDuration = 0;
             }

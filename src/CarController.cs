@@ -104,7 +104,7 @@ public class CarController : MonoBehaviour
     private Transform[] wheelRims;
     private Transform[] wheelBlurs;
 
-    private float singleblinkDuration = 0.1f;
+    private float singleBlinkDuration = 0.1f;
     private float invulnerableDuration = 1f;
     private float currentBlinkDuration;
     private float totalBlinkDuration;
@@ -147,10 +147,10 @@ public class CarController : MonoBehaviour
     private float targetZRotationAngle;
     private float yRotationAngle;
     private Quaternion targetRotation;
-    private float oldSeeringAngle;
+    private float oldSteeringAngle;
 
     private AnimationCurve shakingCurve;
-    private float totalRoadLenght;
+    private float totalRoadLength;
 
     [System.NonSerialized]
     public float maxRPM = 6000;
@@ -614,7 +614,7 @@ public class CarController : MonoBehaviour
         availableRoadWidth = roadWidth - halfWidth;
         shakingCurve = LevelController.instance.shakingCurve;
 
-        totalRoadLenght = LevelController.instance.levelLength;
+        totalRoadLength = LevelController.instance.levelLength;
 
         renderers = GetComponentsInChildren<MeshRenderer>();
 
@@ -832,7 +832,7 @@ public class CarController : MonoBehaviour
         currentGear = 1;
         isChangingGear = false;
         steeringAngle = 0.0f;
-        oldSeeringAngle = 0.0f;
+        oldSteeringAngle = 0.0f;
         currentBlinkDuration = 0.0f;
         totalBlinkDuration = 0.0f;
         totalDistance = 0;
@@ -1146,18 +1146,18 @@ public class CarController : MonoBehaviour
             carTransform.rotation = Quaternion.Lerp(carTransform.rotation, Quaternion.LookRotation(frontAxle.position - carTransform.position), Time.deltaTime * 10 * inverseSpeedRate);
         }
 
-        if (Mathf.Abs(steeringAngle - oldSeeringAngle) > 0.1f)
+        if (Mathf.Abs(steeringAngle - oldSteeringAngle) > 0.1f)
         {
-            targetZRotationAngle = Mathf.Clamp((steeringAngle - oldSeeringAngle) * speedRate * wobbleFactor * 2, -2, 2);
+            targetZRotationAngle = Mathf.Clamp((steeringAngle - oldSteeringAngle) * speedRate * wobbleFactor * 2, -2, 2);
         }
         else
         {
             targetZRotationAngle = 0;
         }
-        oldSeeringAngle = steeringAngle;
+        oldSteeringAngle = steeringAngle;
 
-        SetDrivingDinamics(inverseSpeedRate);
-        CheckRoadCollission();
+        SetDrivingDynamics(inverseSpeedRate);
+        CheckRoadCollision();
         CheckAICollisions();
         CheckCarCollisions();
         CheckAINearMiss();
@@ -1214,7 +1214,7 @@ public class CarController : MonoBehaviour
         }
     }
 
-    private void SetDrivingDinamics(float inverseSpeedRate)
+    private void SetDrivingDynamics(float inverseSpeedRate)
     {
 
         float steeringAngle = this.steeringAngle * inverseSpeedRate;
@@ -1238,14 +1238,14 @@ public class CarController : MonoBehaviour
             }
         }
 
-        float shakingValue = shakingCurve.Evaluate(carTransform.position.z / totalRoadLenght);
+        float shakingValue = shakingCurve.Evaluate(carTransform.position.z / totalRoadLength);
         bodyTransform.localPosition = new Vector3(bodyTransform.localPosition.x, shakingValue, bodyTransform.localPosition.z);
 
         if(carType != CarType.OPPONENT)
         {
             if (carStatus == CarStatus.BLINKING)
             {
-                if (currentBlinkDuration > singleblinkDuration)
+                if (currentBlinkDuration > singleBlinkDuration)
                 {
                     currentBlinkDuration = 0;
                 }
@@ -1431,7 +1431,7 @@ public class CarController : MonoBehaviour
         }
     }
 
-    private void CheckRoadCollission()
+    private void CheckRoadCollision()
     {
         float roadPositionX = trafficController.getPosX(frontAxle.position.z);
         if (frontAxle.position.x > roadPositionX + availableRoadWidth)
@@ -2187,15 +2187,15 @@ public class CarController : MonoBehaviour
             carTransform.rotation = Quaternion.Lerp(carTransform.rotation, Quaternion.LookRotation(frontAxle.position - carTransform.position), Time.deltaTime * 10 * inverseSpeedRate);
         }
 
-        if (Mathf.Abs(steeringAngle - oldSeeringAngle) > 0.1f)
+        if (Mathf.Abs(steeringAngle - oldSteeringAngle) > 0.1f)
         {
-            targetZRotationAngle = Mathf.Clamp((steeringAngle - oldSeeringAngle) * speedRate * wobbleFactor * 10, -5, 5);
+            targetZRotationAngle = Mathf.Clamp((steeringAngle - oldSteeringAngle) * speedRate * wobbleFactor * 10, -5, 5);
         }
         else
         {
             targetZRotationAngle = 0;
         }
-        oldSeeringAngle = steeringAngle;
+        oldSteeringAngle = steeringAngle;
 
         CheckFrontCar();
         HandleLaneChange();
@@ -2209,13 +2209,13 @@ public class CarController : MonoBehaviour
         }
 
         Vector3 carPos = carTransform.position;
-        float dinamicSpeed = currentSpeed * Time.deltaTime * speedFactor;
-        carPos.z += dinamicSpeed;
+        float dynamicSpeed = currentSpeed * Time.deltaTime * speedFactor;
+        carPos.z += dynamicSpeed;
 
         carPos.y = trafficController.getPosY(carPos.z);
 
-        SetDrivingDinamics(inverseSpeedRate);
-        CheckRoadCollission();
+        SetDrivingDynamics(inverseSpeedRate);
+        CheckRoadCollision();
         CheckAICollisions();
         CheckCarCollisions();
         CheckAINearMiss();
