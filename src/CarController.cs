@@ -948,7 +948,7 @@ public class CarController : MonoBehaviour
         while (data.HasPositionDataLeft && (nextCarPositionData == null || nextCarPositionData.Time < GameController.gameTime))
         {
             previousCarPositionData = nextCarPositionData;
-            nextCarPositionData = data.GetNextOppponentPosition();
+            nextCarPositionData = data.GetNextOpponentPosition();
         }
         if (nextCarPositionData != null)
         {

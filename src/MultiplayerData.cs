@@ -30,7 +30,7 @@ public class MultiplayerData
 		}
 	}
 
-	public CarPositionData GetNextOppponentPosition()
+	public CarPositionData GetNextOpponentPosition()
 	{
 		CarPositionData ret = new CarPositionData {
 			Time            = System.BitConverter.ToSingle(OpponentPositions, OpponentPositionsIndex),
