@@ -193,8 +193,8 @@ public class CarController : MonoBehaviour
 
     public static CarController InstantiateOpponent(string model, int bodyColorID, int tireColorID, int windowColorID, int bodyDecalID, int tireDecalID, int windowDecalID, int tireID)
     {
-        GameObject prefab = Instantiate(Resources.Load("Cars/" + model) as GameObject);
-        CarController carController = prefab.GetComponent<CarController>();
+        GameObject carObject = Instantiate(Resources.Load("Cars/" + model) as GameObject);
+        CarController carController = carObject.GetComponent<CarController>();
         carController.carType = CarType.OPPONENT;
         carController.carData = AllCarsController.GetCarWithModel(model);
         carController.SetTires(AllCarsController.instance.tires[tireID]);
@@ -277,8 +277,8 @@ public class CarController : MonoBehaviour
     }
     public static CarController InstantiatePlayer(GameObject carResource, CarData carData)
     {
-        GameObject prefab = Instantiate(carResource);
-        CarController carController = prefab.GetComponent<CarController>();
+        GameObject carObject = Instantiate(carResource);
+        CarController carController = carObject.GetComponent<CarController>();
         carController.carType = CarType.PLAYER;
         carController.carData = carData;
         carController.enabled = true;
@@ -295,8 +295,8 @@ public class CarController : MonoBehaviour
     }
     public static CarController InstantiateRacer(GameObject carResource, RacerData racerData, CarData racerCarData, float difficulty)
     {
-        GameObject prefab = Instantiate(carResource);
-        CarController carController = prefab.GetComponent<CarController>();
+        GameObject carObject = Instantiate(carResource);
+        CarController carController = carObject.GetComponent<CarController>();
         carController.carType = CarType.RACER;
         carController.raceDifficulty = difficulty;
         carController.carData = racerCarData;
@@ -420,13 +420,13 @@ public class CarController : MonoBehaviour
 
     public RiderController SetRider()
     {
-        GameObject prefab = Instantiate(Resources.Load("Driver/Rider")) as GameObject;
-        prefab.transform.SetParent(bodyTransform);
-        prefab.transform.localScale = Vector3.one;
-        prefab.transform.localPosition = Vector3.zero;
-        prefab.transform.localRotation = Quaternion.identity;
+        GameObject rider = Instantiate(Resources.Load("Driver/Rider")) as GameObject;
+        rider.transform.SetParent(bodyTransform);
+        rider.transform.localScale = Vector3.one;
+        rider.transform.localPosition = Vector3.zero;
+        rider.transform.localRotation = Quaternion.identity;
 
-        BipedIK bipedIK = prefab.GetComponent<BipedIK>();
+        BipedIK bipedIK = rider.GetComponent<BipedIK>();
         bipedIK.solvers.spine.target = bodyTransform.Find("spineIK");
         bipedIK.solvers.spine.SetIKPositionWeight(0.3f);
         bipedIK.solvers.spine.tolerance = 0.5f;
@@ -460,7 +460,7 @@ public class CarController : MonoBehaviour
         bipedIK.solvers.leftFoot.bendModifierWeight = 0.5f;
         bipedIK.solvers.leftFoot.bendModifier = IKSolverLimb.BendModifier.Target;
 
-        riderController = prefab.GetComponent<RiderController>();
+        riderController = rider.GetComponent<RiderController>();
         riderController.carController = this;
         riderController.pelvisPivot = bodyTransform.Find("pelvisPos");
         riderController.spinePivot = bodyTransform.Find("spineIK");
@@ -621,8 +621,8 @@ public class CarController : MonoBehaviour
 
         trafficController = TrafficController.instance;
         soundController = MenuSoundController.instance;
-        GameObject esc = Instantiate(Resources.Load("General/EngineSoundController") as GameObject) as GameObject;
-        engineSoundController = esc.GetComponent<EngineSoundController>();
+        GameObject engineSound = Instantiate(Resources.Load("General/EngineSoundController") as GameObject) as GameObject;
+        engineSoundController = engineSound.GetComponent<EngineSoundController>();
         engineSoundController.transform.SetParent(carTransform);
         engineSoundController.transform.localPosition = Vector3.zero;
         engineSoundController.setCarEngineClips(engineSoundId);
@@ -771,14 +771,14 @@ public class CarController : MonoBehaviour
     public void RealignPosition(bool resetZ = false)
     {
         float newZ = resetZ ? 0 : frontAxle.position.z;
-        float newXfront = resetZ ? 0 : frontAxle.position.z;
-        float newXrear = (resetZ ? 0 : frontAxle.position.z) - axleDistance;
+        float newFrontZ = resetZ ? 0 : frontAxle.position.z;
+        float newRearZ = (resetZ ? 0 : frontAxle.position.z) - axleDistance;
 
-        float newX = trafficController.getPosXForLane(startLaneIndex, newXfront);
+        float newX = trafficController.getPosXForLane(startLaneIndex, newFrontZ);
 
         frontAxle.position = new Vector3(newX, 0, newZ);
         frontAxle.rotation = Quaternion.identity;
-        rearAxle.position = new Vector3(trafficController.getPosXForLane(startLaneIndex, newXrear), 0, newXrear);
+        rearAxle.position = new Vector3(trafficController.getPosXForLane(startLaneIndex, newRearZ), 0, newRearZ);
         rearAxle.rotation = Quaternion.identity;
         carTransform.position = new Vector3(newX, 0, resetZ ? 0 : carTransform.position.z);
     }
@@ -2247,22 +2247,22 @@ public class CarController : MonoBehaviour
             targetSpeed = cachedCarData.upgradedTopSpeed * (raceDifficulty + 0.4f);
         }
 
-        float initialSpeed;
-        float initialPosZ;
+        float frontCarSpeed;
+        float frontCarPosZ;
         bool isTherePoliceCar;
-        if (trafficController.getNextCar(this, out initialPosZ, out initialSpeed, out isTherePoliceCar))
+        if (trafficController.getNextCar(this, out frontCarPosZ, out frontCarSpeed, out isTherePoliceCar))
         {
 
-            distanceToFrontCar = initialPosZ - carTransform.position.z - halfLength;
-            float speedDifference = Mathf.Clamp(currentSpeed - initialSpeed, 2, 50);
+            distanceToFrontCar = frontCarPosZ - carTransform.position.z - halfLength;
+            float speedDifference = Mathf.Clamp(currentSpeed - frontCarSpeed, 2, 50);
 
             if (distanceToFrontCar < 100)
             {
                 if (distanceToFrontCar < 1)
                 {
-                    if (initialSpeed <= currentSpeed && !isSwitchingLane)
+                    if (frontCarSpeed <= currentSpeed && !isSwitchingLane)
                     {
-                        float newTargetSpeed = initialSpeed * 0.5f;
+                        float newTargetSpeed = frontCarSpeed * 0.5f;
                         if (newTargetSpeed <= currentSpeed)
                         {
                             targetSpeed = newTargetSpeed;
@@ -2271,9 +2271,9 @@ public class CarController : MonoBehaviour
                 }
                 else if (distanceToFrontCar < speedDifference)
                 {
-                    if (initialSpeed <= currentSpeed && !isSwitchingLane)
+                    if (frontCarSpeed <= currentSpeed && !isSwitchingLane)
                     {
-                        targetSpeed = initialSpeed;
+                        targetSpeed = frontCarSpeed;
                     }
                 }
             }
