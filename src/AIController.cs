@@ -238,7 +238,7 @@ public class AIController : MonoBehaviour
         // the first entry of bodyObjs, which must then be assigned.
         if (aiTransform.Find("body") != null)
         {
-            bodyContainer = aiTransform.Find("body").transform;
+            bodyContainer = aiTransform.Find("body");
         }
         else
         {

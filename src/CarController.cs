@@ -621,7 +621,7 @@ public class CarController : MonoBehaviour
 
         trafficController = TrafficController.instance;
         soundController = MenuSoundController.instance;
-        GameObject engineSound = Instantiate(Resources.Load("General/EngineSoundController") as GameObject) as GameObject;
+        GameObject engineSound = Instantiate(Resources.Load("General/EngineSoundController") as GameObject);
         engineSoundController = engineSound.GetComponent<EngineSoundController>();
         engineSoundController.transform.SetParent(carTransform);
         engineSoundController.transform.localPosition = Vector3.zero;
@@ -632,7 +632,7 @@ public class CarController : MonoBehaviour
         speedAtGears = new float[maxEngineGear + 2];
         for (int i = 0; i < speedAtGears.Length; i++)
         {
-            float baseTopSpeed = cachedCarData.upgradedTopSpeed / (float)maxEngineGear * 0.9f;
+            float baseTopSpeed = cachedCarData.upgradedTopSpeed / maxEngineGear * 0.9f;
             if (i < maxEngineGear)
             {
                 speedAtGears[i] = i * baseTopSpeed;
@@ -655,20 +655,20 @@ public class CarController : MonoBehaviour
         exhaustControllers = new ExhaustController[muzzleContainers.Length];
         for (int i = 0; i < muzzleContainers.Length; i++)
         {
-            GameObject muzzleEffect = Instantiate(Resources.Load("Effects/muzzle") as GameObject) as GameObject;
+            GameObject muzzleEffect = Instantiate(Resources.Load("Effects/muzzle") as GameObject);
             muzzleEffect.transform.SetParent(muzzleContainers[i]);
             muzzleEffect.transform.localPosition = Vector3.zero;
             muzzleEffect.transform.localRotation = Quaternion.identity;
             muzzleParticleSystems[i] = muzzleEffect.GetComponent<ParticleSystem>();
 
-            GameObject exhaustEffect = Instantiate(Resources.Load("Effects/exhaust") as GameObject) as GameObject;
+            GameObject exhaustEffect = Instantiate(Resources.Load("Effects/exhaust") as GameObject);
             exhaustEffect.transform.SetParent(muzzleContainers[i]);
             exhaustEffect.transform.localPosition = Vector3.zero;
             exhaustEffect.transform.localRotation = Quaternion.identity;
             exhaustControllers[i] = exhaustEffect.GetComponent<ExhaustController>();
         }
 
-        sparkParticleGO = Instantiate(Resources.Load("Effects/Sparkles") as GameObject) as GameObject;
+        sparkParticleGO = Instantiate(Resources.Load("Effects/Sparkles") as GameObject);
         sparkParticle = sparkParticleGO.GetComponent<ParticleSystem>();
         sparkParticleGO.transform.SetParent(transform);
         sparkParticleGO.transform.localPosition = Vector3.zero;
@@ -753,7 +753,7 @@ public class CarController : MonoBehaviour
             if (t.name.Contains("wheel_fl"))
             {
                 tireLeftTransform = t;
-                GameObject skidTrail = Instantiate(Resources.Load("Effects/skidTrail") as GameObject) as GameObject;
+                GameObject skidTrail = Instantiate(Resources.Load("Effects/skidTrail") as GameObject);
                 skidLeftTrailTransform = skidTrail.transform;
                 skidLeftTrail = skidTrail.GetComponent<Trail>();
             }
@@ -761,7 +761,7 @@ public class CarController : MonoBehaviour
             if (t.name.Contains("wheel_fr"))
             {
                 tireRightTransform = t;
-                GameObject skidTrail = Instantiate(Resources.Load("Effects/skidTrail") as GameObject) as GameObject;
+                GameObject skidTrail = Instantiate(Resources.Load("Effects/skidTrail") as GameObject);
                 skidRightTrailTransform = skidTrail.transform;
                 skidRightTrail = skidTrail.GetComponent<Trail>();
             }
@@ -840,7 +840,7 @@ public class CarController : MonoBehaviour
         isGasPressed = false;
         isBrakePressed = false;
 
-        nitroTotalTime = (float)cachedCarData.upgradedNitro / 10f;
+        nitroTotalTime = cachedCarData.upgradedNitro / 10f;
         nitroTimeLeft = nitroTotalTime;
 
         inGame = true;
@@ -1130,7 +1130,7 @@ public class CarController : MonoBehaviour
         frontAxle.position = new Vector3(frontAxle.position.x, LevelController.instance.getPosY(frontAxle.position.z), frontAxle.position.z);
         rearAxle.LookAt(frontAxle);
         Vector3 rearAxlePosition = rearAxle.rotation * (Vector3.forward * -axleDistance) + frontAxle.position;
-        rearAxlePosition.y = (float)LevelController.instance.getPosY(rearAxlePosition.z);
+        rearAxlePosition.y = LevelController.instance.getPosY(rearAxlePosition.z);
         rearAxle.position = rearAxlePosition;
         zRotationAngle = Mathf.Lerp(zRotationAngle, targetZRotationAngle, Time.deltaTime * 10);
         targetRotation = Quaternion.Euler(acceleration * -wobbleFactor, 0, zRotationAngle);
@@ -1325,7 +1325,7 @@ public class CarController : MonoBehaviour
 
     public Transform getHeadPivot()
     {
-        return headPivot.transform;
+        return headPivot;
     }
 
     public Transform getCamPivot()
@@ -2171,7 +2171,7 @@ public class CarController : MonoBehaviour
         frontAxle.position = new Vector3(frontAxle.position.x, LevelController.instance.getPosY(frontAxle.position.z), frontAxle.position.z);
         rearAxle.LookAt(frontAxle);
         Vector3 rearAxlePosition = rearAxle.rotation * new Vector3(0, 0, -axleDistance) + frontAxle.position;
-        rearAxlePosition.y = (float)LevelController.instance.getPosY(rearAxlePosition.z);
+        rearAxlePosition.y = LevelController.instance.getPosY(rearAxlePosition.z);
         rearAxle.position = rearAxlePosition;
         zRotationAngle = Mathf.Lerp(zRotationAngle, targetZRotationAngle, Time.deltaTime * 10);
         targetRotation = Quaternion.Euler(acceleration * -wobbleFactor, 0, zRotationAngle);
