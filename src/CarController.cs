@@ -1224,8 +1224,8 @@ public class CarController : MonoBehaviour
         wheelContainers[0].localEulerAngles = new Vector3(0, steeringAngle, 0);
         wheelContainers[1].localEulerAngles = new Vector3(0, steeringAngle + 180, 0);
 
-        Vector3 wheelsRotation = Vector3.right * (currentSpeed * 1f * Time.deltaTime * 57.29578f);
-        Vector3 rWheelsRotation = Vector3.left * (currentSpeed * 1f * Time.deltaTime * 57.29578f);
+        Vector3 wheelsRotation = Vector3.right * (currentSpeed * Time.deltaTime * Mathf.Rad2Deg);
+        Vector3 rWheelsRotation = Vector3.left * (currentSpeed * Time.deltaTime * Mathf.Rad2Deg);
         for (int i = 0; i < wheels.Length; i++)
         {
             if (i == 0 || i == 2)

@@ -73,7 +73,7 @@ public class PlayerCar : MonoBehaviour {
 		r.y = steeringAngle;
 		LFWheelTransform.localEulerAngles = r;
 		RFWheelTransform.localEulerAngles = r;
-		rotationAmount = carRight * (1.6f * currentSpeed * Time.deltaTime * 57.29578f);
+		rotationAmount = carRight * (1.6f * currentSpeed * Time.deltaTime * Mathf.Rad2Deg);
 		wheelTransform [0].Rotate(rotationAmount);
 		wheelTransform [1].Rotate(rotationAmount);
 		wheelTransform [2].Rotate(rotationAmount);
