@@ -584,8 +584,8 @@ public class AIController : MonoBehaviour
         int laneToSwitch = -1;
         int[] availableLanes = FindLaneToSwitch();
 
-        float temp1 = 0;
-        float temp2 = 0;
+        float gapBehind = 0;
+        float gapAhead = 0;
         float maxDistance = 0;
 
         // Action mode scans lanes outward from the current one, starting with the current lane
@@ -596,37 +596,37 @@ public class AIController : MonoBehaviour
         {
             if (currentLaneIndex == 0)
             {
-                if (trafficController.getAICarInArea(0, this, out temp1, out temp2) && temp2 > maxDistance)
+                if (trafficController.getAICarInArea(0, this, out gapBehind, out gapAhead) && gapAhead > maxDistance)
                 {
-                    maxDistance = temp2;
+                    maxDistance = gapAhead;
                     if (maxDistance > frontCarDistance)
                     {
                         laneToSwitch = 0;
                     }
                 }
-                if (trafficController.getAICarInArea(1, this, out temp1, out temp2))
+                if (trafficController.getAICarInArea(1, this, out gapBehind, out gapAhead))
                 {
-                    if (temp2 > maxDistance)
+                    if (gapAhead > maxDistance)
                     {
-                        maxDistance = temp2;
+                        maxDistance = gapAhead;
                         if (maxDistance > frontCarDistance)
                         {
                             laneToSwitch = 1;
                         }
                     }
-                    if (trafficController.getAICarInArea(2, this, out temp1, out temp2))
+                    if (trafficController.getAICarInArea(2, this, out gapBehind, out gapAhead))
                     {
-                        if (temp2 > maxDistance)
+                        if (gapAhead > maxDistance)
                         {
-                            maxDistance = temp2;
+                            maxDistance = gapAhead;
                             if (maxDistance > frontCarDistance)
                             {
                                 laneToSwitch = 2;
                             }
                         }
-                        if (trafficController.getAICarInArea(3, this, out temp1, out temp2) && temp2 > maxDistance)
+                        if (trafficController.getAICarInArea(3, this, out gapBehind, out gapAhead) && gapAhead > maxDistance)
                         {
-                            maxDistance = temp2;
+                            maxDistance = gapAhead;
                             if (maxDistance > frontCarDistance)
                             {
                                 laneToSwitch = 3;
@@ -637,36 +637,36 @@ public class AIController : MonoBehaviour
             }
             else if (currentLaneIndex == 1)
             {
-                if (trafficController.getAICarInArea(1, this, out temp1, out temp2) && temp2 > maxDistance)
+                if (trafficController.getAICarInArea(1, this, out gapBehind, out gapAhead) && gapAhead > maxDistance)
                 {
-                    maxDistance = temp2;
+                    maxDistance = gapAhead;
                     if (maxDistance > frontCarDistance)
                     {
                         laneToSwitch = 1;
                     }
                 }
-                if (trafficController.getAICarInArea(2, this, out temp1, out temp2))
+                if (trafficController.getAICarInArea(2, this, out gapBehind, out gapAhead))
                 {
-                    if (temp2 > maxDistance)
+                    if (gapAhead > maxDistance)
                     {
-                        maxDistance = temp2;
+                        maxDistance = gapAhead;
                         if (maxDistance > frontCarDistance)
                         {
                             laneToSwitch = 2;
                         }
                     }
-                    if (trafficController.getAICarInArea(3, this, out temp1, out temp2) && temp2 > maxDistance)
+                    if (trafficController.getAICarInArea(3, this, out gapBehind, out gapAhead) && gapAhead > maxDistance)
                     {
-                        maxDistance = temp2;
+                        maxDistance = gapAhead;
                         if (maxDistance > frontCarDistance)
                         {
                             laneToSwitch = 3;
                         }
                     }
                 }
-                if (trafficController.getAICarInArea(0, this, out temp1, out temp2) && temp2 > maxDistance)
+                if (trafficController.getAICarInArea(0, this, out gapBehind, out gapAhead) && gapAhead > maxDistance)
                 {
-                    maxDistance = temp2;
+                    maxDistance = gapAhead;
                     if (maxDistance > frontCarDistance)
                     {
                         laneToSwitch = 0;
@@ -675,9 +675,9 @@ public class AIController : MonoBehaviour
             }
             else if (currentLaneIndex == 2)
             {
-                if (trafficController.getAICarInArea(2, this, out temp1, out temp2) && temp2 > maxDistance)
+                if (trafficController.getAICarInArea(2, this, out gapBehind, out gapAhead) && gapAhead > maxDistance)
                 {
-                    maxDistance = temp2;
+                    maxDistance = gapAhead;
                     if (maxDistance > frontCarDistance)
                     {
                         laneToSwitch = 2;
@@ -686,19 +686,19 @@ public class AIController : MonoBehaviour
 
                 if (ApplicationController.currentLaneType == LaneType.Oneway)
                 {
-                    if (trafficController.getAICarInArea(1, this, out temp1, out temp2))
+                    if (trafficController.getAICarInArea(1, this, out gapBehind, out gapAhead))
                     {
-                        if (temp2 > maxDistance)
+                        if (gapAhead > maxDistance)
                         {
-                            maxDistance = temp2;
+                            maxDistance = gapAhead;
                             if (maxDistance > frontCarDistance)
                             {
                                 laneToSwitch = 1;
                             }
                         }
-                        if (trafficController.getAICarInArea(0, this, out temp1, out temp2) && temp2 > maxDistance)
+                        if (trafficController.getAICarInArea(0, this, out gapBehind, out gapAhead) && gapAhead > maxDistance)
                         {
-                            maxDistance = temp2;
+                            maxDistance = gapAhead;
                             if (maxDistance > frontCarDistance)
                             {
                                 laneToSwitch = 0;
@@ -707,9 +707,9 @@ public class AIController : MonoBehaviour
                     }
                 }
 
-                if (trafficController.getAICarInArea(3, this, out temp1, out temp2) && temp2 > maxDistance)
+                if (trafficController.getAICarInArea(3, this, out gapBehind, out gapAhead) && gapAhead > maxDistance)
                 {
-                    maxDistance = temp2;
+                    maxDistance = gapAhead;
                     if (maxDistance > frontCarDistance)
                     {
                         laneToSwitch = 3;
@@ -718,20 +718,20 @@ public class AIController : MonoBehaviour
             }
             else if (currentLaneIndex == 3)
             {
-                if (trafficController.getAICarInArea(3, this, out temp1, out temp2) && temp2 > maxDistance)
+                if (trafficController.getAICarInArea(3, this, out gapBehind, out gapAhead) && gapAhead > maxDistance)
                 {
-                    maxDistance = temp2;
+                    maxDistance = gapAhead;
                     if (maxDistance > frontCarDistance)
                     {
                         laneToSwitch = 3;
                     }
                 }
 
-                if (trafficController.getAICarInArea(2, this, out temp1, out temp2))
+                if (trafficController.getAICarInArea(2, this, out gapBehind, out gapAhead))
                 {
-                    if (temp2 > maxDistance)
+                    if (gapAhead > maxDistance)
                     {
-                        maxDistance = temp2;
+                        maxDistance = gapAhead;
                         if (maxDistance > frontCarDistance)
                         {
                             laneToSwitch = 2;
@@ -740,19 +740,19 @@ public class AIController : MonoBehaviour
 
                     if (ApplicationController.currentLaneType == LaneType.Oneway)
                     {
-                        if (trafficController.getAICarInArea(1, this, out temp1, out temp2))
+                        if (trafficController.getAICarInArea(1, this, out gapBehind, out gapAhead))
                         {
-                            if (temp2 > maxDistance)
+                            if (gapAhead > maxDistance)
                             {
-                                maxDistance = temp2;
+                                maxDistance = gapAhead;
                                 if (maxDistance > frontCarDistance)
                                 {
                                     laneToSwitch = 1;
                                 }
                             }
-                            if (trafficController.getAICarInArea(0, this, out temp1, out temp2) && temp2 > maxDistance)
+                            if (trafficController.getAICarInArea(0, this, out gapBehind, out gapAhead) && gapAhead > maxDistance)
                             {
-                                maxDistance = temp2;
+                                maxDistance = gapAhead;
                                 if (maxDistance > frontCarDistance)
                                 {
                                     laneToSwitch = 0;
@@ -770,7 +770,7 @@ public class AIController : MonoBehaviour
             // over lane 0 when both are free.
             for (int i = 0; i < availableLanes.Length; i++)
             {
-                if (availableLanes[i] != currentLaneIndex && trafficController.getAICarInArea(availableLanes[i], this, out temp1, out temp2) && temp2 > frontCarDistance)
+                if (availableLanes[i] != currentLaneIndex && trafficController.getAICarInArea(availableLanes[i], this, out gapBehind, out gapAhead) && gapAhead > frontCarDistance)
                 {
                     laneToSwitch = availableLanes[i];
                 }
@@ -813,21 +813,21 @@ public class AIController : MonoBehaviour
         }
 
         int[] availableLanes = FindLaneToSwitch();
-        float temp1 = 0;
-        float temp2 = 0;
+        float gapBehind = 0;
+        float gapAhead = 0;
 
         for (int i = 0; i < availableLanes.Length; i++)
         {
             if (newLaneIndex == -1)
             {
-                if (availableLanes[i] != currentLaneIndex && trafficController.getAICarInArea(availableLanes[i], this, out temp1, out temp2))
+                if (availableLanes[i] != currentLaneIndex && trafficController.getAICarInArea(availableLanes[i], this, out gapBehind, out gapAhead))
                 {
                     return ChangeLane(availableLanes[i]);
                 }
             }
             else
             {
-                if (availableLanes[i] == newLaneIndex && trafficController.getAICarInArea(newLaneIndex, this, out temp1, out temp2))
+                if (availableLanes[i] == newLaneIndex && trafficController.getAICarInArea(newLaneIndex, this, out gapBehind, out gapAhead))
                 {
                     return ChangeLane(newLaneIndex);
                 }
@@ -837,7 +837,7 @@ public class AIController : MonoBehaviour
         if (newLaneIndex > -1)
         {
             int neighbourLaneIndex = newLaneIndex > currentLaneIndex ? currentLaneIndex + 1 : currentLaneIndex - 1;
-            if (trafficController.getAICarInArea(neighbourLaneIndex, this, out temp1, out temp2))
+            if (trafficController.getAICarInArea(neighbourLaneIndex, this, out gapBehind, out gapAhead))
             {
                 return ChangeLane(neighbourLaneIndex);
             }
