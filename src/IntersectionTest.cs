@@ -35,7 +35,7 @@ public partial class IntersectionTest {
 
             averageCollisionPoint /= collisionPoints.Count;
 
-            collisionType = CalculateAngle(data1, averageCollisionPoint);
+            collisionType = FindCollisionType(data1, averageCollisionPoint);
             return true;
         }
         return false;
@@ -48,33 +48,33 @@ public partial class IntersectionTest {
         return Vector2.Distance(linePnt + lineDir * d, pnt);
     }
 
-    static CollisionType CalculateAngle(CollisionData data, Vector2 position) {
-        float angle = DistanceToLine(
+    static CollisionType FindCollisionType(CollisionData data, Vector2 position) {
+        float leftDistance = DistanceToLine(
             data.coordinates[2],
             data.coordinates[3] - data.coordinates[2],
             position);
 
-        float angle2 = DistanceToLine(
+        float frontDistance = DistanceToLine(
             data.coordinates[3],
             data.coordinates[0] - data.coordinates[3],
             position);
 
-        float angle3 = data.halfWidth * 2 - angle;
-        float angle4 = data.halfLength * 2 - angle2;
+        float rightDistance = data.halfWidth * 2 - leftDistance;
+        float backDistance = data.halfLength * 2 - frontDistance;
 
-        if (angle2 < angle4) {
-            if (angle < angle2 && angle < angle3) {
+        if (frontDistance < backDistance) {
+            if (leftDistance < frontDistance && leftDistance < rightDistance) {
                 return CollisionType.LEFT;
-            } else if (angle3 < angle2) {
+            } else if (rightDistance < frontDistance) {
                 return CollisionType.RIGHT;
             } else {
                 return CollisionType.FRONT;
             }
         }
 
-        if (angle < angle4 && angle < angle3) {
+        if (leftDistance < backDistance && leftDistance < rightDistance) {
             return CollisionType.LEFT;
-        } else if (angle3 < angle4) {
+        } else if (rightDistance < backDistance) {
             return CollisionType.RIGHT;
         } else {
             return CollisionType.BACK;
