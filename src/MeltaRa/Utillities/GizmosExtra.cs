@@ -20,9 +20,9 @@ namespace MeltaRa.Utillities
 				// Each pass turns the point by 360/divisions degrees about up; for example,
 				// divisions 4 gives 90-degree steps and a square, while zero or fewer draws
 				// nothing.
-				var newAngle = Quaternion.AngleAxis(360f/divisions, up)*positionOnCircle;
-				Gizmos.DrawLine(position + positionOnCircle, position + newAngle);
-				positionOnCircle = newAngle;
+				var nextPositionOnCircle = Quaternion.AngleAxis(360f/divisions, up)*positionOnCircle;
+				Gizmos.DrawLine(position + positionOnCircle, position + nextPositionOnCircle);
+				positionOnCircle = nextPositionOnCircle;
 			}
 		}
 

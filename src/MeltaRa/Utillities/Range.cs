@@ -25,7 +25,7 @@ namespace MeltaRa.Utillities
 		}
 
 		/// <summary>
-		/// Checks whether the value is withing the range.
+		/// Checks whether the value is within the range.
 		/// </summary>
 		public bool WithinRange(float value)
 		{
