@@ -1193,9 +1193,9 @@ public class AIController : MonoBehaviour
             // half-widths plus 0.8 sideways, signed +1 when this car is on the right.
             if (carController.currentSpeed >= 100 && carController.carStatus == CarStatus.NORMAL && canGiveScore && positionZ > 0 && distanceToPlayer > -3 && distanceToPlayer < -0.3f)
             {
-                float PosXDif = Mathf.Abs(aiTransform.position.x - playerTransform.position.x);
+                float posXDifference = Mathf.Abs(aiTransform.position.x - playerTransform.position.x);
                 canGiveScore = false;
-                if (PosXDif < halfWidth + carController.halfWidth + 0.8f)
+                if (posXDifference < halfWidth + carController.halfWidth + 0.8f)
                 {
                     if (aiTransform.position.x > playerTransform.position.x)
                     {
@@ -1225,8 +1225,8 @@ public class AIController : MonoBehaviour
             {
                 for (int i = 0; i < tireTransforms.Length; i++)
                 {
-                    float translationX = (speed * Time.deltaTime) * 50;
-                    tireTransforms[i].Rotate(translationX, 0, 0);
+                    float tireRotationX = (speed * Time.deltaTime) * 50;
+                    tireTransforms[i].Rotate(tireRotationX, 0, 0);
                 }
             }
 
