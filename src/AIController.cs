@@ -1,6 +1,6 @@
 /*
  * Drives one computer-controlled car along the lanes that TrafficController describes. Each active
- * frame, Update first runs SetDrivingDinamics for tires, body bob and brake lights. Outside
+ * frame, Update first runs SetDrivingDynamics for tires, body bob and brake lights. Outside
  * multiplayer it then lets CheckFrontCar pick a target speed, eases the real speed toward it, and
  * moves the car along Z while setting X to its lane or along an eased curve between lanes. Lane
  * choices go from CheckFrontCar through HandleLaneChange or ForceLaneChange, which draw candidates
@@ -132,7 +132,7 @@ public class AIController : MonoBehaviour
 
     private float accelerationSpeed;
     private float brakeSpeed;
-    private float singleblinkDuration = 0.1f;
+    private float singleBlinkDuration = 0.1f;
     private float invulnerableDuration = 1f;
     private float blinkerDuration = 0.15f;
     private float laneChangeDuration = 3f;
@@ -189,7 +189,7 @@ public class AIController : MonoBehaviour
     private float playerPositionZ;
     private float distanceToPlayer;
     private AnimationCurve shakingCurve;
-    private float totalRoadLenght;
+    private float totalRoadLength;
     private CollisionData _collisionData;
 
     public bool isCrashed
@@ -238,7 +238,7 @@ public class AIController : MonoBehaviour
         // the first entry of bodyObjs, which must then be assigned.
         if (aiTransform.Find("body") != null)
         {
-            bodyContainer = aiTransform.Find("body").transform;
+            bodyContainer = aiTransform.Find("body");
         }
         else
         {
@@ -276,7 +276,7 @@ public class AIController : MonoBehaviour
         lightState = ApplicationController.currentWeatherType == WeatherType.Day ? false : true;
         SwitchStops(false);
         shakingCurve = LevelController.instance.shakingCurve;
-        totalRoadLenght = LevelController.instance.levelLength;
+        totalRoadLength = LevelController.instance.levelLength;
     }
 
     /// <summary>
@@ -584,8 +584,8 @@ public class AIController : MonoBehaviour
         int laneToSwitch = -1;
         int[] availableLanes = FindLaneToSwitch();
 
-        float temp1 = 0;
-        float temp2 = 0;
+        float gapBehind = 0;
+        float gapAhead = 0;
         float maxDistance = 0;
 
         // Action mode scans lanes outward from the current one, starting with the current lane
@@ -596,37 +596,37 @@ public class AIController : MonoBehaviour
         {
             if (currentLaneIndex == 0)
             {
-                if (trafficController.getAICarInArea(0, this, out temp1, out temp2) && temp2 > maxDistance)
+                if (trafficController.getAICarInArea(0, this, out gapBehind, out gapAhead) && gapAhead > maxDistance)
                 {
-                    maxDistance = temp2;
+                    maxDistance = gapAhead;
                     if (maxDistance > frontCarDistance)
                     {
                         laneToSwitch = 0;
                     }
                 }
-                if (trafficController.getAICarInArea(1, this, out temp1, out temp2))
+                if (trafficController.getAICarInArea(1, this, out gapBehind, out gapAhead))
                 {
-                    if (temp2 > maxDistance)
+                    if (gapAhead > maxDistance)
                     {
-                        maxDistance = temp2;
+                        maxDistance = gapAhead;
                         if (maxDistance > frontCarDistance)
                         {
                             laneToSwitch = 1;
                         }
                     }
-                    if (trafficController.getAICarInArea(2, this, out temp1, out temp2))
+                    if (trafficController.getAICarInArea(2, this, out gapBehind, out gapAhead))
                     {
-                        if (temp2 > maxDistance)
+                        if (gapAhead > maxDistance)
                         {
-                            maxDistance = temp2;
+                            maxDistance = gapAhead;
                             if (maxDistance > frontCarDistance)
                             {
                                 laneToSwitch = 2;
                             }
                         }
-                        if (trafficController.getAICarInArea(3, this, out temp1, out temp2) && temp2 > maxDistance)
+                        if (trafficController.getAICarInArea(3, this, out gapBehind, out gapAhead) && gapAhead > maxDistance)
                         {
-                            maxDistance = temp2;
+                            maxDistance = gapAhead;
                             if (maxDistance > frontCarDistance)
                             {
                                 laneToSwitch = 3;
@@ -637,36 +637,36 @@ public class AIController : MonoBehaviour
             }
             else if (currentLaneIndex == 1)
             {
-                if (trafficController.getAICarInArea(1, this, out temp1, out temp2) && temp2 > maxDistance)
+                if (trafficController.getAICarInArea(1, this, out gapBehind, out gapAhead) && gapAhead > maxDistance)
                 {
-                    maxDistance = temp2;
+                    maxDistance = gapAhead;
                     if (maxDistance > frontCarDistance)
                     {
                         laneToSwitch = 1;
                     }
                 }
-                if (trafficController.getAICarInArea(2, this, out temp1, out temp2))
+                if (trafficController.getAICarInArea(2, this, out gapBehind, out gapAhead))
                 {
-                    if (temp2 > maxDistance)
+                    if (gapAhead > maxDistance)
                     {
-                        maxDistance = temp2;
+                        maxDistance = gapAhead;
                         if (maxDistance > frontCarDistance)
                         {
                             laneToSwitch = 2;
                         }
                     }
-                    if (trafficController.getAICarInArea(3, this, out temp1, out temp2) && temp2 > maxDistance)
+                    if (trafficController.getAICarInArea(3, this, out gapBehind, out gapAhead) && gapAhead > maxDistance)
                     {
-                        maxDistance = temp2;
+                        maxDistance = gapAhead;
                         if (maxDistance > frontCarDistance)
                         {
                             laneToSwitch = 3;
                         }
                     }
                 }
-                if (trafficController.getAICarInArea(0, this, out temp1, out temp2) && temp2 > maxDistance)
+                if (trafficController.getAICarInArea(0, this, out gapBehind, out gapAhead) && gapAhead > maxDistance)
                 {
-                    maxDistance = temp2;
+                    maxDistance = gapAhead;
                     if (maxDistance > frontCarDistance)
                     {
                         laneToSwitch = 0;
@@ -675,9 +675,9 @@ public class AIController : MonoBehaviour
             }
             else if (currentLaneIndex == 2)
             {
-                if (trafficController.getAICarInArea(2, this, out temp1, out temp2) && temp2 > maxDistance)
+                if (trafficController.getAICarInArea(2, this, out gapBehind, out gapAhead) && gapAhead > maxDistance)
                 {
-                    maxDistance = temp2;
+                    maxDistance = gapAhead;
                     if (maxDistance > frontCarDistance)
                     {
                         laneToSwitch = 2;
@@ -686,19 +686,19 @@ public class AIController : MonoBehaviour
 
                 if (ApplicationController.currentLaneType == LaneType.Oneway)
                 {
-                    if (trafficController.getAICarInArea(1, this, out temp1, out temp2))
+                    if (trafficController.getAICarInArea(1, this, out gapBehind, out gapAhead))
                     {
-                        if (temp2 > maxDistance)
+                        if (gapAhead > maxDistance)
                         {
-                            maxDistance = temp2;
+                            maxDistance = gapAhead;
                             if (maxDistance > frontCarDistance)
                             {
                                 laneToSwitch = 1;
                             }
                         }
-                        if (trafficController.getAICarInArea(0, this, out temp1, out temp2) && temp2 > maxDistance)
+                        if (trafficController.getAICarInArea(0, this, out gapBehind, out gapAhead) && gapAhead > maxDistance)
                         {
-                            maxDistance = temp2;
+                            maxDistance = gapAhead;
                             if (maxDistance > frontCarDistance)
                             {
                                 laneToSwitch = 0;
@@ -707,9 +707,9 @@ public class AIController : MonoBehaviour
                     }
                 }
 
-                if (trafficController.getAICarInArea(3, this, out temp1, out temp2) && temp2 > maxDistance)
+                if (trafficController.getAICarInArea(3, this, out gapBehind, out gapAhead) && gapAhead > maxDistance)
                 {
-                    maxDistance = temp2;
+                    maxDistance = gapAhead;
                     if (maxDistance > frontCarDistance)
                     {
                         laneToSwitch = 3;
@@ -718,20 +718,20 @@ public class AIController : MonoBehaviour
             }
             else if (currentLaneIndex == 3)
             {
-                if (trafficController.getAICarInArea(3, this, out temp1, out temp2) && temp2 > maxDistance)
+                if (trafficController.getAICarInArea(3, this, out gapBehind, out gapAhead) && gapAhead > maxDistance)
                 {
-                    maxDistance = temp2;
+                    maxDistance = gapAhead;
                     if (maxDistance > frontCarDistance)
                     {
                         laneToSwitch = 3;
                     }
                 }
 
-                if (trafficController.getAICarInArea(2, this, out temp1, out temp2))
+                if (trafficController.getAICarInArea(2, this, out gapBehind, out gapAhead))
                 {
-                    if (temp2 > maxDistance)
+                    if (gapAhead > maxDistance)
                     {
-                        maxDistance = temp2;
+                        maxDistance = gapAhead;
                         if (maxDistance > frontCarDistance)
                         {
                             laneToSwitch = 2;
@@ -740,19 +740,19 @@ public class AIController : MonoBehaviour
 
                     if (ApplicationController.currentLaneType == LaneType.Oneway)
                     {
-                        if (trafficController.getAICarInArea(1, this, out temp1, out temp2))
+                        if (trafficController.getAICarInArea(1, this, out gapBehind, out gapAhead))
                         {
-                            if (temp2 > maxDistance)
+                            if (gapAhead > maxDistance)
                             {
-                                maxDistance = temp2;
+                                maxDistance = gapAhead;
                                 if (maxDistance > frontCarDistance)
                                 {
                                     laneToSwitch = 1;
                                 }
                             }
-                            if (trafficController.getAICarInArea(0, this, out temp1, out temp2) && temp2 > maxDistance)
+                            if (trafficController.getAICarInArea(0, this, out gapBehind, out gapAhead) && gapAhead > maxDistance)
                             {
-                                maxDistance = temp2;
+                                maxDistance = gapAhead;
                                 if (maxDistance > frontCarDistance)
                                 {
                                     laneToSwitch = 0;
@@ -770,7 +770,7 @@ public class AIController : MonoBehaviour
             // over lane 0 when both are free.
             for (int i = 0; i < availableLanes.Length; i++)
             {
-                if (availableLanes[i] != currentLaneIndex && trafficController.getAICarInArea(availableLanes[i], this, out temp1, out temp2) && temp2 > frontCarDistance)
+                if (availableLanes[i] != currentLaneIndex && trafficController.getAICarInArea(availableLanes[i], this, out gapBehind, out gapAhead) && gapAhead > frontCarDistance)
                 {
                     laneToSwitch = availableLanes[i];
                 }
@@ -813,21 +813,21 @@ public class AIController : MonoBehaviour
         }
 
         int[] availableLanes = FindLaneToSwitch();
-        float temp1 = 0;
-        float temp2 = 0;
+        float gapBehind = 0;
+        float gapAhead = 0;
 
         for (int i = 0; i < availableLanes.Length; i++)
         {
             if (newLaneIndex == -1)
             {
-                if (availableLanes[i] != currentLaneIndex && trafficController.getAICarInArea(availableLanes[i], this, out temp1, out temp2))
+                if (availableLanes[i] != currentLaneIndex && trafficController.getAICarInArea(availableLanes[i], this, out gapBehind, out gapAhead))
                 {
                     return ChangeLane(availableLanes[i]);
                 }
             }
             else
             {
-                if (availableLanes[i] == newLaneIndex && trafficController.getAICarInArea(newLaneIndex, this, out temp1, out temp2))
+                if (availableLanes[i] == newLaneIndex && trafficController.getAICarInArea(newLaneIndex, this, out gapBehind, out gapAhead))
                 {
                     return ChangeLane(newLaneIndex);
                 }
@@ -837,7 +837,7 @@ public class AIController : MonoBehaviour
         if (newLaneIndex > -1)
         {
             int neighbourLaneIndex = newLaneIndex > currentLaneIndex ? currentLaneIndex + 1 : currentLaneIndex - 1;
-            if (trafficController.getAICarInArea(neighbourLaneIndex, this, out temp1, out temp2))
+            if (trafficController.getAICarInArea(neighbourLaneIndex, this, out gapBehind, out gapAhead))
             {
                 return ChangeLane(neighbourLaneIndex);
             }
@@ -887,7 +887,7 @@ public class AIController : MonoBehaviour
     {
         if (isActive)
         {
-            SetDrivingDinamics();
+            SetDrivingDynamics();
             if (ApplicationController.currentGameType != GameType.Multiplayer)
             {
                 if (actionMode)
@@ -946,7 +946,7 @@ public class AIController : MonoBehaviour
                     }
                     if (ApplicationController.currentGameType == GameType.Multiplayer || speed < 5 || (aiTransform.position.x > 6 || aiTransform.position.x < -6))
                     {
-                        if (currentBlinkDuration > singleblinkDuration)
+                        if (currentBlinkDuration > singleBlinkDuration)
                         {
                             currentBlinkDuration = 0;
                         }
@@ -1193,9 +1193,9 @@ public class AIController : MonoBehaviour
             // half-widths plus 0.8 sideways, signed +1 when this car is on the right.
             if (carController.currentSpeed >= 100 && carController.carStatus == CarStatus.NORMAL && canGiveScore && positionZ > 0 && distanceToPlayer > -3 && distanceToPlayer < -0.3f)
             {
-                float PosXDif = Mathf.Abs(aiTransform.position.x - playerTransform.position.x);
+                float posXDifference = Mathf.Abs(aiTransform.position.x - playerTransform.position.x);
                 canGiveScore = false;
-                if (PosXDif < halfWidth + carController.halfWidth + 0.8f)
+                if (posXDifference < halfWidth + carController.halfWidth + 0.8f)
                 {
                     if (aiTransform.position.x > playerTransform.position.x)
                     {
@@ -1217,7 +1217,7 @@ public class AIController : MonoBehaviour
     /// same-direction cars bobs along the level's shaking curve, sampled by Z as a fraction of
     /// level length, and police bob at 70%.
     /// </summary>
-    private void SetDrivingDinamics()
+    private void SetDrivingDynamics()
     {
         if (DataController.instance.qualityLevel > 1)
         {
@@ -1225,14 +1225,14 @@ public class AIController : MonoBehaviour
             {
                 for (int i = 0; i < tireTransforms.Length; i++)
                 {
-                    float translationX = (speed * Time.deltaTime) * 50;
-                    tireTransforms[i].Rotate(translationX, 0, 0);
+                    float tireRotationX = (speed * Time.deltaTime) * 50;
+                    tireTransforms[i].Rotate(tireRotationX, 0, 0);
                 }
             }
 
             if (isSameDirection)
             {
-                float posY = shakingCurve.Evaluate(aiTransform.position.z / totalRoadLenght);
+                float posY = shakingCurve.Evaluate(aiTransform.position.z / totalRoadLength);
                 if (type == AIType.POLICE) posY *= 0.7f;
                 bodyContainer.localPosition = new Vector3(bodyContainer.localPosition.x, posY, bodyContainer.localPosition.z);
             }
@@ -1280,7 +1280,7 @@ public class AIController : MonoBehaviour
         }
         if (ApplicationController.currentGameType == GameType.Multiplayer || speed < 25 || (aiTransform.position.x > 6 || aiTransform.position.x < -6))
         {
-            if (currentBlinkDuration > singleblinkDuration)
+            if (currentBlinkDuration > singleBlinkDuration)
             {
                 currentBlinkDuration = 0;
             }

@@ -104,7 +104,7 @@ public class CarController : MonoBehaviour
     private Transform[] wheelRims;
     private Transform[] wheelBlurs;
 
-    private float singleblinkDuration = 0.1f;
+    private float singleBlinkDuration = 0.1f;
     private float invulnerableDuration = 1f;
     private float currentBlinkDuration;
     private float totalBlinkDuration;
@@ -147,10 +147,10 @@ public class CarController : MonoBehaviour
     private float targetZRotationAngle;
     private float yRotationAngle;
     private Quaternion targetRotation;
-    private float oldSeeringAngle;
+    private float oldSteeringAngle;
 
     private AnimationCurve shakingCurve;
-    private float totalRoadLenght;
+    private float totalRoadLength;
 
     [System.NonSerialized]
     public float maxRPM = 6000;
@@ -193,8 +193,8 @@ public class CarController : MonoBehaviour
 
     public static CarController InstantiateOpponent(string model, int bodyColorID, int tireColorID, int windowColorID, int bodyDecalID, int tireDecalID, int windowDecalID, int tireID)
     {
-        GameObject prefab = Instantiate(Resources.Load("Cars/" + model) as GameObject);
-        CarController carController = prefab.GetComponent<CarController>();
+        GameObject carObject = Instantiate(Resources.Load("Cars/" + model) as GameObject);
+        CarController carController = carObject.GetComponent<CarController>();
         carController.carType = CarType.OPPONENT;
         carController.carData = AllCarsController.GetCarWithModel(model);
         carController.SetTires(AllCarsController.instance.tires[tireID]);
@@ -277,8 +277,8 @@ public class CarController : MonoBehaviour
     }
     public static CarController InstantiatePlayer(GameObject carResource, CarData carData)
     {
-        GameObject prefab = Instantiate(carResource);
-        CarController carController = prefab.GetComponent<CarController>();
+        GameObject carObject = Instantiate(carResource);
+        CarController carController = carObject.GetComponent<CarController>();
         carController.carType = CarType.PLAYER;
         carController.carData = carData;
         carController.enabled = true;
@@ -295,8 +295,8 @@ public class CarController : MonoBehaviour
     }
     public static CarController InstantiateRacer(GameObject carResource, RacerData racerData, CarData racerCarData, float difficulty)
     {
-        GameObject prefab = Instantiate(carResource);
-        CarController carController = prefab.GetComponent<CarController>();
+        GameObject carObject = Instantiate(carResource);
+        CarController carController = carObject.GetComponent<CarController>();
         carController.carType = CarType.RACER;
         carController.raceDifficulty = difficulty;
         carController.carData = racerCarData;
@@ -420,13 +420,13 @@ public class CarController : MonoBehaviour
 
     public RiderController SetRider()
     {
-        GameObject prefab = Instantiate(Resources.Load("Driver/Rider")) as GameObject;
-        prefab.transform.SetParent(bodyTransform);
-        prefab.transform.localScale = Vector3.one;
-        prefab.transform.localPosition = Vector3.zero;
-        prefab.transform.localRotation = Quaternion.identity;
+        GameObject rider = Instantiate(Resources.Load("Driver/Rider")) as GameObject;
+        rider.transform.SetParent(bodyTransform);
+        rider.transform.localScale = Vector3.one;
+        rider.transform.localPosition = Vector3.zero;
+        rider.transform.localRotation = Quaternion.identity;
 
-        BipedIK bipedIK = prefab.GetComponent<BipedIK>();
+        BipedIK bipedIK = rider.GetComponent<BipedIK>();
         bipedIK.solvers.spine.target = bodyTransform.Find("spineIK");
         bipedIK.solvers.spine.SetIKPositionWeight(0.3f);
         bipedIK.solvers.spine.tolerance = 0.5f;
@@ -460,7 +460,7 @@ public class CarController : MonoBehaviour
         bipedIK.solvers.leftFoot.bendModifierWeight = 0.5f;
         bipedIK.solvers.leftFoot.bendModifier = IKSolverLimb.BendModifier.Target;
 
-        riderController = prefab.GetComponent<RiderController>();
+        riderController = rider.GetComponent<RiderController>();
         riderController.carController = this;
         riderController.pelvisPivot = bodyTransform.Find("pelvisPos");
         riderController.spinePivot = bodyTransform.Find("spineIK");
@@ -614,15 +614,15 @@ public class CarController : MonoBehaviour
         availableRoadWidth = roadWidth - halfWidth;
         shakingCurve = LevelController.instance.shakingCurve;
 
-        totalRoadLenght = LevelController.instance.levelLength;
+        totalRoadLength = LevelController.instance.levelLength;
 
         renderers = GetComponentsInChildren<MeshRenderer>();
 
 
         trafficController = TrafficController.instance;
         soundController = MenuSoundController.instance;
-        GameObject esc = Instantiate(Resources.Load("General/EngineSoundController") as GameObject) as GameObject;
-        engineSoundController = esc.GetComponent<EngineSoundController>();
+        GameObject engineSound = Instantiate(Resources.Load("General/EngineSoundController") as GameObject);
+        engineSoundController = engineSound.GetComponent<EngineSoundController>();
         engineSoundController.transform.SetParent(carTransform);
         engineSoundController.transform.localPosition = Vector3.zero;
         engineSoundController.setCarEngineClips(engineSoundId);
@@ -632,7 +632,7 @@ public class CarController : MonoBehaviour
         speedAtGears = new float[maxEngineGear + 2];
         for (int i = 0; i < speedAtGears.Length; i++)
         {
-            float baseTopSpeed = cachedCarData.upgradedTopSpeed / (float)maxEngineGear * 0.9f;
+            float baseTopSpeed = cachedCarData.upgradedTopSpeed / maxEngineGear * 0.9f;
             if (i < maxEngineGear)
             {
                 speedAtGears[i] = i * baseTopSpeed;
@@ -655,20 +655,20 @@ public class CarController : MonoBehaviour
         exhaustControllers = new ExhaustController[muzzleContainers.Length];
         for (int i = 0; i < muzzleContainers.Length; i++)
         {
-            GameObject muzzleEffect = Instantiate(Resources.Load("Effects/muzzle") as GameObject) as GameObject;
+            GameObject muzzleEffect = Instantiate(Resources.Load("Effects/muzzle") as GameObject);
             muzzleEffect.transform.SetParent(muzzleContainers[i]);
             muzzleEffect.transform.localPosition = Vector3.zero;
             muzzleEffect.transform.localRotation = Quaternion.identity;
             muzzleParticleSystems[i] = muzzleEffect.GetComponent<ParticleSystem>();
 
-            GameObject exhaustEffect = Instantiate(Resources.Load("Effects/exhaust") as GameObject) as GameObject;
+            GameObject exhaustEffect = Instantiate(Resources.Load("Effects/exhaust") as GameObject);
             exhaustEffect.transform.SetParent(muzzleContainers[i]);
             exhaustEffect.transform.localPosition = Vector3.zero;
             exhaustEffect.transform.localRotation = Quaternion.identity;
             exhaustControllers[i] = exhaustEffect.GetComponent<ExhaustController>();
         }
 
-        sparkParticleGO = Instantiate(Resources.Load("Effects/Sparkles") as GameObject) as GameObject;
+        sparkParticleGO = Instantiate(Resources.Load("Effects/Sparkles") as GameObject);
         sparkParticle = sparkParticleGO.GetComponent<ParticleSystem>();
         sparkParticleGO.transform.SetParent(transform);
         sparkParticleGO.transform.localPosition = Vector3.zero;
@@ -753,7 +753,7 @@ public class CarController : MonoBehaviour
             if (t.name.Contains("wheel_fl"))
             {
                 tireLeftTransform = t;
-                GameObject skidTrail = Instantiate(Resources.Load("Effects/skidTrail") as GameObject) as GameObject;
+                GameObject skidTrail = Instantiate(Resources.Load("Effects/skidTrail") as GameObject);
                 skidLeftTrailTransform = skidTrail.transform;
                 skidLeftTrail = skidTrail.GetComponent<Trail>();
             }
@@ -761,7 +761,7 @@ public class CarController : MonoBehaviour
             if (t.name.Contains("wheel_fr"))
             {
                 tireRightTransform = t;
-                GameObject skidTrail = Instantiate(Resources.Load("Effects/skidTrail") as GameObject) as GameObject;
+                GameObject skidTrail = Instantiate(Resources.Load("Effects/skidTrail") as GameObject);
                 skidRightTrailTransform = skidTrail.transform;
                 skidRightTrail = skidTrail.GetComponent<Trail>();
             }
@@ -771,14 +771,14 @@ public class CarController : MonoBehaviour
     public void RealignPosition(bool resetZ = false)
     {
         float newZ = resetZ ? 0 : frontAxle.position.z;
-        float newXfront = resetZ ? 0 : frontAxle.position.z;
-        float newXrear = (resetZ ? 0 : frontAxle.position.z) - axleDistance;
+        float newFrontZ = resetZ ? 0 : frontAxle.position.z;
+        float newRearZ = (resetZ ? 0 : frontAxle.position.z) - axleDistance;
 
-        float newX = trafficController.getPosXForLane(startLaneIndex, newXfront);
+        float newX = trafficController.getPosXForLane(startLaneIndex, newFrontZ);
 
         frontAxle.position = new Vector3(newX, 0, newZ);
         frontAxle.rotation = Quaternion.identity;
-        rearAxle.position = new Vector3(trafficController.getPosXForLane(startLaneIndex, newXrear), 0, newXrear);
+        rearAxle.position = new Vector3(trafficController.getPosXForLane(startLaneIndex, newRearZ), 0, newRearZ);
         rearAxle.rotation = Quaternion.identity;
         carTransform.position = new Vector3(newX, 0, resetZ ? 0 : carTransform.position.z);
     }
@@ -832,7 +832,7 @@ public class CarController : MonoBehaviour
         currentGear = 1;
         isChangingGear = false;
         steeringAngle = 0.0f;
-        oldSeeringAngle = 0.0f;
+        oldSteeringAngle = 0.0f;
         currentBlinkDuration = 0.0f;
         totalBlinkDuration = 0.0f;
         totalDistance = 0;
@@ -840,7 +840,7 @@ public class CarController : MonoBehaviour
         isGasPressed = false;
         isBrakePressed = false;
 
-        nitroTotalTime = (float)cachedCarData.upgradedNitro / 10f;
+        nitroTotalTime = cachedCarData.upgradedNitro / 10f;
         nitroTimeLeft = nitroTotalTime;
 
         inGame = true;
@@ -1130,7 +1130,7 @@ public class CarController : MonoBehaviour
         frontAxle.position = new Vector3(frontAxle.position.x, LevelController.instance.getPosY(frontAxle.position.z), frontAxle.position.z);
         rearAxle.LookAt(frontAxle);
         Vector3 rearAxlePosition = rearAxle.rotation * (Vector3.forward * -axleDistance) + frontAxle.position;
-        rearAxlePosition.y = (float)LevelController.instance.getPosY(rearAxlePosition.z);
+        rearAxlePosition.y = LevelController.instance.getPosY(rearAxlePosition.z);
         rearAxle.position = rearAxlePosition;
         zRotationAngle = Mathf.Lerp(zRotationAngle, targetZRotationAngle, Time.deltaTime * 10);
         targetRotation = Quaternion.Euler(acceleration * -wobbleFactor, 0, zRotationAngle);
@@ -1146,18 +1146,18 @@ public class CarController : MonoBehaviour
             carTransform.rotation = Quaternion.Lerp(carTransform.rotation, Quaternion.LookRotation(frontAxle.position - carTransform.position), Time.deltaTime * 10 * inverseSpeedRate);
         }
 
-        if (Mathf.Abs(steeringAngle - oldSeeringAngle) > 0.1f)
+        if (Mathf.Abs(steeringAngle - oldSteeringAngle) > 0.1f)
         {
-            targetZRotationAngle = Mathf.Clamp((steeringAngle - oldSeeringAngle) * speedRate * wobbleFactor * 2, -2, 2);
+            targetZRotationAngle = Mathf.Clamp((steeringAngle - oldSteeringAngle) * speedRate * wobbleFactor * 2, -2, 2);
         }
         else
         {
             targetZRotationAngle = 0;
         }
-        oldSeeringAngle = steeringAngle;
+        oldSteeringAngle = steeringAngle;
 
-        SetDrivingDinamics(inverseSpeedRate);
-        CheckRoadCollission();
+        SetDrivingDynamics(inverseSpeedRate);
+        CheckRoadCollision();
         CheckAICollisions();
         CheckCarCollisions();
         CheckAINearMiss();
@@ -1214,7 +1214,7 @@ public class CarController : MonoBehaviour
         }
     }
 
-    private void SetDrivingDinamics(float inverseSpeedRate)
+    private void SetDrivingDynamics(float inverseSpeedRate)
     {
 
         float steeringAngle = this.steeringAngle * inverseSpeedRate;
@@ -1224,8 +1224,8 @@ public class CarController : MonoBehaviour
         wheelContainers[0].localEulerAngles = new Vector3(0, steeringAngle, 0);
         wheelContainers[1].localEulerAngles = new Vector3(0, steeringAngle + 180, 0);
 
-        Vector3 wheelsRotation = Vector3.right * (currentSpeed * 1f * Time.deltaTime * 57.29578f);
-        Vector3 rWheelsRotation = Vector3.left * (currentSpeed * 1f * Time.deltaTime * 57.29578f);
+        Vector3 wheelsRotation = Vector3.right * (currentSpeed * Time.deltaTime * Mathf.Rad2Deg);
+        Vector3 rWheelsRotation = Vector3.left * (currentSpeed * Time.deltaTime * Mathf.Rad2Deg);
         for (int i = 0; i < wheels.Length; i++)
         {
             if (i == 0 || i == 2)
@@ -1238,14 +1238,14 @@ public class CarController : MonoBehaviour
             }
         }
 
-        float shakingValue = shakingCurve.Evaluate(carTransform.position.z / totalRoadLenght);
+        float shakingValue = shakingCurve.Evaluate(carTransform.position.z / totalRoadLength);
         bodyTransform.localPosition = new Vector3(bodyTransform.localPosition.x, shakingValue, bodyTransform.localPosition.z);
 
         if(carType != CarType.OPPONENT)
         {
             if (carStatus == CarStatus.BLINKING)
             {
-                if (currentBlinkDuration > singleblinkDuration)
+                if (currentBlinkDuration > singleBlinkDuration)
                 {
                     currentBlinkDuration = 0;
                 }
@@ -1325,7 +1325,7 @@ public class CarController : MonoBehaviour
 
     public Transform getHeadPivot()
     {
-        return headPivot.transform;
+        return headPivot;
     }
 
     public Transform getCamPivot()
@@ -1431,7 +1431,7 @@ public class CarController : MonoBehaviour
         }
     }
 
-    private void CheckRoadCollission()
+    private void CheckRoadCollision()
     {
         float roadPositionX = trafficController.getPosX(frontAxle.position.z);
         if (frontAxle.position.x > roadPositionX + availableRoadWidth)
@@ -2171,7 +2171,7 @@ public class CarController : MonoBehaviour
         frontAxle.position = new Vector3(frontAxle.position.x, LevelController.instance.getPosY(frontAxle.position.z), frontAxle.position.z);
         rearAxle.LookAt(frontAxle);
         Vector3 rearAxlePosition = rearAxle.rotation * new Vector3(0, 0, -axleDistance) + frontAxle.position;
-        rearAxlePosition.y = (float)LevelController.instance.getPosY(rearAxlePosition.z);
+        rearAxlePosition.y = LevelController.instance.getPosY(rearAxlePosition.z);
         rearAxle.position = rearAxlePosition;
         zRotationAngle = Mathf.Lerp(zRotationAngle, targetZRotationAngle, Time.deltaTime * 10);
         targetRotation = Quaternion.Euler(acceleration * -wobbleFactor, 0, zRotationAngle);
@@ -2187,15 +2187,15 @@ public class CarController : MonoBehaviour
             carTransform.rotation = Quaternion.Lerp(carTransform.rotation, Quaternion.LookRotation(frontAxle.position - carTransform.position), Time.deltaTime * 10 * inverseSpeedRate);
         }
 
-        if (Mathf.Abs(steeringAngle - oldSeeringAngle) > 0.1f)
+        if (Mathf.Abs(steeringAngle - oldSteeringAngle) > 0.1f)
         {
-            targetZRotationAngle = Mathf.Clamp((steeringAngle - oldSeeringAngle) * speedRate * wobbleFactor * 10, -5, 5);
+            targetZRotationAngle = Mathf.Clamp((steeringAngle - oldSteeringAngle) * speedRate * wobbleFactor * 10, -5, 5);
         }
         else
         {
             targetZRotationAngle = 0;
         }
-        oldSeeringAngle = steeringAngle;
+        oldSteeringAngle = steeringAngle;
 
         CheckFrontCar();
         HandleLaneChange();
@@ -2209,13 +2209,13 @@ public class CarController : MonoBehaviour
         }
 
         Vector3 carPos = carTransform.position;
-        float dinamicSpeed = currentSpeed * Time.deltaTime * speedFactor;
-        carPos.z += dinamicSpeed;
+        float dynamicSpeed = currentSpeed * Time.deltaTime * speedFactor;
+        carPos.z += dynamicSpeed;
 
         carPos.y = trafficController.getPosY(carPos.z);
 
-        SetDrivingDinamics(inverseSpeedRate);
-        CheckRoadCollission();
+        SetDrivingDynamics(inverseSpeedRate);
+        CheckRoadCollision();
         CheckAICollisions();
         CheckCarCollisions();
         CheckAINearMiss();
@@ -2247,22 +2247,22 @@ public class CarController : MonoBehaviour
             targetSpeed = cachedCarData.upgradedTopSpeed * (raceDifficulty + 0.4f);
         }
 
-        float initialSpeed;
-        float initialPosZ;
+        float frontCarSpeed;
+        float frontCarPosZ;
         bool isTherePoliceCar;
-        if (trafficController.getNextCar(this, out initialPosZ, out initialSpeed, out isTherePoliceCar))
+        if (trafficController.getNextCar(this, out frontCarPosZ, out frontCarSpeed, out isTherePoliceCar))
         {
 
-            distanceToFrontCar = initialPosZ - carTransform.position.z - halfLength;
-            float speedDifference = Mathf.Clamp(currentSpeed - initialSpeed, 2, 50);
+            distanceToFrontCar = frontCarPosZ - carTransform.position.z - halfLength;
+            float speedDifference = Mathf.Clamp(currentSpeed - frontCarSpeed, 2, 50);
 
             if (distanceToFrontCar < 100)
             {
                 if (distanceToFrontCar < 1)
                 {
-                    if (initialSpeed <= currentSpeed && !isSwitchingLane)
+                    if (frontCarSpeed <= currentSpeed && !isSwitchingLane)
                     {
-                        float newTargetSpeed = initialSpeed * 0.5f;
+                        float newTargetSpeed = frontCarSpeed * 0.5f;
                         if (newTargetSpeed <= currentSpeed)
                         {
                             targetSpeed = newTargetSpeed;
@@ -2271,9 +2271,9 @@ public class CarController : MonoBehaviour
                 }
                 else if (distanceToFrontCar < speedDifference)
                 {
-                    if (initialSpeed <= currentSpeed && !isSwitchingLane)
+                    if (frontCarSpeed <= currentSpeed && !isSwitchingLane)
                     {
-                        targetSpeed = initialSpeed;
+                        targetSpeed = frontCarSpeed;
                     }
                 }
             }
