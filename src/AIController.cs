@@ -273,7 +273,7 @@ public class AIController : MonoBehaviour
 
         // Headlight mode for the brake-light shader: everything except Day counts as lit, which
         // picks the dimmer -0.5 idle value in SwitchStops.
-        lightState = ApplicationController.currentWeatherType == WeatherType.Day ? false : true;
+        lightState = ApplicationController.currentWeatherType != WeatherType.Day;
         SwitchStops(false);
         shakingCurve = LevelController.instance.shakingCurve;
         totalRoadLength = LevelController.instance.levelLength;

@@ -141,7 +141,7 @@ public class AllCarsController : MonoBehaviour
 	/// <summary>
 	/// The number of inventory cards the car can use now: cards of its group and stage, up to its free slots.
 	/// </summary>
-	public int CarIsUpgradable(CarData car)
+	public int UpgradableCardCount(CarData car)
 	{
 		int count = 0;
 		for (CardTypes type = CardTypes.ENGINE; type <= CardTypes.NITRO; type++)

@@ -53,8 +53,6 @@ public class Dashboard : MonoBehaviour
 
         if (indicatorType == IndicatorType.Analog)
         {
-            Quaternion rotation = Quaternion.identity;
-
             if (dashboardType == DashboardType.Speed)
             {
                 currentValue = Mathf.Lerp(currentValue, speed, Time.deltaTime * 10);
@@ -64,8 +62,7 @@ public class Dashboard : MonoBehaviour
                 currentValue = Mathf.Lerp(currentValue, carController.currentRPM, Time.deltaTime * 10);
             }
 
-            rotation = Quaternion.Euler(analog.localEulerAngles.x, analog.localEulerAngles.y, minAngle + (currentValue / maxValue) * (maxAngle - minAngle));
-            analog.localRotation = rotation;
+            analog.localRotation = Quaternion.Euler(analog.localEulerAngles.x, analog.localEulerAngles.y, minAngle + (currentValue / maxValue) * (maxAngle - minAngle));
         }
         else if (indicatorType == IndicatorType.Digital)
         {

@@ -407,7 +407,7 @@ public class GarageController : MonoBehaviour
 
                 CarData carData = AllCarsController.GetMyCarWithId(carItem.name);
 
-                int upgradableCardCount = AllCarsController.instance.CarIsUpgradable(carData);
+                int upgradableCardCount = AllCarsController.instance.UpgradableCardCount(carData);
 
                 if (upgradableCardCount > 0)
                 {
@@ -465,7 +465,7 @@ public class GarageController : MonoBehaviour
         Fuel.text = currentCarData.currentFuel + "/" + currentCarData.maxFuel;
 
 
-        int upgradableCardCount = AllCarsController.instance.CarIsUpgradable(currentCarData);
+        int upgradableCardCount = AllCarsController.instance.UpgradableCardCount(currentCarData);
         bool canStageUp = false;
 
         if (upgradableCardCount > 0 || canStageUp)

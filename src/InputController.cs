@@ -112,7 +112,7 @@ public class InputController : MonoBehaviour {
 
     private void controlOrAccelerationChanged() {
         controlMode = DataController.instance.controlMode;
-        autoGas = (controlMode == ControlMode.GYRO_MANUEL || controlMode == ControlMode.JOYSTICK) ? false : true ;
+        autoGas = !(controlMode == ControlMode.GYRO_MANUEL || controlMode == ControlMode.JOYSTICK);
         sensitivity = DataController.instance.sensitivity;
         enableSelectedControlGameObject();
     }

@@ -114,7 +114,7 @@ public class MenuController : MonoBehaviour
 	/// </summary>
 	public void CheckNotifications()
 	{
-		garageNotification.SetActive(AllCarsController.instance.myCars.Exists(c => AllCarsController.instance.CarIsUpgradable(c) > 0));
+		garageNotification.SetActive(AllCarsController.instance.myCars.Exists(c => AllCarsController.instance.UpgradableCardCount(c) > 0));
 	}
 
 	public void ShowLoading()
